@@ -432,7 +432,7 @@ namespace RaldeRa.UnityCommon
 			{
 				// Names are matched case-insensitively, for example "Red" or "red". Numeric
 				// strings are rejected.
-				if (!Enum.IsDefined(typeof(T), str, true))
+				if (!Array.Exists(Enum.GetNames(typeof(T)), n => string.Equals(n, str, StringComparison.OrdinalIgnoreCase)))
 				{
 					return false;
 				}

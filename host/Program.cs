@@ -1,0 +1,54 @@
+using System;
+using System.Threading;
+using RaldeRa.UnityCommon;
+using UnityEngine;
+
+namespace Host
+{
+	/// <summary>
+	/// Plays the engine's part: builds each scene's objects when it loads, then runs frames until
+	/// the program quits or for the number of frames given with --frames.
+	/// </summary>
+	public static class Program
+	{
+		public const string FirstScene = "Splash Screen";
+
+		public static void RegisterScenes()
+		{
+			Engine.RegisterScene(FirstScene, () =>
+			{
+				var bootstrapObject = new GameObject("Bootstrap");
+				bootstrapObject.SetActive(false);
+				Bootstrap bootstrap = bootstrapObject.AddComponent<Bootstrap>();
+				bootstrap.Singletons.Add(Resources.Load<App>("Singletons/App"));
+				bootstrapObject.SetActive(true);
+			});
+			Engine.RegisterScene("QuitScene", () => { });
+		}
+
+		public static int Main(string[] args)
+		{
+			int frames = -1;
+			int index = Array.IndexOf(args, "--frames");
+			if (index >= 0 && index + 1 < args.Length)
+			{
+				frames = int.Parse(args[index + 1]);
+			}
+
+			RegisterScenes();
+			Engine.LoadScene(FirstScene);
+			float frameTime = 1f / Application.targetFrameRate;
+			for (int frame = 0; frame != frames && !Engine.QuitRequested; frame++)
+			{
+				float start = UnityEngine.Time.realtimeSinceStartup;
+				Engine.RunFrame();
+				float left = frameTime - (UnityEngine.Time.realtimeSinceStartup - start);
+				if (left > 0)
+				{
+					Thread.Sleep(TimeSpan.FromSeconds(left));
+				}
+			}
+			return 0;
+		}
+	}
+}

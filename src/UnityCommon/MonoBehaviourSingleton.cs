@@ -1,0 +1,107 @@
+using System.Collections;
+using UnityEngine;
+
+namespace RaldeRa.UnityCommon
+{
+	/// <summary>
+	/// What Bootstrap sees of every singleton: a prefab under Resources/Singletons that can bring up
+	/// its single instance.
+	/// </summary>
+	public abstract class MonoBehaviourSingletonBase : MonoBehaviour
+	{
+		public bool ShouldAutoBootstrap;
+
+		/// <summary>
+		/// Returns null when the instance already exists, else the steps that create it from this
+		/// prefab.
+		/// </summary>
+		public abstract IEnumerable TryBootstrap();
+	}
+
+	/// <summary>
+	/// One live instance of T that survives level loads. Instance is set before InitSingletonInstance
+	/// runs, so the initialisation may read it.
+	/// </summary>
+	public class MonoBehaviourSingleton<T> : MonoBehaviourSingletonBase where T : MonoBehaviourSingleton<T>
+	{
+		private static T _instance;
+
+		public static bool HasInstance { get { return _instance != null; } }
+
+		/// <summary>Created on first use, from its prefab under Resources/Singletons if there is one.</summary>
+		public static T Instance
+		{
+			get
+			{
+				if (_instance == null)
+				{
+					GenerateSingletonInstance();
+				}
+				return _instance;
+			}
+		}
+
+		public static void GenerateSingletonInstance()
+		{
+			if (_instance != null)
+			{
+				return;
+			}
+			T prefab = Resources.Load<T>("Singletons/" + typeof(T).Name);
+			if (prefab != null)
+			{
+				Instantiate(prefab.gameObject);
+			}
+			else
+			{
+				new GameObject(typeof(T).Name).AddComponent<T>();
+			}
+		}
+
+		public static void DestroySingletonInstance()
+		{
+			if (_instance != null)
+			{
+				T instance = _instance;
+				_instance = null;
+				DestroyImmediate(instance.gameObject);
+			}
+		}
+
+		public virtual void InitSingletonInstance()
+		{
+		}
+
+		public override IEnumerable TryBootstrap()
+		{
+			return HasInstance ? null : BootstrapInstance();
+		}
+
+		private IEnumerable BootstrapInstance()
+		{
+			Instantiate(gameObject);
+			yield return null;
+		}
+
+		protected virtual void Awake()
+		{
+			if (_instance != null && _instance != this)
+			{
+				Destroy(gameObject);
+				return;
+			}
+			_instance = (T)this;
+			name = typeof(T).Name;
+			DontDestroyOnLoad(gameObject);
+			InitSingletonInstance();
+		}
+
+		protected virtual void OnDestroy()
+		{
+			if (_instance == this)
+			{
+				_instance = null;
+			}
+		}
+	}
+}

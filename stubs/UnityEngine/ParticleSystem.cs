@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine: a particle system that holds its particles and moves each by its
+// velocity every frame. Nothing is rendered.
+using System;
+
+namespace UnityEngine
+{
+	public class ParticleSystem : Component
+	{
+		public struct Particle
+		{
+			public Vector3 position { get; set; }
+			public Vector3 velocity { get; set; }
+			public float lifetime { get; set; }
+		}
+
+		Particle[] _particles = new Particle[0];
+
+		public int particleCount { get { return _particles.Length; } }
+
+		public int GetParticles(Particle[] particles)
+		{
+			int n = Math.Min(particles.Length, _particles.Length);
+			Array.Copy(_particles, particles, n);
+			return n;
+		}
+
+		public void SetParticles(Particle[] particles, int size)
+		{
+			_particles = new Particle[size];
+			Array.Copy(particles, _particles, size);
+		}
+
+		public void Emit(int count)
+		{
+			int old = _particles.Length;
+			Array.Resize(ref _particles, old + count);
+		}
+
+		internal void Simulate(float deltaTime)
+		{
+			for (int i = 0; i < _particles.Length; i++) _particles[i].position += _particles[i].velocity * deltaTime;
+		}
+	}
+}
