@@ -1,0 +1,12 @@
+namespace RaldeRa.ArmelloEngine
+{
+	/// <summary>The engine's data for one kind of creature.</summary>
+	public class CreatureConfig : EngineData
+	{
+	}
+
+	public class HeroConfig : CreatureConfig
+	{
+		public Gender Gender;
+	}
+}

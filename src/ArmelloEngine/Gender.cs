@@ -1,0 +1,9 @@
+namespace RaldeRa
+{
+	public enum Gender
+	{
+		Unknown,
+		Male,
+		Female,
+	}
+}
