@@ -6,13 +6,6 @@ using UnityEngine;
 
 namespace RaldeRa.ArmelloUnity
 {
-    [System.Serializable]
-    public class DLCItems
-    {
-        // dummy container - JSON.NET doesn't serialize lists :/ 
-        public List<DLCItem> Items = new List<DLCItem>();
-    }
-
     public class MatchmakingPlayers : NetworkBehaviour
     {
         // static string used for the photon room custom props for matchmaking queue

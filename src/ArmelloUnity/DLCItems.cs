@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+
+namespace RaldeRa.ArmelloUnity
+{
+    [System.Serializable]
+    public class DLCItems
+    {
+        // dummy container - JSON.NET doesn't serialize lists :/ 
+        public List<DLCItem> Items = new List<DLCItem>();
+    }
+
+    /// <summary>
+    /// A downloadable content item that a player owns.
+    /// </summary>
+    [System.Serializable]
+    public class DLCItem
+    {
+    }
+}
