@@ -24,6 +24,10 @@ namespace Host
 				bootstrapObject.SetActive(true);
 			});
 			Engine.RegisterScene("QuitScene", () => { });
+			Engine.RegisterScene("Frontend", FrontendScene.Build);
+
+			// The news feed's server is the stand-in on this machine.
+			WWW.Hosts["newsfeed.example"] = Environment.GetEnvironmentVariable("NEWSFEED_ADDRESS") ?? "127.0.0.1:8089";
 		}
 
 		public static int Main(string[] args)

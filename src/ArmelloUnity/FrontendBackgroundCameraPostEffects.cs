@@ -28,6 +28,8 @@ namespace RaldeRa.ArmelloUnity
 
 		public void EnableBlur()
 		{
+			// Stops a running fade out first so its completion cannot switch the blur off.
+			Go.killAllTweensWithTarget(Blur);
 			Blur.enabled = true;
 			Blur.blurAmount = 0f;
 			// Tweens to full blur over BlurTime and ignores timeScale so it still runs while

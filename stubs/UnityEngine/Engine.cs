@@ -75,10 +75,17 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in LiveBehaviours().OfType<MonoBehaviour>()) mb.StepCoroutines(false);
 			foreach (ParticleSystem ps in Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<ParticleSystem>())) ps.Simulate(Time.deltaTime);
 			Broadcast("LateUpdate");
+			FlushDestroys(); // objects destroyed this frame are gone before rendering, as in Unity
+			Camera.RenderFrame();
 			foreach (MonoBehaviour mb in LiveBehaviours().OfType<MonoBehaviour>()) mb.StepCoroutines(true);
+			FlushDestroys();
+			if (_pendingScene != null) LoadScene(_pendingScene);
+		}
+
+		static void FlushDestroys()
+		{
 			foreach (Object o in _pendingDestroy.ToArray()) Destroy(o, true);
 			_pendingDestroy.Clear();
-			if (_pendingScene != null) LoadScene(_pendingScene);
 		}
 
 		static void Broadcast(string message)

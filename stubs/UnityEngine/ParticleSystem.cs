@@ -11,6 +11,8 @@ namespace UnityEngine
 			public Vector3 position { get; set; }
 			public Vector3 velocity { get; set; }
 			public float lifetime { get; set; }
+			public float rotation { get; set; }
+			public float size { get; set; }
 		}
 
 		Particle[] _particles = new Particle[0];

@@ -92,16 +92,21 @@ namespace UnityEngine
 
 		static Object LoadAsset(string file)
 		{
-			JObject json = JObject.Parse(File.ReadAllText(file));
+			return LoadAsset(JObject.Parse(File.ReadAllText(file)), AssetName(file));
+		}
+
+		/// <summary>An asset from its JSON form; the type GameObject gives an empty prefab.</summary>
+		internal static Object LoadAsset(JObject json, string name)
+		{
 			string typeName = (string)json["type"];
 			Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
-			if (type == null) throw new InvalidOperationException("Unknown asset type " + typeName + " in " + file);
-			string name = AssetName(file);
-			if (typeof(Component).IsAssignableFrom(type))
+			if (type == null) throw new InvalidOperationException("Unknown asset type " + typeName + " in " + name);
+			if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
 			{
 				var prefab = new GameObject(name);
 				prefab._isPrefab = true;
 				Engine.Objects.Remove(prefab);
+				if (type == typeof(GameObject)) return prefab;
 				Component c = prefab.AddComponent(type);
 				Populate(c, json["fields"]);
 				return prefab;

@@ -1,0 +1,37 @@
+using RaldeRa.ArmelloUnity;
+using UnityEngine;
+
+namespace Host
+{
+	/// <summary>The objects of the "Frontend" scene.</summary>
+	public static class FrontendScene
+	{
+		public static void Build()
+		{
+			var background = new GameObject("Background Camera");
+			background.SetActive(false);
+			background.AddComponent<Camera>();
+			background.AddComponent<Blur>();
+			background.AddComponent<FrontendBackgroundCameraPostEffects>();
+			background.SetActive(true);
+
+			new GameObject("NewsFeed").AddComponent<NewsFeed>();
+
+			var options = new GameObject("GraphicAudioOptions");
+			options.SetActive(false);
+			GraphicAudioOptionsController controller = options.AddComponent<GraphicAudioOptionsController>();
+			controller.CurrentResolutionLabel = Child(options, "CurrentResolution").AddComponent<UILabel>();
+			controller.CurrentGraphicsQualityLabel = Child(options, "CurrentGraphicsQuality").AddComponent<UILabel>();
+			controller.GraphicOptionsAnchor = Child(options, "GraphicOptions");
+			controller.AudioOptionsAnchor = Child(options, "AudioOptions");
+			options.SetActive(true);
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			var child = new GameObject(name);
+			child.transform.SetParent(parent.transform, false);
+			return child;
+		}
+	}
+}
