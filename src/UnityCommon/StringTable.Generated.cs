@@ -525,6 +525,161 @@ namespace RaldeRa.UnityCommon
 			{
 				get { if (Instance.TryGetText(1569355456, out var result)) { return result; } return "SPECIALSTATUSPOISONED_OVERHEAD_ICON_NAME"; }
 			}
+			
+			public static string MP_MSG_CONNECT_FAIL
+			{
+				get { if (Instance.TryGetText(415096396, out var result)) { return result; } return "MP_MSG_CONNECT_FAIL"; }
+			}
+			
+			public static string MP_MSG_DISCONNECTED
+			{
+				get { if (Instance.TryGetText(3051167258, out var result)) { return result; } return "MP_MSG_DISCONNECTED"; }
+			}
+			
+			public static string MP_MSG_INVALID_VERSION_ERROR
+			{
+				get { if (Instance.TryGetText(972091196, out var result)) { return result; } return "MP_MSG_INVALID_VERSION_ERROR"; }
+			}
+			
+			public static string MP_MSG_JERK
+			{
+				get { if (Instance.TryGetText(926249299, out var result)) { return result; } return "MP_MSG_JERK"; }
+			}
+			
+			public static string MP_MSG_JERK_ABANDON
+			{
+				get { if (Instance.TryGetText(622797925, out var result)) { return result; } return "MP_MSG_JERK_ABANDON"; }
+			}
+			
+			public static string MP_MSG_JERK_KICKED
+			{
+				get { if (Instance.TryGetText(1459800861, out var result)) { return result; } return "MP_MSG_JERK_KICKED"; }
+			}
+			
+			public static string MP_MSG_LOBBY_ENTERED_THE_ROOM
+			{
+				get { if (Instance.TryGetText(3677757345, out var result)) { return result; } return "MP_MSG_LOBBY_ENTERED_THE_ROOM"; }
+			}
+			
+			public static string MP_MSG_LOBBY_PLAYER_GAINED_ROOM_CONTROL
+			{
+				get { if (Instance.TryGetText(337402766, out var result)) { return result; } return "MP_MSG_LOBBY_PLAYER_GAINED_ROOM_CONTROL"; }
+			}
+			
+			public static string MP_MSG_LOBBY_PLAYER_JOINED
+			{
+				get { if (Instance.TryGetText(1565251491, out var result)) { return result; } return "MP_MSG_LOBBY_PLAYER_JOINED"; }
+			}
+			
+			public static string MP_MSG_LOBBY_PLAYER_LEFT
+			{
+				get { if (Instance.TryGetText(1228068309, out var result)) { return result; } return "MP_MSG_LOBBY_PLAYER_LEFT"; }
+			}
+			
+			public static string MP_MSG_PS4_MATCHMAKING_ERROR
+			{
+				get { if (Instance.TryGetText(4028216010, out var result)) { return result; } return "MP_MSG_PS4_MATCHMAKING_ERROR"; }
+			}
+			
+			public static string MP_MSG_ROOM_CREATE_FAIL
+			{
+				get { if (Instance.TryGetText(3058529746, out var result)) { return result; } return "MP_MSG_ROOM_CREATE_FAIL"; }
+			}
+			
+			public static string MP_MSG_ROOM_CREATE_FAILED
+			{
+				get { if (Instance.TryGetText(2139241339, out var result)) { return result; } return "MP_MSG_ROOM_CREATE_FAILED"; }
+			}
+			
+			public static string MP_MSG_ROOM_JOIN_FAIL
+			{
+				get { if (Instance.TryGetText(3598612270, out var result)) { return result; } return "MP_MSG_ROOM_JOIN_FAIL"; }
+			}
+			
+			public static string MP_MSG_STATUS_MATCHMAKING
+			{
+				get { if (Instance.TryGetText(2985000910, out var result)) { return result; } return "MP_MSG_STATUS_MATCHMAKING"; }
+			}
+			
+			public static string MP_MSG_STEAM_NOT_INITIALIZED
+			{
+				get { if (Instance.TryGetText(662052230, out var result)) { return result; } return "MP_MSG_STEAM_NOT_INITIALIZED"; }
+			}
+			
+			public static string MP_MSG_TIMED_OUT
+			{
+				get { if (Instance.TryGetText(216386769, out var result)) { return result; } return "MP_MSG_TIMED_OUT"; }
+			}
+			
+			public static string OPTIONS_HOUSE_RULES_FIRST_TIME_WARNING
+			{
+				get { if (Instance.TryGetText(947513608, out var result)) { return result; } return "OPTIONS_HOUSE_RULES_FIRST_TIME_WARNING"; }
+			}
+			
+			public static string OPTIONS_HOUSE_RULES_PROGRESSION_WARNING
+			{
+				get { if (Instance.TryGetText(3253683085, out var result)) { return result; } return "OPTIONS_HOUSE_RULES_PROGRESSION_WARNING"; }
+			}
+			
+			public static string OPTIONS_HOUSE_RULES_PROGRESSION_WARNING_MULTIPLAYER
+			{
+				get { if (Instance.TryGetText(603993284, out var result)) { return result; } return "OPTIONS_HOUSE_RULES_PROGRESSION_WARNING_MULTIPLAYER"; }
+			}
+			
+			public static string UI_ACTIVE_HOUSE_RULES
+			{
+				get { if (Instance.TryGetText(3053429675, out var result)) { return result; } return "UI_ACTIVE_HOUSE_RULES"; }
+			}
+			
+			public static string UI_ASK_LEAVE_GAME
+			{
+				get { if (Instance.TryGetText(22503654, out var result)) { return result; } return "UI_ASK_LEAVE_GAME"; }
+			}
+			
+			public static string UI_ASK_LEAVE_MATCHMAKING
+			{
+				get { if (Instance.TryGetText(37828528, out var result)) { return result; } return "UI_ASK_LEAVE_MATCHMAKING"; }
+			}
+			
+			public static string UI_ASK_LEAVE_MATCHMAKING_CANCEL
+			{
+				get { if (Instance.TryGetText(2466907125, out var result)) { return result; } return "UI_ASK_LEAVE_MATCHMAKING_CANCEL"; }
+			}
+			
+			public static string UI_ASK_LEAVE_MATCHMAKING_OK
+			{
+				get { if (Instance.TryGetText(2234251337, out var result)) { return result; } return "UI_ASK_LEAVE_MATCHMAKING_OK"; }
+			}
+			
+			public static string UI_ASK_LEAVE_MATCHMAKING_PARTY
+			{
+				get { if (Instance.TryGetText(2172585055, out var result)) { return result; } return "UI_ASK_LEAVE_MATCHMAKING_PARTY"; }
+			}
+			
+			public static string UI_ASK_LEAVE_MULTIPLAYER_ABANDON
+			{
+				get { if (Instance.TryGetText(899287190, out var result)) { return result; } return "UI_ASK_LEAVE_MULTIPLAYER_ABANDON"; }
+			}
+			
+			public static string UI_ASK_LEAVE_MULTIPLAYER_CANCEL
+			{
+				get { if (Instance.TryGetText(3749005897, out var result)) { return result; } return "UI_ASK_LEAVE_MULTIPLAYER_CANCEL"; }
+			}
+			
+			public static string UI_ASK_LEAVE_MULTIPLAYER_OK
+			{
+				get { if (Instance.TryGetText(3077125277, out var result)) { return result; } return "UI_ASK_LEAVE_MULTIPLAYER_OK"; }
+			}
+			
+			public static string UI_BACK
+			{
+				get { if (Instance.TryGetText(1140508083, out var result)) { return result; } return "UI_BACK"; }
+			}
+			
+			public static string UI_OK
+			{
+				get { if (Instance.TryGetText(237685052, out var result)) { return result; } return "UI_OK"; }
+			}
 		}
 	}
 }

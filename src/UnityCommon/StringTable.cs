@@ -423,10 +423,14 @@ namespace RaldeRa.UnityCommon {
 
         public void SetLanguage(SupportedLanguage language) {
             _currentLanguage = language;
-            // Only tables already in _tables can be selected. An unloaded language makes the
-            // indexer throw.
+            // A language not loaded yet is loaded from its string table asset first.
+            if(!_tables.ContainsKey(language)) {
+                _tables[language] = new Table(language, MonoBehaviourSingleton<GameDatabaseManager>.Instance.GetStringTableAsset(language).CSVFile);
+                _tables[language].Load();
+            }
             _currentTable = _tables[_currentLanguage];
             CurrentAsset = MonoBehaviourSingleton<GameDatabaseManager>.Instance.GetStringTableAsset(_currentLanguage);
+            Message.LanguageChanged.Send(language);
         }
 
         public bool HasText(string id) {
@@ -627,7 +631,7 @@ namespace RaldeRa.UnityCommon {
 
         void TryLoad() {
             // Only the default language's table gets built here. Other languages return null from
-            // GetTable unless they are added elsewhere.
+            // GetTable until SetLanguage loads them.
             if(_tables == null || _currentTable == null) {
                 _tables = new Dictionary<SupportedLanguage, Table>();
 

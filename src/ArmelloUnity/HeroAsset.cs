@@ -1,0 +1,21 @@
+using RaldeRa.ArmelloEngine;
+using UnityEngine;
+
+namespace RaldeRa.ArmelloUnity
+{
+	/// <summary>A hero's asset; its creature config is a HeroConfig.</summary>
+	public class HeroAsset : CreatureAsset
+	{
+		[SerializeField]
+		private string _combatPanelSpriteName;
+
+		public HeroAsset()
+		{
+			CreatureConfig = new HeroConfig();
+		}
+
+		public HeroConfig HeroConfig { get { return (HeroConfig)CreatureConfig; } }
+
+		public override string CombatPanelSpriteName { get { return _combatPanelSpriteName; } }
+	}
+}
