@@ -18,6 +18,10 @@ namespace UnityEngine
 		Particle[] _particles = new Particle[0];
 
 		public int particleCount { get { return _particles.Length; } }
+		public bool isPlaying { get; private set; }
+
+		public void Play() { isPlaying = true; }
+		public void Stop() { isPlaying = false; }
 
 		public int GetParticles(Particle[] particles)
 		{

@@ -1,4 +1,7 @@
+using System;
+using System.Linq;
 using RaldeRa.ArmelloUnity;
+using RaldeRa.Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -23,11 +26,23 @@ namespace Tests.Frontend
 
 			Scene.Start();
 			Engine.LoadScene("Frontend");
-			var options = Object.FindObjectOfType<GraphicAudioOptionsController>();
+			var options = UnityEngine.Object.FindObjectOfType<GraphicAudioOptionsController>();
 			Assert.Equal("CurrentResolution", options.CurrentResolutionLabel.name);
 			Assert.Equal("CurrentGraphicsQuality", options.CurrentGraphicsQualityLabel.name);
 			Assert.Equal("GraphicOptions", options.GraphicOptionsAnchor.name);
 			Assert.Equal("AudioOptions", options.AudioOptionsAnchor.name);
+
+			HeroAsset wolf = GameDatabaseManager.Instance.GetAsset<HeroAsset>(GameDatabaseAssetId.FromString("HeroWolf01"));
+			Assert.Equal("HeroWolf01", wolf.AssetIdString);
+			Assert.Equal("The Wolf Captain [HeroWolf01]", wolf.AssetDisplayName);
+			Assert.Same(wolf.CreatureConfig, wolf.GetEngineData().Single());
+
+			var effect = (GameplayEffectConfig)Activator.CreateInstance(typeof(GameplayEffectConfig), true);
+			effect.ParticleSystemController = new GameObject("fx").AddComponent<ParticleSystemController>();
+			effect.Audio = new FMODAudioEvent();
+			var copy = new GameplayEffectConfig(effect);
+			Assert.Same(effect.ParticleSystemController, copy.ParticleSystemController);
+			Assert.Same(effect.Audio, copy.Audio);
 		}
 	}
 }
