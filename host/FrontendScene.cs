@@ -25,6 +25,22 @@ namespace Host
 			controller.GraphicOptionsAnchor = Child(options, "GraphicOptions");
 			controller.AudioOptionsAnchor = Child(options, "AudioOptions");
 			options.SetActive(true);
+
+			var description = new GameObject("HeroSelectDescription");
+			description.SetActive(false);
+			HeroSelectDescription descriptionPanel = description.AddComponent<HeroSelectDescription>();
+			descriptionPanel.Name = Child(description, "Name").AddComponent<UILabel>();
+			descriptionPanel.Description = Child(description, "Description").AddComponent<UILabel>();
+			description.SetActive(true);
+
+			new GameObject("HeroSelectPlayerList").AddComponent<HeroSelectPlayerList>().ItemSpacing = 100;
+		}
+
+		private static ParticleSystemController Particles(GameObject parent, string name)
+		{
+			GameObject effect = Child(parent, name);
+			Child(effect, "Particles").AddComponent<ParticleSystem>();
+			return effect.AddComponent<ParticleSystemController>();
 		}
 
 		private static GameObject Child(GameObject parent, string name)

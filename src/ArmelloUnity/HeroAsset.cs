@@ -9,6 +9,8 @@ namespace RaldeRa.ArmelloUnity
 		[SerializeField]
 		private string _combatPanelSpriteName;
 
+		public GameObject HeroSelectModelPrefab;
+
 		public HeroAsset()
 		{
 			CreatureConfig = new HeroConfig();

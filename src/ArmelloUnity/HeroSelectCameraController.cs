@@ -63,9 +63,8 @@ namespace RaldeRa.ArmelloUnity
 				_allModels = null;
 			}
 
-			_playerModels.Clear();
-			_playerNameLabels.Clear();
-			_playerParticleSystems.Clear();
+			// Hides the labels and forgets every player, remote ones included.
+			SetEnabled(false);
 		}
 
 		/* When we join a room and the networked hero list has downloaded, use the hero list
@@ -173,8 +172,8 @@ namespace RaldeRa.ArmelloUnity
 			{
 				//Lookup which model we should be operating on, or create a new one for them
 				int remotePlayerIndex = _otherPlayers.IndexOf(player);
-				// A new remote player takes the next free slot, so a fourth remote player hits the
-				// default case.
+				// A new remote player takes the next free slot; a fourth remote player hits the
+				// default case and is not shown.
 				if (remotePlayerIndex < 0)
 				{
 					remotePlayerIndex = _otherPlayers.Count;
@@ -207,7 +206,7 @@ namespace RaldeRa.ArmelloUnity
 
 					default:
 						Log.FatalError("Invalid other player index: {0}", remotePlayerIndex);
-						break;
+						return;
 				}
 			}
 
