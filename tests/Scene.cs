@@ -12,6 +12,8 @@ namespace Tests
 			Host.Program.RegisterScenes();
 			Engine.LoadScene(Host.Program.FirstScene);
 			Frames(3);
+			// Bootstrap brings up one singleton a frame in the first scene.
+			while (RaldeRa.UnityCommon.Bootstrap.IsLoading) Frames(1);
 		}
 
 		public static void Frames(int count, int sleepMs = 0)

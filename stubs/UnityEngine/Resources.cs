@@ -99,7 +99,8 @@ namespace UnityEngine
 		internal static Object LoadAsset(JObject json, string name)
 		{
 			string typeName = (string)json["type"];
-			Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
+			// The program's own types: those of the load context this engine runs in.
+			Type type = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Resources).Assembly).Assemblies.Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
 			if (type == null) throw new InvalidOperationException("Unknown asset type " + typeName + " in " + name);
 			if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
 			{
