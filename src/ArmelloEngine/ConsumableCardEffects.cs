@@ -782,7 +782,7 @@ namespace RaldeRa.ArmelloEngine
 			// Relies on the authority's precalculated victim; index 0 throws if MerryThieves was
 			// not precalculated.
 			PlayerId targetPlayerId = playedCardData.PrecalculatedResult.PlayerIds [0];
-			Player targetedPlayer = Game.Instance.GetPlayer (targetPlayerId);
+			Player targetedPlayer = Game.Instance.PlayerManager.GetPlayer (targetPlayerId);
 
 			// Try to steal 2 gold
 			_creature.CreatureStats.StealStatViaCard(2, CreatureStatsType.Gold, targetedPlayer.Hero.CreatureStats, playedCardData.Card, CreatureStealType.Transfer);

@@ -418,7 +418,7 @@ namespace RaldeRa.ArmelloEngine
             Message.MoveStart.Send(this, moveType, creatureMoveCompleteTransaction, LogTag.Gameplay);
             // A listener must accept the move transaction, otherwise EndMove never runs and the
             // creature stays in Move.
-            Log.Assert(creatureMoveCompleteTransaction.Accepted, "Creature.BeginMove (moveType:{0} - moveCompleteTransaction not accepted after sent out through Creature.Message.BeginMove for creature: {1}", moveType, AssetIdString);
+            Log.Assert(creatureMoveCompleteTransaction.Accepted, "Creature.BeginMove (moveType:{0} - moveCompleteTransaction not accepted after sent out through Creature.Message.MoveStart for creature: {1}", moveType, AssetIdString);
         }
 
         public virtual void EndMove(SimpleTransaction moveCompleteTransaction)
@@ -746,7 +746,7 @@ namespace RaldeRa.ArmelloEngine
             Message.DeathBegin.Send(this, deathTransaction, LogTag.Gameplay);
             // A listener must accept the transaction, otherwise EndDeath never runs and the
             // creature stays Dying.
-            Log.Assert(deathTransaction.Accepted, "Creature.BeginDeath - transaction not accepted after sent out through Creature.Message.BeginDeath.");
+            Log.Assert(deathTransaction.Accepted, "Creature.BeginDeath - transaction not accepted after sent out through Creature.Message.DeathBegin.");
         }
 
         public virtual void EndDeath(Action onComplete = null)

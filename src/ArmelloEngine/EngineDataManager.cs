@@ -33,5 +33,37 @@ namespace RaldeRa.ArmelloEngine
 		{
 			return Get<CreatureConfig>(id);
 		}
+
+		public Card GetCard(GameDatabaseAssetId id)
+		{
+			return Get<Card>(id);
+		}
+
+		public LoadoutItem GetLoadoutItem(GameDatabaseAssetId id)
+		{
+			return Get<LoadoutItem>(id);
+		}
+
+		public GameplayModifierEngineData GetGameplayModifier(GameDatabaseAssetId id)
+		{
+			return Get<GameplayModifierEngineData>(id);
+		}
+
+		public GameplayModifierOptionEngineData GetGameplayModifierOption(GameDatabaseAssetId id)
+		{
+			return Get<GameplayModifierOptionEngineData>(id);
+		}
+
+		/// <summary>How the AI plays that hero, or null.</summary>
+		public AIConfig GetAIConfig(GameDatabaseAssetId heroAssetId)
+		{
+			return GetAll<AIConfig>().FirstOrDefault(c => c.HeroAssetId == heroAssetId);
+		}
+
+		/// <summary>The config of a special status, or null.</summary>
+		public SpecialStatusConfig GetSpecialStatusConfig(SpecialStatusType type)
+		{
+			return GetAll<SpecialStatusConfig>().FirstOrDefault(c => c.Type == type);
+		}
 	}
 }

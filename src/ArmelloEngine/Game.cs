@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
-using RaldeRa.AT;
 using RaldeRa.Common;
 using RaldeRa.Serialization;
 
@@ -241,7 +240,7 @@ public class Game : ISaveGameData
 
     public void SetMasterClientPlayerId(PlayerId id, bool setAuthority = true)
     {
-        Log.Trace(LogTag.NetworkGame, "Game.SetMasterClientId, newMasterClientPlayerId == {0}", id);
+        Log.Trace(LogTag.NetworkGame, "Game.SetMasterClientPlayerId, newMasterClientPlayerId == {0}", id);
         MasterClientPlayerId = id;
         if (setAuthority)
         {
@@ -330,11 +329,14 @@ public class Game : ISaveGameData
         {
             PrologueConfig = prologueConfig;
         }
+
+        InitGameplayMessageRegisters();
     }
 
     public void InitGameplayMessageRegisters()
     {
         TurnManager.Message.TurnTakerEndTurn.Register(_messageRegister, OnTurnTakerEndTurn);
+        GameFlowListener.Register(_messageRegister);
 
         PlayerManager.InitGameplayMessageRegisters();
     }
@@ -903,7 +905,7 @@ public class Game : ISaveGameData
                         }
                     }
 
-                    if (wasKillSourceCombat && Winner.Creature.CreatureStats.Rot > king.CreatureStats.Rot)
+                    if (wasKillSourceCombat && Winner != null && Winner.Creature.CreatureStats.Rot > king.CreatureStats.Rot)
                     {
                         GameVictoryType = VictoryType.Rot;
                     }
@@ -922,12 +924,12 @@ public class Game : ISaveGameData
                     }
                 }
             }
+        }
 
-            if (Winner == null)
-            {
-                GameVictoryType = VictoryType.Prestige;
-                Winner = PrestigeLeader;
-            }
+        if (Winner == null)
+        {
+            GameVictoryType = VictoryType.Prestige;
+            Winner = PrestigeLeader;
         }
 
         _playerAccoladesController.ConfigurePlayerAccolades(Players);

@@ -524,7 +524,7 @@ namespace RaldeRa.ArmelloEngine
 
     void Tax2Gold( KingsDeclarationInfo kingsDec )
     {
-      List<Player> tributeOrder = Game.Instance.GetPlayersInReversePrestigeOrder();
+      List<Player> tributeOrder = Game.Instance.PlayerManager.GetPlayersInReversePrestigeOrder();
       foreach ( var player in tributeOrder )
       {
         var tributeAction = new Action( () =>
@@ -545,7 +545,7 @@ namespace RaldeRa.ArmelloEngine
 
     void TributeOfSpirit( KingsDeclarationInfo kingsDec )
     {
-      List<Player> tributeOrder = Game.Instance.GetPlayersInReversePrestigeOrder();
+      List<Player> tributeOrder = Game.Instance.PlayerManager.GetPlayersInReversePrestigeOrder();
       foreach ( var player in tributeOrder )
       {
         var tributeAction = new Action( () =>
@@ -637,7 +637,7 @@ namespace RaldeRa.ArmelloEngine
         return;
       }
 
-      Player weakest = Game.Instance.GetPlayer( playerIds[0] );
+      Player weakest = Game.Instance.PlayerManager.GetPlayer( playerIds[0] );
 
       var treasureAction = new Action( () =>
       {
@@ -653,7 +653,7 @@ namespace RaldeRa.ArmelloEngine
 
     void Tax1Item( KingsDeclarationInfo kingsDec )
     {
-      List<Player> taxOrder = Game.Instance.GetPlayersInReversePrestigeOrder();
+      List<Player> taxOrder = Game.Instance.PlayerManager.GetPlayersInReversePrestigeOrder();
       foreach ( var player in taxOrder )
       {
         var taxAction = new Action( () =>
@@ -703,7 +703,7 @@ namespace RaldeRa.ArmelloEngine
         return;
       }
 
-      List<Player> taxOrder = Game.Instance.GetPlayersInReversePrestigeOrder();
+      List<Player> taxOrder = Game.Instance.PlayerManager.GetPlayersInReversePrestigeOrder();
       foreach ( var player in taxOrder )
       {
         var followerAction = new Action( () =>
@@ -802,7 +802,7 @@ namespace RaldeRa.ArmelloEngine
 
     void RotInspection( KingsDeclarationInfo kingsDec )
     {
-      List<Player> taxOrder = Game.Instance.GetPlayersInReversePrestigeOrder();
+      List<Player> taxOrder = Game.Instance.PlayerManager.GetPlayersInReversePrestigeOrder();
       foreach ( var player in taxOrder )
       {
         if ( player.Hero.CreatureStats.Rot > 0 )
@@ -912,7 +912,7 @@ namespace RaldeRa.ArmelloEngine
       AddApplySequenceElement( prestigeLeaderAction, prestigeLeader.Hero.MapPos );
 
       // Give everyone else prestige
-      List<Player> orderedPlayers = Game.Instance.GetPlayersInPrestigeOrder();
+      List<Player> orderedPlayers = Game.Instance.PlayerManager.GetPlayersInPrestigeOrder();
       foreach ( Player player in orderedPlayers )
       {
         // Ignore guy with the most prestige
@@ -1019,7 +1019,7 @@ namespace RaldeRa.ArmelloEngine
 
     void SupremeCourt( KingsDeclarationInfo kingsDec )
     {
-      List<Player> prestigeOrder = Game.Instance.GetPlayersInReversePrestigeOrder();
+      List<Player> prestigeOrder = Game.Instance.PlayerManager.GetPlayersInReversePrestigeOrder();
       foreach ( var player in prestigeOrder )
       {
         var prestigeAction = new Action( () =>
@@ -1315,7 +1315,7 @@ namespace RaldeRa.ArmelloEngine
     void DarkestNightStealthNewBane( NPC npc )
     {
       // New banes are hidden only if they spawn during the night phase.
-      if ( npc is Bane && Game.Instance.TurnManager.CurrentPhase == TurnPhase.Night )
+      if ( npc is Bane && Game.Instance.TurnManager.CurrentPhase == PhaseType.Night )
       {
         npc.AddStatusEffect( Game.Instance.KingsDecManager.ChosenDeclaration.StatusEffectConfig );
       }

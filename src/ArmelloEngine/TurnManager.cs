@@ -37,7 +37,7 @@ namespace RaldeRa.ArmelloEngine
                 var turnTakerList = new List<ITurnTaker>();
                 foreach (var turnTakerId in _turnList)
                 {
-                    turnTakerList.Add(Game.Instance.GetTurnTaker(turnTakerId));
+                    turnTakerList.Add(Game.Instance.TurnManager.GetTurnTaker(turnTakerId));
                 }
                 return turnTakerList;
             }
@@ -49,7 +49,7 @@ namespace RaldeRa.ArmelloEngine
             {
                 foreach (var turnTakerId in _turnList)
                 {
-                    var turnTaker = Game.Instance.GetTurnTaker(turnTakerId);
+                    var turnTaker = Game.Instance.TurnManager.GetTurnTaker(turnTakerId);
                     var player = turnTaker as Player;
                     if (player != null)
                     {
@@ -66,7 +66,7 @@ namespace RaldeRa.ArmelloEngine
         private TurnTakerId _currentTurnTakerId = TurnTakerId.Invalid;
         public ITurnTaker Current
         {
-            get { return Game.Instance.GetTurnTaker(_currentTurnTakerId); }
+            get { return Game.Instance.TurnManager.GetTurnTaker(_currentTurnTakerId); }
             private set { _currentTurnTakerId = (value != null) ? value.Id : TurnTakerId.Invalid; }
         }
 
@@ -343,7 +343,7 @@ namespace RaldeRa.ArmelloEngine
                     SetCircadianPeriod(newPeriod);
                 }
 
-                Log.Assert(Current.Id == turnTakerId, "Error - Current turn taker is {0}, but end turn called for turn taker {1} (id: {2})", Current, Game.Instance.GetTurnTaker(turnTakerId), turnTakerId);
+                Log.Assert(Current.Id == turnTakerId, "Error - Current turn taker is {0}, but end turn called for turn taker {1} (id: {2})", Current, Game.Instance.TurnManager.GetTurnTaker(turnTakerId), turnTakerId);
                 Current.TurnState = TurnState.OffTurn;
                 Current.EndTurn(networkEventProcessedTransaction);
             }
@@ -385,10 +385,10 @@ namespace RaldeRa.ArmelloEngine
             // if the turn taker has been removed before the current turnIndex or at position 0 (which would mean the list is now empty)
             // we need to decrement the turnIndex so our current taker doesn't change
             var turnTakerTurnIndex = _turnList.IndexOf(turnTaker.Id);
-            // Index 0 is excluded so the index never goes below zero; removing at or before the
-            // current slot shifts later entries down by one, so decrementing keeps the same taker
-            // current.
-            if (turnTakerTurnIndex > 0 && turnTakerTurnIndex <= _turnIndex)
+            // Removing at or before the current slot shifts later entries down by one, so
+            // decrementing keeps the same taker current; removing the current taker at position 0
+            // leaves -1, so the next in the list is the new first taker.
+            if (turnTakerTurnIndex >= 0 && turnTakerTurnIndex <= _turnIndex)
             {
                 _turnIndex--;
             }
@@ -410,7 +410,7 @@ namespace RaldeRa.ArmelloEngine
             for (int i = 0; i < _turnList.Count; ++i)
             {
                 var turnTakerId = _turnList[i];
-                Log.Trace(LogTag.Gameplay, "    {0,2}: Turn Id: {1,5}, {2}", i, turnTakerId, Game.Instance.GetTurnTaker(turnTakerId));
+                Log.Trace(LogTag.Gameplay, "    {0,2}: Turn Id: {1,5}, {2}", i, turnTakerId, Game.Instance.TurnManager.GetTurnTaker(turnTakerId));
             }
         }
 
@@ -544,7 +544,7 @@ namespace RaldeRa.ArmelloEngine
                 }
             }
 
-            Current = Game.Instance.GetTurnTaker(_turnList[_turnIndex]);
+            Current = Game.Instance.TurnManager.GetTurnTaker(_turnList[_turnIndex]);
         }
 
         public bool ProcessForcedToEndTurn(ITurnTaker turnTaker)

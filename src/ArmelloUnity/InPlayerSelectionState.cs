@@ -64,7 +64,7 @@ namespace RaldeRa.ArmelloUnity
             // The previous game is destroyed before a new save game is created for this match.
             MetaGame.Instance.DestroyGame();
 
-            MetaGame.Instance.Savegame.CreateGame(MetaGame.Instance.MultiplayerGameIsCustom ? GameMode.MultiplayerCustom : GameMode.Multiplayer, PrologueAct.None);
+            MetaGame.Instance.Savegame.CreateGame(MetaGame.Instance.MultiplayerGameIsCustom ? GameMode.CustomMultiplayer : GameMode.Multiplayer, PrologueAct.None);
 
             // The room is closed and made private, so no one else can join once selection begins.
             Matchmaking.Room.IsOpen = false;

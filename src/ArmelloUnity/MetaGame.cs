@@ -437,7 +437,7 @@ namespace RaldeRa.ArmelloUnity
     /// </summary>
     public void StartSingleplayerGame()
     {
-      InitSingleplayer(false, GameMode.SingleplayerMatch, PrologueAct.None);
+      InitSingleplayer(false, GameMode.Singleplayer, PrologueAct.None);
 
       if (RaldeRa.UnityCommon.MonoBehaviourSingleton<FrontendManager>.HasInstance)
       {
@@ -773,7 +773,7 @@ namespace RaldeRa.ArmelloUnity
       if (Game.Instance != null)
       {
         debugStats.AppendFormat("Game State: {0}\n", Game.Instance.State);
-        debugStats.AppendFormat("Game Loaded State: {0}\n", Game.Instance.LoadState == LoadState.FRESH ? "FRESH" : "LOADED FROM SAVE");
+        debugStats.AppendFormat("Game Loaded State: {0}\n", Game.Instance.LoadState == GameLoadState.Fresh ? "FRESH" : "LOADED FROM SAVE");
 
         // Player list gameplay information
         debugStats.AppendFormat("Player List ({0}):\n", Game.Instance.Players.Count);

@@ -8,6 +8,7 @@ namespace RaldeRa.Serialization
 	/// peer and every save gives one asset the same id. 0 is Invalid.
 	/// </summary>
 	[Serializable]
+	[JsonConverter(typeof(GameDatabaseAssetIdConverter))]
 	public struct GameDatabaseAssetId : IEquatable<GameDatabaseAssetId>
 	{
 		[JsonProperty]
@@ -42,5 +43,35 @@ namespace RaldeRa.Serialization
 		public static bool operator ==(GameDatabaseAssetId a, GameDatabaseAssetId b) { return a.Value == b.Value; }
 		public static bool operator !=(GameDatabaseAssetId a, GameDatabaseAssetId b) { return a.Value != b.Value; }
 		public override string ToString() { return Value.ToString(); }
+	}
+
+	/// <summary>
+	/// Writes an id as its number; reads a number, {"Value": number}, or an asset id string (as data
+	/// files name assets).
+	/// </summary>
+	public class GameDatabaseAssetIdConverter : JsonConverter
+	{
+		public override bool CanConvert(Type objectType) { return objectType == typeof(GameDatabaseAssetId); }
+
+		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+		{
+			writer.WriteValue(((GameDatabaseAssetId)value).Value);
+		}
+
+		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+		{
+			switch (reader.TokenType)
+			{
+				case JsonToken.String:
+					return GameDatabaseAssetId.FromString((string)reader.Value);
+				case JsonToken.Integer:
+					return new GameDatabaseAssetId(Convert.ToUInt32(reader.Value));
+				case JsonToken.StartObject:
+					Newtonsoft.Json.Linq.JObject json = Newtonsoft.Json.Linq.JObject.Load(reader);
+					return new GameDatabaseAssetId((uint)json["Value"]);
+				default:
+					return GameDatabaseAssetId.Invalid;
+			}
+		}
 	}
 }

@@ -1,0 +1,38 @@
+using RaldeRa.Common;
+
+namespace RaldeRa.ArmelloEngine
+{
+	/// <summary>
+	/// Takes the game-flow messages whose transaction a listener must accept (the board's views, which
+	/// would finish them once shown) and finishes them at once, doing the work they hand over: the game
+	/// runs on without views.
+	/// </summary>
+	public static class GameFlowListener
+	{
+		public static void Register(MessageRegister register)
+		{
+			TurnManager.Message.PrepareToChangePhase.Register(register, (phase, transaction) => transaction.AcceptAndComplete());
+			Game.Message.SpawnNightSpiritStone.Register(register, (stoneCircle, transaction) => stoneCircle.SpawnSpiritStone(null, transaction));
+			Game.Message.NetworkLaunchDice.Register(register, OnNetworkLaunchDice);
+			Creature.Message.MoveStart.Register(register, (creature, moveType, transaction) => transaction.AcceptAndComplete());
+			Creature.Message.SnapPosition.Register(register, (creature, transaction) => transaction.AcceptAndComplete());
+			Creature.Message.DeathBegin.Register(register, (creature, transaction) => transaction.AcceptAndComplete());
+			KingsDeclarationEffects.Message.ApplyEffect.Register(register, (kingsDec, transaction) => transaction.AcceptAndComplete());
+			KingsDeclarationEffects.Message.PrepareToApplyEffectInSequence.Register(register, (focusPos, transaction) => transaction.AcceptAndComplete());
+			KingsDeclarationEffects.Message.ApplyEffectInSequence.Register(register, transaction => transaction.AcceptAndComplete());
+		}
+
+		/// <summary>The launched dice land on the symbols they were launched with; the authority resolves each.</summary>
+		private static void OnNetworkLaunchDice(NetworkGameEvent networkGameEvent, SimpleTransaction transaction, InstanceId creatureInstanceId, Side side, NetworkDiceLaunchInfo[] launchInfos)
+		{
+			if (Game.Instance.IsAuthority)
+			{
+				foreach (NetworkDiceLaunchInfo launchInfo in launchInfos)
+				{
+					NetworkGameEvent<NetworkGameEvents.ResolveDie, InstanceId, InstanceId, bool, DiceSymbol>.SendAsAuthority(creatureInstanceId, launchInfo.DieInstanceId, true, launchInfo.Symbol);
+				}
+			}
+			transaction.AcceptAndComplete();
+		}
+	}
+}
