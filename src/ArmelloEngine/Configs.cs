@@ -32,7 +32,6 @@ namespace RaldeRa.ArmelloEngine
 		public int InfectedRot;
 		public int CorruptedRot;
 
-		public List<HeroConfig> Heroes = new List<HeroConfig>();
 		public CreatureConfig KingCreatureConfig;
 		public CreatureConfig KingsGuardCreatureConfig;
 		public CreatureConfig BaneCreatureConfig;

@@ -38,7 +38,7 @@ namespace RaldeRa.ArmelloUnity
 		}
 	}
 
-	/// <summary>The game's rules data, with the records it holds: heroes, NPCs, AI, statuses, loadout items, gameplay modifiers.</summary>
+	/// <summary>The game's rules data, with the records it holds: NPCs, AI, statuses, loadout items, gameplay modifiers.</summary>
 	public class GameConfigAsset : GameDatabaseAsset
 	{
 		public GameConfig Config;
@@ -52,7 +52,6 @@ namespace RaldeRa.ArmelloUnity
 			yield return Config.KingsGuardCreatureConfig;
 			yield return Config.BaneCreatureConfig;
 			var records = new List<EngineData>();
-			records.AddRange(Config.Heroes);
 			records.AddRange(Config.AIConfigs);
 			records.AddRange(Config.SpecialStatusConfigs);
 			records.AddRange(Config.LoadoutItems);

@@ -11,11 +11,17 @@ namespace UnityEngine
 			public Vector3 position { get; set; }
 			public Vector3 velocity { get; set; }
 			public float lifetime { get; set; }
+			public float rotation { get; set; }
+			public float size { get; set; }
 		}
 
 		Particle[] _particles = new Particle[0];
 
 		public int particleCount { get { return _particles.Length; } }
+		public bool isPlaying { get; private set; }
+
+		public void Play() { isPlaying = true; }
+		public void Stop() { isPlaying = false; }
 
 		public int GetParticles(Particle[] particles)
 		{
