@@ -26,6 +26,24 @@ namespace Host
 			controller.AudioOptionsAnchor = Child(options, "AudioOptions");
 			options.SetActive(true);
 
+			var heroSelect = new GameObject("HeroSelect Camera");
+			heroSelect.SetActive(false);
+			heroSelect.AddComponent<Camera>();
+			HeroSelectCameraController stage = heroSelect.AddComponent<HeroSelectCameraController>();
+			stage.LocalPlayerNameLabel = Child(heroSelect, "LocalPlayerName").AddComponent<UILabel>();
+			stage.OtherPlayer1NameLabel = Child(heroSelect, "OtherPlayer1Name").AddComponent<UILabel>();
+			stage.OtherPlayer2NameLabel = Child(heroSelect, "OtherPlayer2Name").AddComponent<UILabel>();
+			stage.OtherPlayer3NameLabel = Child(heroSelect, "OtherPlayer3Name").AddComponent<UILabel>();
+			stage.LocalPlayerUnselectedParticles = Particles(heroSelect, "LocalPlayerUnselected");
+			stage.OtherPlayer1UnselectedParticles = Particles(heroSelect, "OtherPlayer1Unselected");
+			stage.OtherPlayer2UnselectedParticles = Particles(heroSelect, "OtherPlayer2Unselected");
+			stage.OtherPlayer3UnselectedParticles = Particles(heroSelect, "OtherPlayer3Unselected");
+			stage.LocalPlayerPosition = new Vector3(0, 0, 0);
+			stage.OtherPlayer1Position = new Vector3(-1.5f, 0, 1);
+			stage.OtherPlayer2Position = new Vector3(1.5f, 0, 1);
+			stage.OtherPlayer3Position = new Vector3(3, 0, 2);
+			heroSelect.SetActive(true);
+
 			var description = new GameObject("HeroSelectDescription");
 			description.SetActive(false);
 			HeroSelectDescription descriptionPanel = description.AddComponent<HeroSelectDescription>();
