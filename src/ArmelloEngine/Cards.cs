@@ -163,6 +163,7 @@ namespace RaldeRa.ArmelloEngine
 		public void Init()
 		{
 			NetworkGameEvent<NetworkGameEvents.SetupDeck, CardType, CardNetworkInfo[], CardNetworkInfo[]>.RegisterCallback(OnSetupDeck);
+			NetworkGameEvent<NetworkGameEvents.PlacePeril, KingCardPlayInfo>.RegisterCallback(OnPlacePeril);
 		}
 
 		public void Reset()
@@ -289,6 +290,15 @@ namespace RaldeRa.ArmelloEngine
 			Func<CardNetworkInfo, Card> fromNetworkInfo = info => AddCard(EngineDataManager.Instance.GetCard(info.AssetId), new CardInstanceData(info.InstanceData));
 			deck.Fill(cardNetworkInfoArray.Select(fromNetworkInfo).ToList(), excludedCardNetworkInfoArray.Select(fromNetworkInfo).ToList());
 
+			networkEventProcessedTransaction.AcceptAndComplete();
+		}
+
+		/// <summary>Every peer lays the King's card as a peril on its tile: a deck card leaves its deck, a temporary one is made.</summary>
+		private void OnPlacePeril(NetworkGameEvent networkGameEvent, SimpleTransaction networkEventProcessedTransaction, KingCardPlayInfo cardPlayInfo)
+		{
+			Card card = cardPlayInfo.Temporary ? CreateTemporaryCard(cardPlayInfo.CardAssetId, cardPlayInfo.CardInstanceId) : GetCardByInstanceId(cardPlayInfo.CardInstanceId);
+			TakeCard(card);
+			Game.Instance.TileManager.GetTile(cardPlayInfo.TargetPos).PlacePeril(card);
 			networkEventProcessedTransaction.AcceptAndComplete();
 		}
 
