@@ -327,10 +327,13 @@ namespace RaldeRa.ArmelloEngine
 			return player;
 		}
 
-		/// <summary>Every player takes turns from here on.</summary>
+		/// <summary>
+		/// Every player takes turns from here on. Players are added by id: TurnManager finds player
+		/// Player1..n at TurnTakers[id - 1], which holds only once the lower ids are in.
+		/// </summary>
 		public void CompleteSetup()
 		{
-			foreach (Player player in Players)
+			foreach (Player player in Players.OrderBy(p => p.Info.Id))
 			{
 				Game.Instance.TurnManager.AddTurnTaker(player);
 			}
@@ -422,8 +425,8 @@ namespace RaldeRa.ArmelloEngine
 			foreach (Player player in Players)
 			{
 				player.OnSaveGameDeserialized();
-				Game.Instance.TurnManager.AddTurnTaker(player);
 			}
+			CompleteSetup();
 		}
 	}
 
