@@ -147,7 +147,7 @@ namespace RaldeRa.ArmelloEngine
 					result.SetMapPositions (new List<Pos>() { targetTile.MapPos });
 				break;
 				case CardEffectType.PickPockets:
-					Player player = (Player) _creature.GetTurnTaker();
+					Player player = _creature.GetTurnTaker() as Player;
 					// Items are only rolled when the target has no gold, matching the apply step,
 					// which steals gold first and falls back to equipped items only at zero gold.
 					if (player != null && _creature.CreatureStats.Gold < 1) { // Only steal from equipped items when player doesn't have gold
@@ -267,7 +267,8 @@ namespace RaldeRa.ArmelloEngine
 					Log.Assert(tileMapPos != Pos.InvalidPos, "Player forced to retreat but the map position provided is Pos.InvalidPos");
                     _tileReservedForForcedMovement = Game.Instance.TileManager.GetTile(tileMapPos);
                     Log.Assert(_tileReservedForForcedMovement != null, "Player forced to retreat but the retreat tile found was null");
-                    _tileReservedForForcedMovement.ReservedForForcedMovement = true;
+                    if (_tileReservedForForcedMovement != null)
+                        _tileReservedForForcedMovement.ReservedForForcedMovement = true;
                     break;
                 }
             }
@@ -470,10 +471,8 @@ namespace RaldeRa.ArmelloEngine
             stats.ChangeStatRelative(CreatureStatsType.Health, -healthLost, CreatureHealthChangeSource.PalacePeril, CreatureResourceChangeSource.None, null, null, true);
 			
 			// Player should be allowed to die normally, do not retreat when dead
-			if (!stats.IsDead)
+			if (!stats.IsDead && playedCardData.PerilTileEncounter != null)
 			{
-				// Called before the null check below, so this path requires a peril tile
-				// encounter.
 				playedCardData.PerilTileEncounter.ChangeCreatureMoveType(CreatureMoveType.Move);
 				
 				// Move to the prepared tile
@@ -482,7 +481,7 @@ namespace RaldeRa.ArmelloEngine
 				Tile retreatTile = Game.Instance.TileManager.GetTile(retreatMapPos);
 	
 				// If the retreat tile is not the Palace: set it as the target tile
-				if(retreatTile.Category != TileCategory.Palace){
+				if(retreatTile != null && retreatTile.Category != TileCategory.Palace){
 					playedCardData.PerilTileEncounter.ChangeTargetTile (retreatTile);
 				}
 
@@ -597,7 +596,7 @@ namespace RaldeRa.ArmelloEngine
 				// We have the card, now check if it's equipped or in the user's hand and go from there
 				if (stolenCard != null) {
 					if (_creature.EquippedCards.Contains(stolenCard)) {
-						_creature.UnequipCard(stolenCard, isStealingFromSourcePlayer ? UnequippedCardDestination.ReEquip : UnequippedCardDestination.RetainAndDiscard);
+						_creature.UnequipCard(stolenCard, isStealingFromSourcePlayer ? UnequippedCardDestination.StolenBySelf : UnequippedCardDestination.RetainAndDiscard);
 					}
 					else if (victimPlayer != null && victimPlayer.Cards.Contains(stolenCard)) {
 						victimPlayer.RemoveCard(stolenCard);

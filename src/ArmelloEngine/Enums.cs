@@ -83,7 +83,7 @@ namespace RaldeRa.ArmelloEngine
 
 	public enum ForcedTeleportTargetType { Closest, Furthest }
 
-	public enum UnequippedCardDestination { Discarded, Kept, StolenBySelf, ReEquip, RetainAndDiscard }
+	public enum UnequippedCardDestination { Discarded, Kept, StolenBySelf, RetainAndDiscard }
 
 	public enum DiceSymbol { Sword, Shield, Sun, Moon, Rot, WyldTree }
 

@@ -502,6 +502,33 @@ namespace RaldeRa.ArmelloEngine
 		public void Init()
 		{
 			ActiveTileEncounterList.Clear();
+			NetworkGameEvent<NetworkGameEvents.StartTileEncounterPushback, InstanceId, InstanceId, Pos, CreatureMoveType, InstanceId>.RegisterCallback(OnStartTileEncounterPushback);
+			NetworkGameEvent<NetworkGameEvents.StartTileEncounterTeleport, InstanceId, InstanceId, Pos>.RegisterCallback(OnStartTileEncounterTeleport);
+		}
+
+		private void OnStartTileEncounterPushback(NetworkGameEvent networkGameEvent, SimpleTransaction networkEventProcessedTransaction, InstanceId encounterInstanceId, InstanceId creatureInstanceId, Pos targetPos, CreatureMoveType moveType, InstanceId sourceInstanceId)
+		{
+			StartForcedMoveEncounter(encounterInstanceId, creatureInstanceId, targetPos, moveType, networkEventProcessedTransaction);
+		}
+
+		private void OnStartTileEncounterTeleport(NetworkGameEvent networkGameEvent, SimpleTransaction networkEventProcessedTransaction, InstanceId encounterInstanceId, InstanceId creatureInstanceId, Pos targetPos)
+		{
+			StartForcedMoveEncounter(encounterInstanceId, creatureInstanceId, targetPos, CreatureMoveType.Teleport, networkEventProcessedTransaction);
+		}
+
+		/// <summary>Every peer moves the creature onto the tile it is forced to; the event is done when the move ends.</summary>
+		private void StartForcedMoveEncounter(InstanceId encounterInstanceId, InstanceId creatureInstanceId, Pos targetPos, CreatureMoveType moveType, SimpleTransaction completeTransaction)
+		{
+			Creature creature = Game.Instance.CreatureManager.GetCreatureByInstanceId(creatureInstanceId);
+			var encounter = new TileEncounter(encounterInstanceId, creature, Game.Instance.TileManager.GetTile(targetPos), moveType, new[] { TileEncounterState.MoveOntoTile });
+			ActiveTileEncounterList.Add(encounter);
+			creature.CurrentTileEncounter = encounter;
+			creature.BeginMove(targetPos, moveType, SimpleTransaction.Create(() =>
+			{
+				ActiveTileEncounterList.Remove(encounter);
+				creature.CurrentTileEncounter = null;
+				completeTransaction.AcceptAndComplete();
+			}));
 		}
 	}
 
