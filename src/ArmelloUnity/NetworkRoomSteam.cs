@@ -87,9 +87,8 @@ namespace RaldeRa.ArmelloUnity
         public override bool HasProperty(string key)
         {
             string value = SteamMatchmaking.GetLobbyData(LobbySteamID, key);
-            // Whether an unset key comes back as null or as an empty string decides what this
-            // returns.
-            return value != null;
+            // Steam gives an empty string for an unset key.
+            return !string.IsNullOrEmpty(value);
         }
 
         public override object GetPropertyObject(string key, System.Type type)
