@@ -44,7 +44,7 @@ namespace RaldeRa.ArmelloEngine
 		public InstanceId InstanceId { get { return InstanceData != null ? InstanceData.InstanceId : InstanceId.Invalid; } }
 
 		[JsonIgnore]
-		public bool IsEquippableItem { get { return Action == CardAction.Equip && (Type == CardType.Item || Type == CardType.Treasure || Type == CardType.KingTreasure); } }
+		public bool IsEquippableItem { get { return Type == CardType.Item || Type == CardType.Treasure || Type == CardType.KingTreasure; } }
 
 		public void ChangeSymbolPermanently(DiceSymbol symbol)
 		{

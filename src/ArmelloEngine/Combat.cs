@@ -26,6 +26,44 @@ namespace RaldeRa.ArmelloEngine
 			_defender = null;
 		}
 
+		/// <summary>
+		/// The attacker fights the defender: each side gets its role, its opponent and its dice, then
+		/// everyone hears which kind of fight starts.
+		/// </summary>
+		public void Begin(Creature attacker, Creature defender)
+		{
+			_attacker = attacker;
+			_defender = defender;
+			attacker.BeginCombat(new CombatConfig { DiceRollConfig = new DiceRollConfig(), CombatRole = CombatRole.Attacker, Opponent = defender });
+			defender.BeginCombat(new CombatConfig { DiceRollConfig = new DiceRollConfig(), CombatRole = CombatRole.Defender, Opponent = attacker });
+			CombatType type = attacker is Hero
+				? (defender is Hero ? CombatType.HeroVsHero : CombatType.HeroVsNPC)
+				: (defender is Hero ? CombatType.NPCVsHero : CombatType.NPCVsNPC);
+			Message.Start.Send(type, LogTag.Gameplay);
+		}
+
+		/// <summary>Both sides take their result (the attacker's as given, the defender's its opposite) and the fight's after-effects.</summary>
+		public void End(CombatResult.Result attackerResult)
+		{
+			CombatResult.Result defenderResult = attackerResult == CombatResult.Result.Victory ? CombatResult.Result.Defeat
+				: attackerResult == CombatResult.Result.Defeat ? CombatResult.Result.Victory : attackerResult;
+			Creature attacker = _attacker, defender = _defender;
+			attacker.LastCombatResult = attackerResult;
+			defender.LastCombatResult = defenderResult;
+			attacker.EndCombat(new CombatResult());
+			defender.EndCombat(new CombatResult());
+			Reset();
+			attacker.ProcessPostCombatEffects();
+			defender.ProcessPostCombatEffects();
+		}
+
+		public void Abort()
+		{
+			_attacker.AbortCombat();
+			_defender.AbortCombat();
+			Reset();
+		}
+
 		public Creature GetAttacker() { return _attacker; }
 		public Creature GetDefender() { return _defender; }
 

@@ -96,7 +96,8 @@ namespace RaldeRa.ArmelloEngine
         [JsonProperty]
         public GameDatabaseAssetId AssetId
         {
-            get { return CreatureConfig.AssetId; }
+            // Read by the loader before it sets the value, while a loaded creature has no config yet.
+            get { return CreatureConfig != null ? CreatureConfig.AssetId : GameDatabaseAssetId.Invalid; }
             // An unknown asset id leaves the current config in place rather than clearing it.
             private set
             {

@@ -17,6 +17,8 @@ namespace RaldeRa.ArmelloEngine
 			Creature.Message.MoveStart.Register(register, (creature, moveType, transaction) => transaction.AcceptAndComplete());
 			Creature.Message.SnapPosition.Register(register, (creature, transaction) => transaction.AcceptAndComplete());
 			Creature.Message.DeathBegin.Register(register, (creature, transaction) => transaction.AcceptAndComplete());
+			Creature.Message.BowStrike.Register(register, (creature, target, animationTransaction, strikeTransaction) => animationTransaction.AcceptAndComplete());
+			Creature.Message.NinjaStealth.Register(register, (creature, animationTransaction) => animationTransaction.AcceptAndComplete());
 			KingsDeclarationEffects.Message.ApplyEffect.Register(register, (kingsDec, transaction) => transaction.AcceptAndComplete());
 			KingsDeclarationEffects.Message.PrepareToApplyEffectInSequence.Register(register, (focusPos, transaction) => transaction.AcceptAndComplete());
 			KingsDeclarationEffects.Message.ApplyEffectInSequence.Register(register, transaction => transaction.AcceptAndComplete());

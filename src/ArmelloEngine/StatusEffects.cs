@@ -59,11 +59,13 @@ namespace RaldeRa.ArmelloEngine
 	public class CreatureStatusEffectList
 	{
 		[JsonProperty] private List<StatusEffect> _statusEffects = new List<StatusEffect>();
+		[JsonProperty] private InstanceId _creatureInstanceId;
 
 		private CreatureStatusEffectList() { }
 
 		public CreatureStatusEffectList(Creature creature)
 		{
+			_creatureInstanceId = creature.InstanceId;
 		}
 
 		public IEnumerable<StatusEffect> StatusEffects { get { return _statusEffects; } }
@@ -88,12 +90,14 @@ namespace RaldeRa.ArmelloEngine
 			if (config != null)
 			{
 				_statusEffects.Add(new StatusEffect(config));
+				UpdateSpecialStatuses();
 			}
 		}
 
 		public void ExpireStatus(StatusEffect statusEffect)
 		{
 			_statusEffects.Remove(statusEffect);
+			UpdateSpecialStatuses();
 		}
 
 		/// <summary>Counts down each timed effect by a phase and expires those run out.</summary>
@@ -104,6 +108,20 @@ namespace RaldeRa.ArmelloEngine
 				if (statusEffect.RemainingDuration > 0 && --statusEffect.RemainingDuration == 0)
 				{
 					ExpireStatus(statusEffect);
+				}
+			}
+			UpdateSpecialStatuses();
+		}
+
+		/// <summary>The special statuses effects grant follow the effects left, on the creature's tile in the current phase.</summary>
+		private void UpdateSpecialStatuses()
+		{
+			Creature creature = Game.Instance.CreatureManager.GetCreatureByInstanceId(_creatureInstanceId);
+			if (creature != null)
+			{
+				foreach (SpecialStatusType type in new[] { SpecialStatusType.HigherGround, SpecialStatusType.Poisoned, SpecialStatusType.Stealth })
+				{
+					creature.GetSpecialStatus(type).IsActive = creature.IsSpecialStatusAvailable(type, Game.Instance.TurnManager.CurrentPhase, creature.GetTile());
 				}
 			}
 		}

@@ -1,0 +1,51 @@
+using RaldeRa.ArmelloEngine;
+using Xunit;
+using Resolution = RaldeRa.ArmelloEngine.SymbolResolver.Resolution;
+
+namespace Tests.Gameplay
+{
+	public class CreatureCombatTests
+	{
+		private static Hero HeroInCombat()
+		{
+			Game game = CreatureGame.Start();
+			game.Combat.Begin(game.LocalPlayer.Hero, game.KingsGuards[0]);
+			return game.LocalPlayer.Hero;
+		}
+
+		private static Resolution Resolve(Hero hero, DiceSymbol symbol, PhaseType phase)
+		{
+			return hero.ResolveSymbol(symbol, hero.CurrentCombatConfig, phase, RollResolveType.Combat);
+		}
+
+		[Fact]
+		public void SymbolsHitByPhaseAndCorruptionAndPierceWhenTheRollSaysSo()
+		{
+			Hero hero = HeroInCombat();
+			Assert.Equal(Resolution.Hit, Resolve(hero, DiceSymbol.Sword, PhaseType.Night));
+			Assert.Equal(Resolution.Block, Resolve(hero, DiceSymbol.Shield, PhaseType.Day));
+			Assert.Equal(Resolution.Hit, Resolve(hero, DiceSymbol.Sun, PhaseType.Day));
+			Assert.Equal(Resolution.Miss, Resolve(hero, DiceSymbol.Sun, PhaseType.Night));
+			Assert.Equal(Resolution.Hit, Resolve(hero, DiceSymbol.Moon, PhaseType.Night));
+			Assert.Equal(Resolution.Miss, Resolve(hero, DiceSymbol.Moon, PhaseType.Day));
+			Assert.Equal(Resolution.Hit, Resolve(hero, DiceSymbol.WyldTree, PhaseType.Day));
+			Assert.Equal(Resolution.Miss, Resolve(hero, DiceSymbol.Rot, PhaseType.Day));
+
+			hero.CreatureStats.ChangeStatRelative(CreatureStatsType.Rot, Game.Instance.Config.CorruptedRot, CreatureHealthChangeSource.None, CreatureResourceChangeSource.None, null);
+			Assert.Equal(Resolution.Hit, Resolve(hero, DiceSymbol.Rot, PhaseType.Day));
+			Assert.Equal(Resolution.Miss, Resolve(hero, DiceSymbol.WyldTree, PhaseType.Day));
+
+			hero.CurrentDiceRollConfig.RollResolver.PierceSymbols.Add(DiceSymbol.Shield);
+			Assert.Equal(Resolution.Pierce, Resolve(hero, DiceSymbol.Shield, PhaseType.Day));
+		}
+
+		[Fact]
+		public void TheWyldTreeExplodesUntilCorruptedThenRot()
+		{
+			Hero hero = HeroInCombat();
+			Assert.Equal(new[] { DiceSymbol.WyldTree }, hero.GetExplodes(PhaseType.Day, StatusEffectContext.Combat));
+			hero.CreatureStats.ChangeStatRelative(CreatureStatsType.Rot, Game.Instance.Config.CorruptedRot, CreatureHealthChangeSource.None, CreatureResourceChangeSource.None, null);
+			Assert.Equal(new[] { DiceSymbol.Rot }, hero.GetExplodes(PhaseType.Day, StatusEffectContext.Combat));
+		}
+	}
+}
