@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using RaldeRa.ArmelloUnity;
 using RaldeRa.UnityCommon;
 using UnityEngine;
 
@@ -22,6 +23,7 @@ namespace Host
 				Bootstrap bootstrap = bootstrapObject.AddComponent<Bootstrap>();
 				bootstrap.Singletons.Add(Resources.Load<App>("Singletons/App"));
 				bootstrapObject.SetActive(true);
+				new GameObject("SplashScreen").AddComponent<SplashScreen>();
 			});
 			Engine.RegisterScene("QuitScene", () => { });
 			Engine.RegisterScene("Frontend", FrontendScene.Build);

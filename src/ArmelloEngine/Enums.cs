@@ -62,6 +62,8 @@ namespace RaldeRa.ArmelloEngine
 
 	public enum CardAction { Equip, Instant, Peril }
 
+	public enum CardCostType { None, Gold, Magic }
+
 	public enum CardSource { None, Deck, Draw, Card, Stolen, Unequip }
 
 	public enum CardDisplayState { Idle, CardDrawFocused, StolenFromPlayer, StolenToPlayer }
@@ -121,6 +123,15 @@ namespace RaldeRa.ArmelloEngine
 	public enum SettlementOwnerChangeSource { None, Capture, Terrorise, KingsDec }
 
 	public enum ValidationCode { Success, InvalidTile, TileOccupied, TileForbidden }
+
+	/// <summary>An accolade a hero earns at the end of a game; its text is ACCOLADE_NAME_GENDER.</summary>
+	public enum AccoladeType
+	{
+		AllQuestsCompleted, CooperativeCardsPlayedMoreThanTwice, EquippedThreeOrMoreFollowers, EquippedThreeOrMoreTreasures,
+		LeastGoldSpent, MoreThan4SettlementsHeldAtAnyPoint, MostAPSpentInStealth, MostBanesKilledInCombat, MostDeaths,
+		MostGoldEarned, MostHeroesKilledInCombat, MostKingsGuardsKilledInCombat, MostRotGained, MostRotGainedFromSpells,
+		MostRotGivenToOthers
+	}
 
 	public enum TileEncounterState
 	{

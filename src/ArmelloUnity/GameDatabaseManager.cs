@@ -40,6 +40,11 @@ namespace RaldeRa.ArmelloUnity
 			return _assets.OfType<T>().FirstOrDefault(a => a.AssetId == id);
 		}
 
+		public CreatureAsset GetCreatureAsset(GameDatabaseAssetId id)
+		{
+			return GetAsset<CreatureAsset>(id);
+		}
+
 		public StringTableAsset GetStringTableAsset(SupportedLanguage language)
 		{
 			return _assets.OfType<StringTableAsset>().FirstOrDefault(a => a.Language == language);

@@ -5,6 +5,7 @@ namespace RaldeRa.UnityCommon
 	public enum SaveGameCategory
 	{
 		PlayerStats,
+		Tutorial,
 	}
 
 	/// <summary>The player's settings and stats, kept in PlayerPrefs under "category.key".</summary>
@@ -18,6 +19,16 @@ namespace RaldeRa.UnityCommon
 		public void SetInt(SaveGameCategory category, string key, int value)
 		{
 			PlayerPrefs.SetInt(category + "." + key, value);
+		}
+
+		public bool GetBool(SaveGameCategory category, string key)
+		{
+			return GetInt(category, key, 0) != 0;
+		}
+
+		public void SetBool(SaveGameCategory category, string key, bool value)
+		{
+			SetInt(category, key, value ? 1 : 0);
 		}
 	}
 }
