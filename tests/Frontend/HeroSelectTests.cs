@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using System.Linq;
+using RaldeRa.ArmelloEngine;
 using RaldeRa.ArmelloUnity;
+using RaldeRa.Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +36,37 @@ namespace Tests.Frontend
 			Scene.Frames(1);
 			Assert.Empty(list.HeroList);
 			Assert.Equal(0, list.transform.childCount);
+		}
+
+		[Fact]
+		public void StagePlacesLocalAndRemoteHeroModels()
+		{
+			Game game = Tests.Rules.CardGame.Create();
+			game.PlayerManager.InitAIPlayer(PlayerId.Player3, null);
+			game.PlayerManager.InitAIPlayer(PlayerId.Player4, null);
+			Engine.LoadScene("Frontend");
+			var stage = Object.FindObjectOfType<HeroSelectCameraController>();
+			var heroes = new List<HeroAsset>(GameDatabaseManager.Instance.GetAssets<HeroAsset>());
+			stage.SetupModels(heroes);
+			GameDatabaseAssetId wolf = heroes[0].AssetId;
+
+			Player remote = game.Players.First(p => p != game.LocalPlayer);
+			stage.OnHeroChosen(remote, wolf);
+			var model = Object.FindObjectsOfType<Animator>().Single(a => a.gameObject.activeSelf).gameObject;
+			Assert.Equal(stage.OtherPlayer1Position, model.transform.localPosition);
+			Assert.True(stage.OtherPlayer1NameLabel.gameObject.activeSelf);
+			Assert.Equal(remote.Info.Name, stage.OtherPlayer1NameLabel.text);
+
+			stage.OnHeroChosen(game.LocalPlayer, wolf);
+			Assert.Equal(stage.LocalPlayerPosition, model.transform.localPosition);
+			Assert.True(stage.LocalPlayerNameLabel.gameObject.activeSelf);
+
+			// Cleared models forget the remote players, so the next remote player takes the first slot again.
+			stage.SetupModels(heroes);
+			Player other = game.Players.Last();
+			stage.OnHeroChosen(other, heroes[0].AssetId);
+			Assert.Equal(other.Info.Name, stage.OtherPlayer1NameLabel.text);
+			Assert.False(stage.LocalPlayerNameLabel.gameObject.activeSelf);
 		}
 	}
 }
