@@ -2,7 +2,7 @@ using RaldeRa.ArmelloEngine;
 using Xunit;
 using Resolution = RaldeRa.ArmelloEngine.SymbolResolver.Resolution;
 
-namespace Tests.Gameplay
+namespace Tests.Rules
 {
 	public class CreatureCombatTests
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using RaldeRa.ArmelloEngine;
 using RaldeRa.Serialization;
 
-namespace Tests.Gameplay
+namespace Tests.Rules
 {
 	/// <summary>A single-player game made through Game's own entry points, set up and started.</summary>
 	public static class CreatureGame

@@ -4,7 +4,7 @@ using RaldeRa.Common;
 using RaldeRa.ArmelloEngine;
 using Xunit;
 
-namespace Tests.Gameplay
+namespace Tests.Rules
 {
 	public class CreatureTests
 	{
@@ -74,6 +74,9 @@ namespace Tests.Gameplay
 			Assert.Equal(CombatRole.Defender, guard.CurrentCombatConfig.CombatRole);
 			Assert.Same(hero, guard.CurrentCombatConfig.Opponent);
 			Assert.True(hero.Busy);
+			guard.CreatureStats.ChangeStatRelative(CreatureStatsType.Health, -9, CreatureHealthChangeSource.Combat, CreatureResourceChangeSource.None, hero.CreatureStats);
+			guard.BeginDeath();
+			Assert.Equal(CreatureState.Combat, guard.CreatureState);
 			game.Combat.End(CombatResult.Result.Victory);
 			register.Clear();
 			Assert.Equal(1, started);
@@ -211,6 +214,15 @@ namespace Tests.Gameplay
 			var die = game.GenerateInstanceId();
 			NetworkGameEvent<NetworkGameEvents.ResolveDie, InstanceId, InstanceId, bool, DiceSymbol>.SendAsAuthority(hero.InstanceId, die, true, DiceSymbol.Sword);
 			Assert.Equal(DiceSymbol.Sword, dice.ResolvedDice[die]);
+
+			int bossRolls = 0;
+			var register = new MessageRegister();
+			Creature.Message.RollDiceEarly.Register(register, creature => bossRolls++);
+			Creature.Message.RerollDice.Register(register, creature => bossRolls++);
+			game.King.RollDiceEarly();
+			game.King.RerollDice();
+			register.Clear();
+			Assert.Equal(2, bossRolls);
 		}
 
 		[Fact]
@@ -231,6 +243,7 @@ namespace Tests.Gameplay
 			var stream = new MemoryStream();
 			Game.SaveGameToMemoryStream(stream, false);
 			stream.Position = 0;
+			game.ClearAndReset();
 			Game loaded = Game.LoadGame(GameMode.Singleplayer, game.Config, null, stream, false);
 			Hero restored = loaded.LocalPlayer.Hero;
 
