@@ -8,7 +8,7 @@ namespace Tests.Rules
 	{
 		private static Hero HeroInCombat()
 		{
-			Game game = CreatureGame.Start();
+			Game game = Games.Create(GameMode.Singleplayer);
 			game.Combat.Begin(game.LocalPlayer.Hero, game.KingsGuards[0]);
 			return game.LocalPlayer.Hero;
 		}

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using RaldeRa;
 using RaldeRa.Common;
 using RaldeRa.ArmelloEngine;
@@ -8,6 +9,13 @@ namespace Tests.Rules
 {
 	public class CreatureTests
 	{
+		private static Game Create(params PlayerType[] others)
+		{
+			Game game = Games.Create(GameMode.Singleplayer, others);
+			game.Start();
+			return game;
+		}
+
 		private static Card NewCard(string id, CardType type)
 		{
 			EngineDataManager.Instance.Register(new Card { AssetIdString = id, Type = type, Action = CardAction.Equip, Symbol = DiceSymbol.Sun });
@@ -22,7 +30,7 @@ namespace Tests.Rules
 		[Fact]
 		public void MovesAlongARouteSnapsAndEndsTheMove()
 		{
-			Hero hero = CreatureGame.Start().LocalPlayer.Hero;
+			Hero hero = Create().LocalPlayer.Hero;
 			var done = SimpleTransaction.Create(null);
 			hero.BeginMove(new Pos(1, 0), CreatureMoveType.Move, SimpleTransaction.Create(null));
 			hero.BeginMove(new Pos(2, 0), CreatureMoveType.Move, done);
@@ -37,31 +45,36 @@ namespace Tests.Rules
 		}
 
 		[Fact]
-		public void StealthHidesUntilRevealedOrInCombat()
+		public void StealthHidesOnItsTilesAtNightUntilRevealedOrInCombat()
 		{
-			Game game = CreatureGame.Start();
-			King king = game.King;
-			king.AddStatusEffect(Grants(SpecialStatusType.Stealth));
-			Assert.True(king.Stealth.IsActive);
-			Assert.False(king.IsVisibleToLocalPlayer());
-			Assert.False(king.IsVisibleTo(game.KingsGuards[0]));
-			Assert.True(king.IsVisibleTo(king));
+			Game game = Create(PlayerType.AI);
+			Hero other = game.PlayerManager.GetPlayer(PlayerId.Player2).Hero;
+			other.SnapPosition(game.TileManager.TilesByType[TileType.Forest][0].MapPos);
+			other.AddStatusEffect(Grants(SpecialStatusType.Stealth));
+			Assert.False(other.Stealth.IsActive);
+			Assert.True(other.IsVisibleToLocalPlayer());
+			NetworkGameEvent<NetworkGameEvents.ChangePhaseBegin>.SendAsAuthority();
+			Assert.Equal(PhaseType.Night, game.TurnManager.CurrentPhase);
+			Assert.True(other.Stealth.IsActive);
+			Assert.False(other.IsVisibleToLocalPlayer());
+			Assert.False(other.IsVisibleTo(game.King));
+			Assert.True(other.IsVisibleTo(other));
 
-			king.AccidentallyRevealedBy(game.LocalPlayer);
-			Assert.True(king.IsVisibleToLocalPlayer());
-			Assert.False(king.IsVisibleTo(game.KingsGuards[0]));
-			king.BeginMove(king.MapPos, CreatureMoveType.Move, SimpleTransaction.Create(null));
-			Assert.False(king.IsVisibleToLocalPlayer());
+			other.AccidentallyRevealedBy(game.LocalPlayer);
+			Assert.True(other.IsVisibleToLocalPlayer());
+			Assert.False(other.IsVisibleTo(game.King));
+			other.BeginMove(other.MapPos, CreatureMoveType.Move, SimpleTransaction.Create(null));
+			Assert.False(other.IsVisibleToLocalPlayer());
 
-			game.Combat.Begin(game.LocalPlayer.Hero, king);
-			Assert.False(king.Stealth.IsActive);
-			Assert.True(king.IsVisibleToLocalPlayer());
+			game.Combat.Begin(game.LocalPlayer.Hero, other);
+			Assert.False(other.Stealth.IsActive);
+			Assert.True(other.IsVisibleToLocalPlayer());
 		}
 
 		[Fact]
 		public void CombatBeginsEndsAbortsAndAppliesAfterEffects()
 		{
-			Game game = CreatureGame.Start();
+			Game game = Create();
 			Hero hero = game.LocalPlayer.Hero;
 			KingsGuard guard = game.KingsGuards[0];
 			int started = 0, postCombat = 0;
@@ -96,7 +109,7 @@ namespace Tests.Rules
 		[Fact]
 		public void EquipsItemsFollowersAndLoadoutItems()
 		{
-			Game game = CreatureGame.Start();
+			Game game = Create();
 			Hero hero = game.LocalPlayer.Hero;
 			Card[] items = { NewCard("TestSword", CardType.Item), NewCard("TestShield", CardType.Treasure), NewCard("TestBow", CardType.Item), NewCard("TestAxe", CardType.Item) };
 			foreach (Card item in items) hero.EquipCard(item);
@@ -113,16 +126,16 @@ namespace Tests.Rules
 			Assert.DoesNotContain(follower, hero.EquippedCards);
 			Assert.True(hero.HasCardEquipped(items[1].AssetId));
 
-			var amulet = new LoadoutItem { AssetIdString = "TestAmulet", Type = LoadoutItemType.Amulet, StatusEffectConfig = Grants(SpecialStatusType.HigherGround) };
+			var amulet = new LoadoutItem { AssetIdString = "TestAmulet", Type = LoadoutItemType.Amulet, StatusEffectConfig = Grants(SpecialStatusType.Poisoned) };
 			hero.EquipLoadoutItem(amulet);
 			Assert.Same(amulet, hero.Amulet);
 			Assert.Null(hero.Signet);
-			Assert.True(hero.HigherGround.IsActive);
+			Assert.True(hero.Poisoned.IsActive);
 
 			var animation = SimpleTransaction.Create(null);
 			hero.BowStrike(game.King, animation);
 			Assert.True(animation.Completed);
-			Assert.Equal(8, game.King.CreatureStats.Health);
+			Assert.Equal(5, game.King.CreatureStats.Health);
 			Assert.Same(hero, game.King.CreatureStats.Killer);
 			animation = SimpleTransaction.Create(null);
 			hero.NinjaStealth(animation);
@@ -132,7 +145,7 @@ namespace Tests.Rules
 		[Fact]
 		public void TakesDamageDiesAndCollectsASpiritStone()
 		{
-			Game game = CreatureGame.Start();
+			Game game = Create();
 			Hero hero = game.LocalPlayer.Hero;
 			hero.StartTakingDamage();
 			hero.CreatureStats.ChangeStatRelative(CreatureStatsType.Health, -9, CreatureHealthChangeSource.Card, CreatureResourceChangeSource.None, game.King.CreatureStats);
@@ -158,22 +171,20 @@ namespace Tests.Rules
 		[Fact]
 		public void RetreatsToThePreferredTileOrBesideIt()
 		{
-			Game game = CreatureGame.Start();
+			Game game = Create();
+			foreach (KingsGuard guard in game.KingsGuards.FindAll(g => g.PatrolType == PatrolType.World)) game.CreatureManager.ResetAndRemoveNPC(guard);
+			Assert.Equal(new Pos(3, 2), game.KingsGuards.Single().MapPos);
 			Hero hero = game.LocalPlayer.Hero;
-			hero.SnapPosition(new Pos(2, 2));
-			Assert.Equal(new Pos(2, 1), hero.GetRetreatPos(new Pos(2, 1)));
-
-			// the guard holds (3,2): the tiles next to it come first, and no occupied tile is chosen
-			Pos retreat = hero.GetRetreatPos(new Pos(3, 2));
-			Assert.Contains(game.TileManager.GetTile(retreat), game.TileManager.GetAdjacentTiles(new Pos(3, 2)));
-			Assert.NotEqual(new Pos(3, 2), retreat);
-			Assert.NotEqual(new Pos(3, 3), retreat);
+			hero.SnapPosition(new Pos(2, 3));
+			Assert.Equal(new Pos(1, 3), hero.GetRetreatPos(new Pos(1, 3)));
+			// the guard holds (3,2) and the King (3,3): of the tiles beside (3,2), (2,2) is left
+			Assert.Equal(new Pos(2, 2), hero.GetRetreatPos(new Pos(3, 2)));
 		}
 
 		[Fact]
 		public void StatusEffectsExpireAndRotHurtsAtDawn()
 		{
-			Game game = CreatureGame.Start();
+			Game game = Create();
 			Hero hero = game.LocalPlayer.Hero;
 			hero.AddStatusEffect(Grants(SpecialStatusType.Poisoned, 2));
 			Assert.True(hero.Poisoned.IsActive);
@@ -195,7 +206,7 @@ namespace Tests.Rules
 		[Fact]
 		public void BurnsCardsDuringARollAndResolvesADie()
 		{
-			Game game = CreatureGame.Start();
+			Game game = Create();
 			Hero hero = game.LocalPlayer.Hero;
 			Card card = NewCard("TestBurn", CardType.Item);
 			hero.BurnCard(card);
@@ -228,7 +239,7 @@ namespace Tests.Rules
 		[Fact]
 		public void EquipmentLoadoutStatsAndStatusesSurviveSaveAndLoad()
 		{
-			Game game = CreatureGame.Start();
+			Game game = Create();
 			Hero hero = game.LocalPlayer.Hero;
 			Card item = NewCard("TestSavedItem", CardType.Item), follower = NewCard("TestSavedFollower", CardType.Follower);
 			hero.EquipCard(item, null, null, 1);
@@ -236,15 +247,15 @@ namespace Tests.Rules
 			var signet = new LoadoutItem { AssetIdString = "TestSignet", Type = LoadoutItemType.Signet };
 			EngineDataManager.Instance.Register(signet);
 			hero.EquipLoadoutItem(signet);
-			hero.AddStatusEffect(Grants(SpecialStatusType.Stealth, 3));
-			hero.CreatureStats.ChangeStatRelative(CreatureStatsType.Rot, 5, CreatureHealthChangeSource.None, CreatureResourceChangeSource.None, null);
+			hero.AddStatusEffect(Grants(SpecialStatusType.Poisoned, 3));
+			hero.CreatureStats.ChangeStatRelative(CreatureStatsType.Rot, 10, CreatureHealthChangeSource.None, CreatureResourceChangeSource.None, null);
 			hero.FocusTile = game.TileManager.GetTile(new Pos(1, 1));
 
 			var stream = new MemoryStream();
 			Game.SaveGameToMemoryStream(stream, false);
 			stream.Position = 0;
 			game.ClearAndReset();
-			Game loaded = Game.LoadGame(GameMode.Singleplayer, game.Config, null, stream, false);
+			Game loaded = Game.LoadGame(GameMode.Singleplayer, Games.Config, null, stream, false);
 			Hero restored = loaded.LocalPlayer.Hero;
 
 			Assert.NotSame(hero, restored);
@@ -252,8 +263,8 @@ namespace Tests.Rules
 			Assert.Equal(follower.InstanceId, restored.EquippedFollowerSlots[0].InstanceId);
 			Assert.Same(signet, restored.Signet);
 			Assert.Equal(new Pos(1, 1), restored.FocusTile.MapPos);
-			Assert.Equal(5, restored.CreatureStats.Rot);
-			Assert.True(restored.Corrupted.IsActive && restored.Stealth.IsActive);
+			Assert.Equal(10, restored.CreatureStats.Rot);
+			Assert.True(restored.Corrupted.IsActive && restored.Poisoned.IsActive);
 			Assert.Equal(3, Assert.Single(restored.StatusEffectList.StatusEffects).RemainingDuration);
 		}
 	}
