@@ -9,6 +9,9 @@ namespace RaldeRa.ArmelloEngine
 	/// </summary>
 	public static class GameFlowListener
 	{
+		private static SimpleTransaction _kingsDecApplyEffect;
+		private static SimpleTransaction _kingsDecStep;
+
 		public static void Register(MessageRegister register)
 		{
 			TurnManager.Message.PrepareToChangePhase.Register(register, (phase, transaction) => transaction.AcceptAndComplete());
@@ -17,9 +20,16 @@ namespace RaldeRa.ArmelloEngine
 			Creature.Message.MoveStart.Register(register, (creature, moveType, transaction) => transaction.AcceptAndComplete());
 			Creature.Message.SnapPosition.Register(register, (creature, transaction) => transaction.AcceptAndComplete());
 			Creature.Message.DeathBegin.Register(register, (creature, transaction) => transaction.AcceptAndComplete());
-			KingsDeclarationEffects.Message.ApplyEffect.Register(register, (kingsDec, transaction) => transaction.AcceptAndComplete());
-			KingsDeclarationEffects.Message.PrepareToApplyEffectInSequence.Register(register, (focusPos, transaction) => transaction.AcceptAndComplete());
-			KingsDeclarationEffects.Message.ApplyEffectInSequence.Register(register, transaction => transaction.AcceptAndComplete());
+			// A declaration's equip finishes once its steps have played. Each step is played whole: its
+			// focus is done, it applies, and only then is it complete and the next one starts.
+			KingsDeclarationEffects.Message.ApplyEffect.Register(register, (kingsDec, transaction) => { transaction.Accept(); _kingsDecApplyEffect = transaction; });
+			KingsDeclarationEffects.Message.ApplySequenceComplete.Register(register, () => _kingsDecApplyEffect.Complete());
+			KingsDeclarationEffects.Message.ApplyEffectInSequence.Register(register, transaction => { transaction.Accept(); _kingsDecStep = transaction; });
+			KingsDeclarationEffects.Message.PrepareToApplyEffectInSequence.Register(register, (focusPos, transaction) =>
+			{
+				transaction.AcceptAndComplete();
+				_kingsDecStep.Complete();
+			});
 		}
 
 		/// <summary>The launched dice land on the symbols they were launched with; the authority resolves each.</summary>

@@ -47,6 +47,7 @@ namespace RaldeRa.ArmelloEngine
 			_declarations = declarations;
 			_kingMaxTier = kingMaxTier;
 			NetworkGameEvent<NetworkGameEvents.SetupKingsDecTier, int, GameDatabaseAssetId[]>.RegisterCallback(OnSetupKingsDecTier);
+			NetworkGameEvent<NetworkGameEvents.ChooseKingsDeclaration, GameDatabaseAssetId, PrecalculatedEffectResult>.RegisterCallback(OnChooseKingsDeclaration);
 			NetworkGameEvent<NetworkGameEvents.EquipKingsDeclarationEffect>.RegisterCallback(OnEquipKingsDeclarationEffect);
 		}
 
@@ -88,6 +89,35 @@ namespace RaldeRa.ArmelloEngine
 				_preselectedDeclarationIds.Add(new GameDatabaseAssetId[0]);
 			}
 			_preselectedDeclarationIds[tier] = declarationIds;
+			networkEventProcessedTransaction.AcceptAndComplete();
+		}
+
+		/// <summary>
+		/// The authority enacts the declaration the King chose: its choices are pre-rolled here and sent
+		/// with it, so every peer applies the same result.
+		/// </summary>
+		public void ChooseDeclarationAsAuthority(GameDatabaseAssetId assetId)
+		{
+			PrecalculatedEffectResult precalculatedResult = Effects.PrecalculateKingsDecResult(GetKingsDeclarationInfoByAssetId(assetId));
+			NetworkGameEvent<NetworkGameEvents.ChooseKingsDeclaration, GameDatabaseAssetId, PrecalculatedEffectResult>.SendAsAuthority(assetId, precalculatedResult);
+		}
+
+		/// <summary>
+		/// Every peer revokes the declaration in force and equips the chosen one; once it is prepared the
+		/// authority sends EquipKingsDeclarationEffect, on which every peer plays its steps.
+		/// </summary>
+		private void OnChooseKingsDeclaration(NetworkGameEvent networkGameEvent, SimpleTransaction networkEventProcessedTransaction, GameDatabaseAssetId assetId, PrecalculatedEffectResult precalculatedResult)
+		{
+			_chosenDeclarationAssetId = assetId;
+			Effects.RemoveLastEffect(GameFlowTransaction.Create(GameFlowTransactionType.KingsDeclaration, Game.Instance.King, () =>
+			{
+				SimpleTransaction prepareTransaction = SimpleTransaction.Create(null);
+				Effects.EquipKingsDeclarationEffect(ChosenDeclaration, precalculatedResult, SimpleTransaction.Create(null), prepareTransaction);
+				if (!prepareTransaction.Accepted)
+				{
+					prepareTransaction.AcceptAndComplete();
+				}
+			}));
 			networkEventProcessedTransaction.AcceptAndComplete();
 		}
 
