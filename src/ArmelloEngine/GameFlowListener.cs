@@ -20,6 +20,8 @@ namespace RaldeRa.ArmelloEngine
 			Creature.Message.MoveStart.Register(register, (creature, moveType, transaction) => transaction.AcceptAndComplete());
 			Creature.Message.SnapPosition.Register(register, (creature, transaction) => transaction.AcceptAndComplete());
 			Creature.Message.DeathBegin.Register(register, (creature, transaction) => transaction.AcceptAndComplete());
+			Creature.Message.BowStrike.Register(register, (creature, target, animationTransaction, strikeTransaction) => animationTransaction.AcceptAndComplete());
+			Creature.Message.NinjaStealth.Register(register, (creature, animationTransaction) => animationTransaction.AcceptAndComplete());
 			// A declaration's equip finishes once its steps have played. Each step is played whole: its
 			// focus is done, it applies, and only then is it complete and the next one starts.
 			KingsDeclarationEffects.Message.ApplyEffect.Register(register, (kingsDec, transaction) => { transaction.Accept(); _kingsDecApplyEffect = transaction; });
