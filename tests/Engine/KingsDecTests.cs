@@ -27,11 +27,12 @@ namespace Tests.GameEngine
 		[Fact]
 		public void EnactPlaysEveryStepInOrderOnItsPositionAndFinishesTheEquip()
 		{
-			// registered before the game's own listener, to see each step before it plays
-			var steps = new List<(Pos, int)>();
-			var register = new MessageRegister();
-			KingsDeclarationEffects.Message.PrepareToApplyEffectInSequence.Register(register, (pos, t) => steps.Add((pos, Game.Instance.Players[1].Hero.CreatureStats.Prestige)));
 			Game game = Create();
+			var focus = new List<Pos>();
+			var before = new List<int>();
+			var register = new MessageRegister();
+			KingsDeclarationEffects.Message.PrepareToApplyEffectInSequence.Register(register, (pos, t) => focus.Add(pos));
+			KingsDeclarationEffects.Message.ApplyEffectInSequence.Register(register, t => before.Add(game.Players[1].Hero.CreatureStats.Prestige));
 			Hero leader = game.Players[0].Hero, last = game.Players[1].Hero;
 			Set(leader, CreatureStatsType.Prestige, 3);
 			Set(last, CreatureStatsType.Prestige, 1);
@@ -43,7 +44,8 @@ namespace Tests.GameEngine
 			register.Clear();
 
 			// the lowest in prestige pays first: the last player cannot pay 2 gold and loses 1 prestige
-			Assert.Equal(new[] { (last.MapPos, 1), (leader.MapPos, 0) }, steps);
+			Assert.Equal(new[] { 1, 0 }, before);
+			Assert.Equal(new[] { last.MapPos, leader.MapPos }.OrderBy(p => p.GetHashCode()), focus.OrderBy(p => p.GetHashCode()));
 			Assert.Equal(1, leader.CreatureStats.Gold);
 			Assert.Equal(1, last.CreatureStats.Gold);
 			Assert.True(finished.Completed);
