@@ -226,7 +226,7 @@ namespace RaldeRa.ArmelloEngine
 		}
 
 		/// <summary>Plans count cards from the top of the given decks onto random tiles matching the flags.</summary>
-		public List<KingCardPlayInfo> PlanCardPlayFromDecks(List<CardType> cardTypes, int count, bool temporary, bool allowOccupiedTiles, TileTypeFlags tileTypeFlags)
+		public List<KingCardPlayInfo> PlanCardPlayFromDecks(List<CardType> cardTypes, int count, bool allowPerilTiles, bool allowOccupiedTiles, TileTypeFlags tileTypeFlags)
 		{
 			var cards = new List<Card>();
 			foreach (CardType cardType in cardTypes)
@@ -234,52 +234,52 @@ namespace RaldeRa.ArmelloEngine
 				cards.AddRange(Game.Instance.DeckManager.PeekCards(cardType, count - cards.Count));
 			}
 
-			List<Tile> tiles = PickTargetTiles(cards.Count, allowOccupiedTiles, tileTypeFlags);
+			List<Tile> tiles = PickTargetTiles(cards.Count, allowPerilTiles, allowOccupiedTiles, tileTypeFlags);
 			var result = new List<KingCardPlayInfo>();
 			for (int i = 0; i < tiles.Count; i++)
 			{
-				result.Add(new KingCardPlayInfo { CardAssetId = cards[i].AssetId, CardInstanceId = cards[i].InstanceId, TargetPos = tiles[i].MapPos, Temporary = temporary });
+				result.Add(new KingCardPlayInfo { CardAssetId = cards[i].AssetId, CardInstanceId = cards[i].InstanceId, TargetPos = tiles[i].MapPos });
 			}
 			return result;
 		}
 
 		/// <summary>Plans count new cards, taking the given ids in turn, onto random tiles matching the flags.</summary>
-		public List<KingCardPlayInfo> PlanSpecificCardPlay(List<GameDatabaseAssetId> cardAssetIds, int count, bool temporary, bool allowOccupiedTiles, TileTypeFlags tileTypeFlags)
+		public List<KingCardPlayInfo> PlanSpecificCardPlay(List<GameDatabaseAssetId> cardAssetIds, int count, bool allowPerilTiles, bool allowOccupiedTiles, TileTypeFlags tileTypeFlags)
 		{
 			var result = new List<KingCardPlayInfo>();
 			if (cardAssetIds.Count == 0) return result;
 
-			List<Tile> tiles = PickTargetTiles(count, allowOccupiedTiles, tileTypeFlags);
+			List<Tile> tiles = PickTargetTiles(count, allowPerilTiles, allowOccupiedTiles, tileTypeFlags);
 			for (int i = 0; i < tiles.Count; i++)
 			{
-				result.Add(new KingCardPlayInfo { CardAssetId = cardAssetIds[i % cardAssetIds.Count], CardInstanceId = Game.Instance.GenerateInstanceId(), TargetPos = tiles[i].MapPos, Temporary = temporary });
+				result.Add(new KingCardPlayInfo { CardAssetId = cardAssetIds[i % cardAssetIds.Count], CardInstanceId = Game.Instance.GenerateInstanceId(), TargetPos = tiles[i].MapPos, Temporary = true });
 			}
 			return result;
 		}
 
-		/// <summary>Plans each new card onto the position at the same index.</summary>
-		public List<KingCardPlayInfo> PlanSpecificCardPlayToTiles(List<GameDatabaseAssetId> cardAssetIds, List<Pos> positions, bool temporary)
+		/// <summary>Plans each new card onto the position at the same index; a peril there is replaced.</summary>
+		public List<KingCardPlayInfo> PlanSpecificCardPlayToTiles(List<GameDatabaseAssetId> cardAssetIds, List<Pos> positions, bool allowPerilTiles)
 		{
 			var result = new List<KingCardPlayInfo>();
 			for (int i = 0; i < cardAssetIds.Count && i < positions.Count; i++)
 			{
-				result.Add(new KingCardPlayInfo { CardAssetId = cardAssetIds[i], CardInstanceId = Game.Instance.GenerateInstanceId(), TargetPos = positions[i], Temporary = temporary });
+				result.Add(new KingCardPlayInfo { CardAssetId = cardAssetIds[i], CardInstanceId = Game.Instance.GenerateInstanceId(), TargetPos = positions[i], Temporary = true });
 			}
 			return result;
 		}
 
 		/// <summary>Plans the new cards onto the palace tiles but the King's, in order.</summary>
-		public List<KingCardPlayInfo> PlanSpecificCardPlayToPalace(List<GameDatabaseAssetId> cardAssetIds, bool temporary, bool allowOccupiedTiles)
+		public List<KingCardPlayInfo> PlanSpecificCardPlayToPalace(List<GameDatabaseAssetId> cardAssetIds, bool allowPerilTiles, bool allowOccupiedTiles)
 		{
 			var positions = new List<Pos>();
 			foreach (Tile tile in Game.Instance.TileManager.GetPalaceTiles(false))
 			{
-				if (tile.Peril == null && (allowOccupiedTiles || !tile.IsOccupied()))
+				if ((allowPerilTiles || tile.Peril == null) && (allowOccupiedTiles || !tile.IsOccupied()))
 				{
 					positions.Add(tile.MapPos);
 				}
 			}
-			return PlanSpecificCardPlayToTiles(cardAssetIds, positions, temporary);
+			return PlanSpecificCardPlayToTiles(cardAssetIds, positions, allowPerilTiles);
 		}
 
 		/// <summary>The authority has every peer lay the planned card as a peril on its tile.</summary>
@@ -288,12 +288,12 @@ namespace RaldeRa.ArmelloEngine
 			NetworkGameEvent<NetworkGameEvents.PlacePeril, KingCardPlayInfo>.SendAsAuthority(cardPlayInfo);
 		}
 
-		private List<Tile> PickTargetTiles(int count, bool allowOccupiedTiles, TileTypeFlags tileTypeFlags)
+		private List<Tile> PickTargetTiles(int count, bool allowPerilTiles, bool allowOccupiedTiles, TileTypeFlags tileTypeFlags)
 		{
 			var tiles = new List<Tile>();
 			foreach (Tile tile in Game.Instance.TileManager.AllTiles)
 			{
-				if (((int)tileTypeFlags & (1 << (int)tile.Type)) != 0 && tile.Peril == null && !_forbiddenTileTypes.Contains(tile.Type)
+				if (((int)tileTypeFlags & (1 << (int)tile.Type)) != 0 && (allowPerilTiles || tile.Peril == null) && !_forbiddenTileTypes.Contains(tile.Type)
 					&& (allowOccupiedTiles || !tile.IsOccupied()))
 				{
 					tiles.Add(tile);

@@ -261,8 +261,10 @@ namespace RaldeRa.ArmelloEngine
 
 		#region Perils
 
+		/// <summary>Lays the card as this tile's peril; a peril already here is discarded.</summary>
 		public void PlacePeril(Card card)
 		{
+			RemovePeril();
 			Peril = new Peril(card);
 			_perilCardInstanceId = card.InstanceId;
 		}
