@@ -2,13 +2,13 @@ using RaldeRa.ArmelloEngine;
 using Xunit;
 using Resolution = RaldeRa.ArmelloEngine.SymbolResolver.Resolution;
 
-namespace Tests.Gameplay
+namespace Tests.Rules
 {
 	public class CreatureCombatTests
 	{
 		private static Hero HeroInCombat()
 		{
-			Game game = CreatureGame.Start();
+			Game game = Games.Create(GameMode.Singleplayer);
 			game.Combat.Begin(game.LocalPlayer.Hero, game.KingsGuards[0]);
 			return game.LocalPlayer.Hero;
 		}
