@@ -151,6 +151,15 @@ namespace Tests.Rules
 			Enact(Effect.PerilsAnywhere);
 			Assert.Equal(perils + 4, game.TileManager.AllPerilTiles.Count());
 
+			// a peril replaced by the King's card goes back to its deck
+			List<Card> replaced = game.TileManager.AllPerilTiles.Where(t => t.Category != TileCategory.Palace).Select(t => t.Peril.Card).ToList();
+			Enact(Effect.PlayCardToAllPerils);
+			Assert.Equal(perils + 4, game.TileManager.AllPerilTiles.Count());
+			Assert.DoesNotContain(game.TileManager.AllPerilTiles, t => replaced.Contains(t.Peril.Card));
+			List<Card> fromDecks = replaced.Where(c => !c.InstanceData.IsTemporary).ToList();
+			Assert.NotEmpty(fromDecks);
+			Assert.All(fromDecks, c => Assert.Contains(c.InstanceId, game.DeckManager.GetDeck(c.Type).AllCardIds));
+
 			Enact(Effect.CivilUnrest);
 			Assert.All(game.TileManager.TilesByType[TileType.Settlement], t => Assert.True(t.IsSettlementTerrorised()));
 		}
