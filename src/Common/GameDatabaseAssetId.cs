@@ -55,7 +55,8 @@ namespace RaldeRa.Serialization
 
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 		{
-			writer.WriteValue(((GameDatabaseAssetId)value).Value);
+			// As a long: BSON has no unsigned integers.
+			writer.WriteValue((long)((GameDatabaseAssetId)value).Value);
 		}
 
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using RaldeRa.Common;
 using System.Linq;
 using RaldeRa.ArmelloEngine;
 using Xunit;
@@ -51,6 +53,49 @@ namespace Tests.Rules
 			Assert.False(game.CombatCardBurningEnabled || game.PerilCardBurningEnabled);
 			Assert.Equal(new[] { ExploreOutcomeType.Peril }, game.ExploreManager.DisallowedOutcomes);
 			Assert.Equal(4, game.DeckManager.AllDecks.Sum(d => d.Count));
+		}
+	
+		[Fact]
+		public void GameplayOptionsChangeWhatTheGameReads()
+		{
+			Game game = Games.Create(GameMode.Singleplayer, PlayerType.AI);
+			GameplayModifierEngineData quickAITurns = EngineDataManager.Instance.GetGameplayModifier(Games.Id("ModifierQuickAITurns"));
+			Assert.False(game.QuickAITurnsEnabled);
+			GameplayModifierOptionEngineData changed = null;
+			var register = new MessageRegister();
+			Game.Message.GameplayOptionChanged.Register(register, (modifier, option) => changed = option);
+			game.ChangeGameplayOption(quickAITurns, EngineDataManager.Instance.GetGameplayModifierOption(Games.Id("QuickAITurnsOn")));
+			register.Clear();
+			Assert.True(game.QuickAITurnsEnabled);
+			Assert.Equal("QuickAITurnsOn", changed.AssetIdString);
+			Assert.Same(changed, game.GetActiveGameplayModifiersOfType<GameplayModifierBooleanEngineData>().Single());
+		}
+
+		[Fact]
+		public void EachPeerGeneratesItsOwnInstanceIdsAndTheMasterClientHoldsAuthority()
+		{
+			Game game = Games.Create(GameMode.Singleplayer, PlayerType.AI);
+			var ids = game.TileManager.AllTiles.Select(t => (int)t.InstanceId).Concat(game.Creatures.Select(c => (int)c.InstanceId))
+				.Concat(game.DeckManager.AllDecks.SelectMany(d => d.AllCardIds).Select(id => (int)id)).ToList();
+			Assert.Equal(ids.Count, ids.Distinct().Count());
+			Assert.All(ids, id => Assert.Equal(1, id % Game.MaxPlayers));
+
+			var switches = new List<PlayerId>();
+			var register = new MessageRegister();
+			Game.Message.AuthoritySwitched.Register(register, (now, before) => switches.Add(before));
+			game.SetMasterClientPlayerId(PlayerId.Player2, false);
+			Assert.False(game.IsMasterClient);
+			Assert.True(game.IsAuthority);
+			game.SetMasterClientPlayerId(PlayerId.Player2);
+			Assert.False(game.IsAuthority);
+			register.Clear();
+			Assert.Equal(new[] { PlayerId.Player1 }, switches);
+
+			game.ClearAndReset();
+			game = Game.Create(GameMode.Multiplayer, Games.Config, null);
+			game.PlayerManager.InitLocalPlayer(new PlayerConfig { Name = "Third", PlayerId = PlayerId.Player3 });
+			game.SeedInstanceIdGeneratorOnLocalPlayerId();
+			Assert.Equal(new[] { 7, 11 }, new[] { (int)game.GenerateInstanceId(), (int)game.GenerateInstanceId() });
 		}
 	}
 }
