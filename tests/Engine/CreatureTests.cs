@@ -19,7 +19,7 @@ namespace Tests.Rules
 		private static Card NewCard(string id, CardType type)
 		{
 			EngineDataManager.Instance.Register(new Card { AssetIdString = id, Type = type, Action = CardAction.Equip, Symbol = DiceSymbol.Sun });
-			return Game.Instance.DeckManager.CreateTemporaryCard(RaldeRa.Serialization.GameDatabaseAssetId.FromString(id), Game.Instance.GenerateInstanceId());
+			return Game.Instance.DeckManager.CreateTemporaryCard(Games.Id(id), Game.Instance.GenerateInstanceId());
 		}
 
 		private static StatusEffectConfig Grants(SpecialStatusType type, int duration = 0)
