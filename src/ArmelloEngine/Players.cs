@@ -30,6 +30,7 @@ namespace RaldeRa.ArmelloEngine
 	{
 		public string Name;
 		public PlayerId PlayerId;
+		public NetworkPlayerId NetworkPlayerId;
 	}
 
 	[JsonObject(MemberSerialization.OptIn)]
@@ -37,6 +38,8 @@ namespace RaldeRa.ArmelloEngine
 	{
 		[JsonProperty] public PlayerId Id;
 		[JsonProperty] public string Name;
+		[JsonProperty] public NetworkPlayerId NetworkPlayerId;
+		[JsonProperty] public PlayerType Type;
 	}
 
 	/// <summary>The player's choices made before the match starts.</summary>
@@ -76,6 +79,7 @@ namespace RaldeRa.ArmelloEngine
 		[JsonProperty] public TurnState TurnState { get; set; }
 		[JsonProperty] public bool ForcedToEndTurn { get; set; }
 		[JsonProperty] public bool CardDrawEnabled { get; set; }
+		[JsonProperty] public PlayerGameState PlayerGameState { get; set; }
 		[JsonProperty] private InstanceId _heroInstanceId;
 		[JsonProperty] private List<InstanceId> _serializedCardInstanceIds;
 
@@ -90,7 +94,7 @@ namespace RaldeRa.ArmelloEngine
 
 		protected Player(PlayerConfig config) : this()
 		{
-			Info = new PlayerInfo { Id = config.PlayerId, Name = config.Name };
+			Info = new PlayerInfo { Id = config.PlayerId, Name = config.Name, NetworkPlayerId = config.NetworkPlayerId };
 		}
 
 		public TurnTakerId Id { get { return (TurnTakerId)(int)Info.Id; } }
@@ -203,7 +207,7 @@ namespace RaldeRa.ArmelloEngine
 	public class LocalPlayer : Player
 	{
 		private LocalPlayer() { }
-		public LocalPlayer(PlayerConfig config) : base(config) { }
+		public LocalPlayer(PlayerConfig config) : base(config) { Info.Type = PlayerType.Local; }
 	}
 
 	/// <summary>A human player on another peer; that peer is the authority during the player's turn.</summary>
@@ -211,7 +215,7 @@ namespace RaldeRa.ArmelloEngine
 	public class RemotePlayer : Player
 	{
 		private RemotePlayer() { }
-		public RemotePlayer(PlayerConfig config) : base(config) { }
+		public RemotePlayer(PlayerConfig config) : base(config) { Info.Type = PlayerType.Remote; }
 	}
 
 	/// <summary>A player the authority plays.</summary>
@@ -225,6 +229,7 @@ namespace RaldeRa.ArmelloEngine
 
 		public AIPlayer(PlayerConfig config, AIConfig aiConfig) : base(config)
 		{
+			Info.Type = PlayerType.AI;
 			AIConfig = aiConfig;
 			if (aiConfig != null)
 			{
@@ -325,6 +330,12 @@ namespace RaldeRa.ArmelloEngine
 			var player = new AIPlayer(new PlayerConfig { PlayerId = playerId, Name = "AI " + (int)playerId }, aiConfig);
 			Players.Add(player);
 			return player;
+		}
+
+		/// <summary>A human who dropped out of the match: marked as gone.</summary>
+		public void HandlePlayerLeft(Player player)
+		{
+			player.PlayerGameState = PlayerGameState.Left;
 		}
 
 		/// <summary>Every player takes turns from here on.</summary>

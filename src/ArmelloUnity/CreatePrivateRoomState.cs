@@ -1,3 +1,5 @@
+using RaldeRa.UnityCommon;
+
 namespace RaldeRa.ArmelloUnity
 {
     /// <summary>

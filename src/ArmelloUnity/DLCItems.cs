@@ -16,4 +16,16 @@ namespace RaldeRa.ArmelloUnity
     public class DLCItem
     {
     }
+
+    /// <summary>
+    /// The downloadable content this player owns. No platform store can be asked here, so none is
+    /// owned.
+    /// </summary>
+    public class DLCService
+    {
+        public List<DLCItem> GetAvailableItems()
+        {
+            return new List<DLCItem>();
+        }
+    }
 }

@@ -21,6 +21,8 @@ namespace RaldeRa.ArmelloUnity
 
 		public NetworkMessaging Messaging { get; private set; }
 
+		public DLCService DLC { get; private set; }
+
 		/// <summary>Only clients with the same version string meet; debug matchmaking is kept apart.</summary>
 		public string GetNetworkVersionString(bool isDebug)
 		{
@@ -32,6 +34,7 @@ namespace RaldeRa.ArmelloUnity
 			Matchmaking = gameObject.AddComponent<NetworkMatchmakingPhoton>();
 			gameObject.AddComponent<NetworkServiceKeepAlive>();
 			Messaging = new NetworkMessaging(Matchmaking);
+			DLC = new DLCService();
 		}
 	}
 }

@@ -21,9 +21,9 @@ namespace RaldeRa
 	/// </summary>
 	public class Log : MonoBehaviourSingleton<Log>
 	{
-		public static void Trace(string message)
+		public static void Trace(string format, params object[] args)
 		{
-			UnityEngine.Debug.Log(message);
+			UnityEngine.Debug.Log(Format(format, args));
 		}
 
 		public static void Trace(LogTag tag)
