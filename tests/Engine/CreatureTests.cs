@@ -45,16 +45,15 @@ namespace Tests.Rules
 		}
 
 		[Fact]
-		public void StealthHidesOnItsTilesAtNightUntilRevealedOrInCombat()
+		public void StealthHidesUntilRevealedOrInCombat()
 		{
 			Game game = Create(PlayerType.AI);
 			Hero other = game.PlayerManager.GetPlayer(PlayerId.Player2).Hero;
 			other.SnapPosition(game.TileManager.TilesByType[TileType.Forest][0].MapPos);
-			other.AddStatusEffect(Grants(SpecialStatusType.Stealth));
-			Assert.False(other.Stealth.IsActive);
 			Assert.True(other.IsVisibleToLocalPlayer());
 			NetworkGameEvent<NetworkGameEvents.ChangePhaseBegin>.SendAsAuthority();
 			Assert.Equal(PhaseType.Night, game.TurnManager.CurrentPhase);
+			other.AddStatusEffect(Grants(SpecialStatusType.Stealth));
 			Assert.True(other.Stealth.IsActive);
 			Assert.False(other.IsVisibleToLocalPlayer());
 			Assert.False(other.IsVisibleTo(game.King));
