@@ -161,4 +161,16 @@ namespace RaldeRa.ArmelloEngine
 		public GameplayModifierBooleanType Type;
 		public bool Value;
 	}
+
+	/// <summary>Time limits a match can be played with; a duration of 0 is no limit.</summary>
+	public class GameplayModifierTimersEngineData : GameplayModifierOptionEngineData
+	{
+		public GameplayModifierTimer HeroSelectTimer = new GameplayModifierTimer();
+	}
+
+	public class GameplayModifierTimer
+	{
+		/// <summary>In seconds.</summary>
+		public int Duration;
+	}
 }
