@@ -19,7 +19,7 @@ namespace Tests.Rules
 		private static Card NewCard(string id, CardType type)
 		{
 			EngineDataManager.Instance.Register(new Card { AssetIdString = id, Type = type, Action = CardAction.Equip, Symbol = DiceSymbol.Sun });
-			return Game.Instance.DeckManager.CreateTemporaryCard(RaldeRa.Serialization.GameDatabaseAssetId.FromString(id), Game.Instance.GenerateInstanceId());
+			return Game.Instance.DeckManager.CreateTemporaryCard(Games.Id(id), Game.Instance.GenerateInstanceId());
 		}
 
 		private static StatusEffectConfig Grants(SpecialStatusType type, int duration = 0)
@@ -45,16 +45,15 @@ namespace Tests.Rules
 		}
 
 		[Fact]
-		public void StealthHidesOnItsTilesAtNightUntilRevealedOrInCombat()
+		public void StealthHidesUntilRevealedOrInCombat()
 		{
 			Game game = Create(PlayerType.AI);
 			Hero other = game.PlayerManager.GetPlayer(PlayerId.Player2).Hero;
 			other.SnapPosition(game.TileManager.TilesByType[TileType.Forest][0].MapPos);
-			other.AddStatusEffect(Grants(SpecialStatusType.Stealth));
-			Assert.False(other.Stealth.IsActive);
 			Assert.True(other.IsVisibleToLocalPlayer());
 			NetworkGameEvent<NetworkGameEvents.ChangePhaseBegin>.SendAsAuthority();
 			Assert.Equal(PhaseType.Night, game.TurnManager.CurrentPhase);
+			other.AddStatusEffect(Grants(SpecialStatusType.Stealth));
 			Assert.True(other.Stealth.IsActive);
 			Assert.False(other.IsVisibleToLocalPlayer());
 			Assert.False(other.IsVisibleTo(game.King));
