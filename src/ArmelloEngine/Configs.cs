@@ -40,6 +40,8 @@ namespace RaldeRa.ArmelloEngine
 		public List<LoadoutItem> LoadoutItems = new List<LoadoutItem>();
 		public List<GameplayModifierEngineData> GameplayModifiers = new List<GameplayModifierEngineData>();
 		public List<GameplayModifierBooleanEngineData> GameplayModifierBooleanOptions = new List<GameplayModifierBooleanEngineData>();
+		/// <summary>Options the engine does not read itself (house rules the game only records).</summary>
+		public List<GameplayModifierOptionEngineData> GameplayModifierOptions = new List<GameplayModifierOptionEngineData>();
 	}
 
 	/// <summary>Tiles of one type on the board: at the given positions, then Count more at random.</summary>
@@ -148,6 +150,9 @@ namespace RaldeRa.ArmelloEngine
 	public class GameplayModifierEngineData : EngineData
 	{
 		public GameplayModifierType Type;
+		public bool CanBeModifiedInPrologue;
+		/// <summary>A game played with another than the default option does not count toward progress.</summary>
+		public bool DoesPreventProgression;
 	}
 
 	/// <summary>One of the values a gameplay modifier can take.</summary>

@@ -26,6 +26,9 @@ namespace RaldeRa.ArmelloEngine
 
 	public enum PlayerType { Local, Remote, AI }
 
+	/// <summary>Where a player is on the way into a match.</summary>
+	public enum PlayerGameState { PreGameSetup, PreGameReady, Left }
+
 	public enum AILevel { Easy, Normal, Hard }
 
 	public enum PrologueAct { None, Act1, Act2, Act3, Act4 }

@@ -30,6 +30,7 @@ namespace RaldeRa.ArmelloEngine
 	{
 		public string Name;
 		public PlayerId PlayerId;
+		public NetworkPlayerId NetworkPlayerId;
 	}
 
 	[JsonObject(MemberSerialization.OptIn)]
@@ -37,6 +38,9 @@ namespace RaldeRa.ArmelloEngine
 	{
 		[JsonProperty] public PlayerId Id;
 		[JsonProperty] public string Name;
+		/// <summary>Not saved: a loaded game gets its players' network ids from the match it is continued in.</summary>
+		public NetworkPlayerId NetworkPlayerId;
+		[JsonProperty] public PlayerType Type;
 	}
 
 	/// <summary>The player's choices made before the match starts.</summary>
@@ -44,6 +48,14 @@ namespace RaldeRa.ArmelloEngine
 	public class PreGameConfig
 	{
 		[JsonProperty] public GameDatabaseAssetId ChosenHeroAssetId;
+		[JsonProperty] public GameDatabaseAssetId BadgeAssetId;
+		/// <summary>The skin the player last chose for each hero, by hero asset id.</summary>
+		[JsonProperty] public Dictionary<string, int> PreferredSkinIndices = new Dictionary<string, int>();
+
+		public void SetPreferredSkinIndices(Dictionary<string, int> indices)
+		{
+			PreferredSkinIndices = new Dictionary<string, int>(indices);
+		}
 	}
 
 	/// <summary>How the match went for a player.</summary>
@@ -76,6 +88,7 @@ namespace RaldeRa.ArmelloEngine
 		[JsonProperty] public TurnState TurnState { get; set; }
 		[JsonProperty] public bool ForcedToEndTurn { get; set; }
 		[JsonProperty] public bool CardDrawEnabled { get; set; }
+		[JsonProperty] public PlayerGameState PlayerGameState { get; set; }
 		[JsonProperty] private InstanceId _heroInstanceId;
 		[JsonProperty] private List<InstanceId> _serializedCardInstanceIds;
 
@@ -90,7 +103,7 @@ namespace RaldeRa.ArmelloEngine
 
 		protected Player(PlayerConfig config) : this()
 		{
-			Info = new PlayerInfo { Id = config.PlayerId, Name = config.Name };
+			Info = new PlayerInfo { Id = config.PlayerId, Name = config.Name, NetworkPlayerId = config.NetworkPlayerId };
 		}
 
 		public TurnTakerId Id { get { return (TurnTakerId)(int)Info.Id; } }
@@ -203,7 +216,7 @@ namespace RaldeRa.ArmelloEngine
 	public class LocalPlayer : Player
 	{
 		private LocalPlayer() { }
-		public LocalPlayer(PlayerConfig config) : base(config) { }
+		public LocalPlayer(PlayerConfig config) : base(config) { Info.Type = PlayerType.Local; }
 	}
 
 	/// <summary>A human player on another peer; that peer is the authority during the player's turn.</summary>
@@ -211,7 +224,7 @@ namespace RaldeRa.ArmelloEngine
 	public class RemotePlayer : Player
 	{
 		private RemotePlayer() { }
-		public RemotePlayer(PlayerConfig config) : base(config) { }
+		public RemotePlayer(PlayerConfig config) : base(config) { Info.Type = PlayerType.Remote; }
 	}
 
 	/// <summary>A player the authority plays.</summary>
@@ -225,6 +238,7 @@ namespace RaldeRa.ArmelloEngine
 
 		public AIPlayer(PlayerConfig config, AIConfig aiConfig) : base(config)
 		{
+			Info.Type = PlayerType.AI;
 			AIConfig = aiConfig;
 			if (aiConfig != null)
 			{
@@ -325,6 +339,12 @@ namespace RaldeRa.ArmelloEngine
 			var player = new AIPlayer(new PlayerConfig { PlayerId = playerId, Name = "AI " + (int)playerId }, aiConfig);
 			Players.Add(player);
 			return player;
+		}
+
+		/// <summary>A human who dropped out of the match: marked as gone.</summary>
+		public void HandlePlayerLeft(Player player)
+		{
+			player.PlayerGameState = PlayerGameState.Left;
 		}
 
 		/// <summary>

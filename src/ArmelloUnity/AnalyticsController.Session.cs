@@ -31,9 +31,8 @@ namespace RaldeRa.ArmelloUnity
 			_messageRegister.Add<App.Message.AppQuit>(SaveSession);
 		}
 
-		protected override void OnDestroy()
+		public override void DestroySingletonInstance()
 		{
-			base.OnDestroy();
 			_messageRegister.Clear();
 		}
 

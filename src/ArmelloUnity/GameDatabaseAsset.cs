@@ -57,6 +57,7 @@ namespace RaldeRa.ArmelloUnity
 			records.AddRange(Config.LoadoutItems);
 			records.AddRange(Config.GameplayModifiers);
 			records.AddRange(Config.GameplayModifierBooleanOptions);
+			records.AddRange(Config.GameplayModifierOptions);
 			foreach (EngineData record in records)
 			{
 				yield return record;

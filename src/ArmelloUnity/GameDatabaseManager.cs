@@ -45,6 +45,16 @@ namespace RaldeRa.ArmelloUnity
 			return GetAsset<CreatureAsset>(id);
 		}
 
+		public GameplayModifierAsset GetGameplayModifierAsset(GameDatabaseAssetId id)
+		{
+			return GetAsset<GameplayModifierAsset>(id);
+		}
+
+		public GameplayModifierOptionAsset GetGameplayModifierOptionAsset(GameDatabaseAssetId id)
+		{
+			return GetAsset<GameplayModifierOptionAsset>(id);
+		}
+
 		public StringTableAsset GetStringTableAsset(SupportedLanguage language)
 		{
 			return _assets.OfType<StringTableAsset>().FirstOrDefault(a => a.Language == language);

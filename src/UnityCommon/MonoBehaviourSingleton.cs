@@ -58,14 +58,9 @@ namespace RaldeRa.UnityCommon
 			}
 		}
 
-		public static void DestroySingletonInstance()
+		/// <summary>Called when the single instance is destroyed, to undo InitSingletonInstance.</summary>
+		public virtual void DestroySingletonInstance()
 		{
-			if (_instance != null)
-			{
-				T instance = _instance;
-				_instance = null;
-				DestroyImmediate(instance.gameObject);
-			}
 		}
 
 		public virtual void InitSingletonInstance()
@@ -101,6 +96,7 @@ namespace RaldeRa.UnityCommon
 			if (_instance == this)
 			{
 				_instance = null;
+				DestroySingletonInstance();
 			}
 		}
 	}

@@ -114,6 +114,12 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
+	/// <summary>The mouse cursor; only whether it shows is kept.</summary>
+	public static class Cursor
+	{
+		public static bool visible { get; set; } = true;
+	}
+
 	public static class Screen
 	{
 		public static int width { get; set; } = 1920;
