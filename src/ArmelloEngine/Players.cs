@@ -38,7 +38,8 @@ namespace RaldeRa.ArmelloEngine
 	{
 		[JsonProperty] public PlayerId Id;
 		[JsonProperty] public string Name;
-		[JsonProperty] public NetworkPlayerId NetworkPlayerId;
+		/// <summary>Not saved: a loaded game gets its players' network ids from the match it is continued in.</summary>
+		public NetworkPlayerId NetworkPlayerId;
 		[JsonProperty] public PlayerType Type;
 	}
 
@@ -47,6 +48,14 @@ namespace RaldeRa.ArmelloEngine
 	public class PreGameConfig
 	{
 		[JsonProperty] public GameDatabaseAssetId ChosenHeroAssetId;
+		[JsonProperty] public GameDatabaseAssetId BadgeAssetId;
+		/// <summary>The skin the player last chose for each hero, by hero asset id.</summary>
+		[JsonProperty] public Dictionary<string, int> PreferredSkinIndices = new Dictionary<string, int>();
+
+		public void SetPreferredSkinIndices(Dictionary<string, int> indices)
+		{
+			PreferredSkinIndices = new Dictionary<string, int>(indices);
+		}
 	}
 
 	/// <summary>How the match went for a player.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using RaldeRa.ArmelloEngine;
 using UnityEngine;
@@ -26,9 +27,14 @@ namespace RaldeRa.ArmelloUnity
 
         public void FillInDefaultAIPlayers()
         {
-            for (PlayerId id = GetNextAvailablePlayerId(); id != PlayerId.Invalid; id = GetNextAvailablePlayerId())
+            // Each AI plays a hero no player has chosen, with that hero's AI.
+            var aiConfigs = new Queue<AIConfig>(EngineDataManager.Instance.GetAll<AIConfig>().Where(c => !Game.Instance.Players.Any(p => p.PreGameConfig.ChosenHeroAssetId == c.HeroAssetId)));
+            for (PlayerId id = GetNextAvailablePlayerId(); id != PlayerId.Invalid && aiConfigs.Count > 0; id = GetNextAvailablePlayerId())
             {
-                Game.Instance.PlayerManager.InitAIPlayer(id, null);
+                AIConfig config = aiConfigs.Dequeue();
+                AIPlayer player = Game.Instance.PlayerManager.InitAIPlayer(id, config);
+                player.PreGameConfig.ChosenHeroAssetId = config.HeroAssetId;
+                player.PlayerGameState = PlayerGameState.PreGameReady;
             }
         }
 

@@ -31,6 +31,11 @@ namespace RaldeRa.ArmelloUnity
             Player player = Game.Instance.LocalPlayer;
             player.PlayerGameState = state;
             Message.PlayerChangedGameState.Send(player, LogTag.Game);
+
+            if (Game.Instance.HumanPlayers.All(p => p.PlayerGameState == PlayerGameState.PreGameReady))
+            {
+                LaunchGame();
+            }
         }
 
         public void SendPlayerReady()

@@ -19,3 +19,8 @@ namespace RaldeRa.UnityCommon.Matchmaking
 namespace UnityEngine.UI
 {
 }
+
+// The AI's namespace, imported by MetaGame: nothing in it is used.
+namespace RaldeRa.ArmelloUnity.Ai
+{
+}
