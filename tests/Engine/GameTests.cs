@@ -53,6 +53,21 @@ namespace Tests.Rules
 			Assert.False(game.CombatCardBurningEnabled || game.PerilCardBurningEnabled);
 			Assert.Equal(new[] { ExploreOutcomeType.Peril }, game.ExploreManager.DisallowedOutcomes);
 			Assert.Equal(4, game.DeckManager.AllDecks.Sum(d => d.Count));
+
+			var acts = new List<PrologueAct>();
+			var register = new MessageRegister();
+			Game.Message.StartPrologue.Register(register, acts.Add);
+			Game.Message.EndPrologue.Register(register, acts.Add);
+			game.StartPrologue();
+			Assert.Equal(GameState.Play, game.State);
+			Assert.Equal(2, game.PlayerPrestigeRanking.Count);
+			game.Start();
+			Assert.Same(game.LocalPlayer, game.TurnManager.Current);
+			Assert.Equal(PhaseType.Day, game.TurnManager.CurrentPhase);
+			game.EndPrologue();
+			register.Clear();
+			Assert.Equal(GameState.End, game.State);
+			Assert.Equal(new[] { PrologueAct.Act1, PrologueAct.Act1 }, acts);
 		}
 	
 		[Fact]

@@ -104,5 +104,24 @@ namespace Tests.Rules
 			Assert.Same(remote, game.TurnManager.Current);
 			Assert.Equal(TurnState.PreparingTurn, remote.TurnState);
 		}
+	
+		[Fact]
+		public void EventsWaitInOrderWhileAViewHoldsTheGameStart()
+		{
+			Game game = Games.Create(GameMode.Singleplayer, PlayerType.AI);
+			SimpleTransaction held = null;
+			var register = new MessageRegister();
+			Game.Message.Start.Register(register, transaction => { held = transaction; transaction.Accept(); });
+			game.Start();
+			register.Clear();
+			NetworkGameEvent<NetworkGameEvents.SetPlayerTurnPriority, PlayerId, int>.SendAsAuthority(PlayerId.Player1, 5);
+			Assert.Equal(0, game.LocalPlayer.TurnPriority);
+			Assert.Null(game.TurnManager.Current);
+
+			held.Complete();
+			Assert.Equal(5, game.LocalPlayer.TurnPriority);
+			Assert.Same(game.LocalPlayer, game.TurnManager.Current);
+			Assert.Equal(new ITurnTaker[] { game.AIPlayers.Single(), game.LocalPlayer }, game.TurnManager.TurnTakerOrderList);
+		}
 	}
 }
