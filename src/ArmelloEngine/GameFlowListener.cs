@@ -15,6 +15,7 @@ namespace RaldeRa.ArmelloEngine
 		public static void Register(MessageRegister register)
 		{
 			TurnManager.Message.PrepareToChangePhase.Register(register, (phase, transaction) => transaction.AcceptAndComplete());
+			TurnManager.Message.ActivateNewTurnTaker.Register(register, (turnTaker, transaction) => transaction.AcceptAndComplete());
 			Game.Message.SpawnNightSpiritStone.Register(register, (stoneCircle, transaction) => stoneCircle.SpawnSpiritStone(null, transaction));
 			Game.Message.NetworkLaunchDice.Register(register, OnNetworkLaunchDice);
 			Creature.Message.MoveStart.Register(register, (creature, moveType, transaction) => transaction.AcceptAndComplete());
