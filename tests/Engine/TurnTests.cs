@@ -21,6 +21,8 @@ namespace Tests.Rules
 			var started = new List<ITurnTaker>();
 			var register = new MessageRegister();
 			TurnManager.Message.TurnTakerStartTurn.Register(register, started.Add);
+			var clock = new List<CircadianPeriod>();
+			TurnManager.Message.CircadianPeriodChanged.Register(register, clock.Add);
 			Player local = game.LocalPlayer, ai = game.AIPlayers.Single();
 			TurnManager turns = game.TurnManager;
 
@@ -36,7 +38,7 @@ namespace Tests.Rules
 
 			EndTurn(local);
 			Assert.Equal(PhaseType.Night, turns.CurrentPhase);
-			Assert.Equal(CircadianPeriod.EightPm, turns.CircadianPeriod);
+			Assert.Equal(new[] { CircadianPeriod.TenAm, CircadianPeriod.TwoPm, CircadianPeriod.EightPm }, clock);
 			Assert.Equal(new ITurnTaker[] { local, ai, game.King }, turns.TurnTakerOrderList);
 			Assert.Same(local, turns.Current);
 			Assert.Equal(TurnState.OffTurn, ai.TurnState);
@@ -46,6 +48,7 @@ namespace Tests.Rules
 			Assert.False(game.TileManager.TilesByType[TileType.StoneCircle].Any(t => t.StoneCircleHasSpiritStone()));
 			EndTurn(local);
 			Assert.Equal(new ITurnTaker[] { local, ai, local, ai, game.King, local }, started);
+			Assert.Equal(new[] { CircadianPeriod.Midnight, CircadianPeriod.FourAm, CircadianPeriod.SixAm }, clock.Skip(3));
 			Assert.Single(game.TileManager.TilesByType[TileType.StoneCircle], t => t.StoneCircleHasSpiritStone());
 			Assert.Equal(PhaseType.Day, turns.CurrentPhase);
 			Assert.Equal(2, game.TurnIndex);
