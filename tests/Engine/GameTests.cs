@@ -29,8 +29,8 @@ namespace Tests.Rules
 			Assert.Equal(5, game.TurnManager.TurnTakers.Count);
 			Assert.True(game.CombatCardBurningEnabled && game.PerilCardBurningEnabled);
 
-			game = Games.Create(GameMode.Multiplayer, PlayerType.Remote, PlayerType.AI);
-			Assert.True(game.IsMultiplayer && game.IsAuthority && game.IsMasterClient);
+			game = Games.Create(GameMode.CustomMultiplayer, PlayerType.Remote, PlayerType.AI);
+			Assert.True(game.IsMultiplayer && game.ProgressionBlocked && game.IsAuthority && game.IsMasterClient);
 			Assert.Equal(new[] { 0, 1, 2 }, game.Players.Select(p => p.TurnPriority));
 			Assert.IsType<RemotePlayer>(game.PlayerManager.GetPlayer(PlayerId.Player2));
 			Assert.Equal(3, game.Heroes.Count);
