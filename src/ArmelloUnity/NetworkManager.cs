@@ -1,10 +1,12 @@
 using RaldeRa.UnityCommon;
+using UnityEngine;
 
 namespace RaldeRa.ArmelloUnity
 {
 	/// <summary>
 	/// The network services of the game: the Photon matchmaking with its keep-alive on this object,
-	/// and the messaging over its room. Photon's callbacks go to this object.
+	/// the messaging over its room, and the multiplayer controller that drives matchmaking. Photon's
+	/// callbacks go to this object.
 	/// </summary>
 	public class NetworkManager : MonoBehaviourSingleton<NetworkManager>
 	{
@@ -21,6 +23,8 @@ namespace RaldeRa.ArmelloUnity
 
 		public NetworkMessaging Messaging { get; private set; }
 
+		public MultiplayerController MultiplayerController { get; private set; }
+
 		public DLCService DLC { get; private set; }
 
 		/// <summary>Only clients with the same version string meet; debug matchmaking is kept apart.</summary>
@@ -35,6 +39,12 @@ namespace RaldeRa.ArmelloUnity
 			gameObject.AddComponent<NetworkServiceKeepAlive>();
 			Messaging = new NetworkMessaging(Matchmaking);
 			DLC = new DLCService();
+			// On an object of its own: Photon's callbacks by name to this object must not reach the
+			// controller's handlers of the same names, which the matchmaking's events call.
+			var controllerObject = new GameObject("MultiplayerController");
+			controllerObject.transform.SetParent(transform, false);
+			MultiplayerController = controllerObject.AddComponent<MultiplayerController>();
+			MultiplayerController.Initialize();
 		}
 	}
 }

@@ -85,6 +85,55 @@ namespace Tests.Network
 			return string.Format("open={0} public={1} max={2} version={3} ai={4}", r.IsOpen, r.IsPublic, r.MaxPlayers, r.Version, string.Join(",", r.GetProperty<int[]>("QueuedAIPlayers", new int[0])));
 		}
 
+		public static MultiplayerController Controller { get { return NetworkManager.Instance.MultiplayerController; } }
+
+		/// <summary>Starts matchmaking as the program does; what the controller reports is added to Events.</summary>
+		public static void Start(bool debug, bool createRoom, int seed)
+		{
+			Events.Clear();
+			UnityEngine.Random.seed = seed;
+			if (_recorded != Matchmaking)
+			{
+				_recorded = Matchmaking;
+				MultiplayerController.Message.DisconnectingWithError.Add(e => Events.Add("Error " + e));
+				MultiplayerController.Message.MasterClientSwitched.Add(p => Events.Add("MasterClientSwitched " + p.IsLocal));
+				MultiplayerController.Message.PlayerLeft.Add(p => Events.Add("PlayerLeft"));
+				MultiplayerController.Message.RoomPublicChanged.Add(p => Events.Add("RoomPublicChanged " + p));
+				MultiplayerController.Message.TimeoutChanged.Add(t => Events.Add("TimeoutChanged " + t));
+			}
+			NetworkMatchmaking.IsDebug = debug;
+			Controller.StartMatchmaking(createRoom);
+		}
+
+		public static string State() { return Controller.StateMachine.CurrentState.GetType().Name; }
+		public static bool InRoom() { return State() == "InRoomState"; }
+		public static string RoomCode() { return Controller.GetPrivateRoomCode(); }
+
+		public static void Do(string action, string arg)
+		{
+			MultiplayerController c = Controller;
+			switch (action)
+			{
+				case "JoinRoom": c.JoinRoom(arg, MultiplayerController.JoinAs.Friend); break;
+				case "JoinRoomCode": c.JoinRoomCode(arg, MultiplayerController.JoinAs.Friend); break;
+				case "JoinOrCreate": c.JoinOrCreatePrivateRoom(arg); break;
+				case "CreatePrivate": c.CreatePrivateRoom(arg); break;
+				case "EnterPublic": c.EnterPublic(); break;
+				case "LeavePublic": c.LeavePublic(); break;
+				case "Jerk": c.SetJerkTimer(); break;
+				case "JoinLobby": c.JoinLobby(); break;
+				case "Stop": c.StopMatchmaking(); break;
+				case "Ready": Matchmaking.Player.IsReady = true; break;
+			}
+		}
+
+		/// <summary>The room, and the queue as the controller keeps it: ready flags and friend groups.</summary>
+		public static string DescribeMatch()
+		{
+			return string.Format("{0} public={1}/{2} master={3} queue={4}", RoomName(), Controller.IsPublic, Matchmaking.Room.IsPublic, IsMaster(),
+				string.Join(",", PreGameQueue.Instance.Players.Select(p => (p.IsReady ? "ready " : "") + p.FriendGroup)));
+		}
+
 		public static void Frames(int count) { Scene.Frames(count); }
 		public static void SetTimeScale(float scale) { UnityEngine.Time.timeScale = scale; }
 
