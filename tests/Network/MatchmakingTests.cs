@@ -25,7 +25,7 @@ namespace Tests.Network
 			new Server().GameServer.Dispose();
 			Scene.Start();
 			Peer.Start(false, false, 1);
-			Server.Run(() => Peer.Has("Error " + StringTable.Strings.MP_MSG_CONNECT_FAIL) && Peer.State() == "DisconnectedState");
+			Server.Run(() => Peer.Says("Error " + StringTable.Strings.MP_MSG_CONNECT_FAIL) && Peer.State() == "DisconnectedState");
 
 			using (var server = new Server())
 			{
@@ -33,7 +33,7 @@ namespace Tests.Network
 				Server.Run(() => Peer.State() == "ConnectState" && Peer.IsConnected());
 				Assert.Equal(System.Environment.UserName, Peer.Matchmaking.Player.Name);
 				server.GameServer.Dispose();
-				Server.Run(() => Peer.Has("Error " + StringTable.Strings.MP_MSG_DISCONNECTED) && Peer.State() == "DisconnectedState");
+				Server.Run(() => Peer.Says("Error " + StringTable.Strings.MP_MSG_DISCONNECTED) && Peer.State() == "DisconnectedState");
 			}
 		}
 
@@ -73,7 +73,7 @@ namespace Tests.Network
 					Server.Run(() => Peer.InRoom() && Peer.RoomName() == "Friends" && Peer.NumPlayers() == 2, other);
 
 					Peer.Do("JoinRoom", "Code_0000");
-					Server.Run(() => Peer.Has("Error " + StringTable.Strings.MP_MSG_ROOM_JOIN_FAIL) && Peer.State() == "DisconnectedState", other);
+					Server.Run(() => Peer.Says("Error " + StringTable.Strings.MP_MSG_ROOM_JOIN_FAIL) && Peer.State() == "DisconnectedState", other);
 				}
 			}
 		}
@@ -122,11 +122,11 @@ namespace Tests.Network
 				other.Call("Do", "EnterPublic", null);
 				Server.Run(() => Peer.DescribeMatch().Contains("public=True/True"), other);
 				other.Call("Do", "LeavePublic", null);
-				Server.Run(() => Peer.DescribeMatch().Contains("public=False/False") && Peer.Has("RoomPublicChanged False"), other);
+				Server.Run(() => Peer.DescribeMatch().Contains("public=False/False") && Peer.Says("RoomPublicChanged False"), other);
 
 				Peer.Do("Jerk", null);
 				Peer.Do("EnterPublic", null);
-				Assert.True(Peer.Has("Error " + StringTable.Strings.MP_MSG_JERK));
+				Assert.True(Peer.Says("Error " + StringTable.Strings.MP_MSG_JERK));
 				Assert.Equal("DisconnectedState", Peer.State());
 				Assert.True(Peer.Controller.JerkPenaltyTimeRemaining > 50);
 
@@ -148,7 +148,7 @@ namespace Tests.Network
 				Server.Run(() => (string)other.Call("DescribeMatch") == room + " public=False/False master=True queue=" + room + ",ready " + room, other);
 
 				other.Call("Do", "Stop", null);
-				Server.Run(() => Peer.Has("MasterClientSwitched True") && Peer.Has("PlayerLeft"), other);
+				Server.Run(() => Peer.Says("MasterClientSwitched True") && Peer.Says("PlayerLeft"), other);
 				Assert.Equal(room + " public=False/False master=True queue=ready " + room, Peer.DescribeMatch());
 			}
 		}
@@ -163,9 +163,9 @@ namespace Tests.Network
 				using (Instance other = TwoInOneRoom())
 				{
 					other.Call("SetTimeScale", 4f);
-					Server.Run(() => Peer.Has("TimeoutChanged True"));
+					Server.Run(() => Peer.Says("TimeoutChanged True"));
 					Assert.True(Peer.Controller.IsTimedOut);
-					Server.Run(() => Peer.Has("TimeoutChanged False"), other);
+					Server.Run(() => Peer.Says("TimeoutChanged False"), other);
 				}
 			}
 			finally

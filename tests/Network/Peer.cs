@@ -87,24 +87,29 @@ namespace Tests.Network
 
 		public static MultiplayerController Controller { get { return NetworkManager.Instance.MultiplayerController; } }
 
-		/// <summary>Starts matchmaking as the program does; what the controller reports is added to Events.</summary>
+		/// <summary>What the controller reported since matchmaking was last started here.</summary>
+		public static readonly List<string> Said = new List<string>();
+		static bool _listening;
+
+		/// <summary>Starts matchmaking as the program does, with Random seeded.</summary>
 		public static void Start(bool debug, bool createRoom, int seed)
 		{
-			Events.Clear();
+			Said.Clear();
 			UnityEngine.Random.seed = seed;
-			if (_recorded != Matchmaking)
+			if (!_listening)
 			{
-				_recorded = Matchmaking;
-				MultiplayerController.Message.DisconnectingWithError.Add(e => Events.Add("Error " + e));
-				MultiplayerController.Message.MasterClientSwitched.Add(p => Events.Add("MasterClientSwitched " + p.IsLocal));
-				MultiplayerController.Message.PlayerLeft.Add(p => Events.Add("PlayerLeft"));
-				MultiplayerController.Message.RoomPublicChanged.Add(p => Events.Add("RoomPublicChanged " + p));
-				MultiplayerController.Message.TimeoutChanged.Add(t => Events.Add("TimeoutChanged " + t));
+				_listening = true;
+				MultiplayerController.Message.DisconnectingWithError.Add(e => Said.Add("Error " + e));
+				MultiplayerController.Message.MasterClientSwitched.Add(p => Said.Add("MasterClientSwitched " + p.IsLocal));
+				MultiplayerController.Message.PlayerLeft.Add(p => Said.Add("PlayerLeft"));
+				MultiplayerController.Message.RoomPublicChanged.Add(p => Said.Add("RoomPublicChanged " + p));
+				MultiplayerController.Message.TimeoutChanged.Add(t => Said.Add("TimeoutChanged " + t));
 			}
 			NetworkMatchmaking.IsDebug = debug;
 			Controller.StartMatchmaking(createRoom);
 		}
 
+		public static bool Says(string message) { return Said.Contains(message); }
 		public static string State() { return Controller.StateMachine.CurrentState.GetType().Name; }
 		public static bool InRoom() { return State() == "InRoomState"; }
 		public static string RoomCode() { return Controller.GetPrivateRoomCode(); }
