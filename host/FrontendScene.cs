@@ -8,6 +8,8 @@ namespace Host
 	{
 		public static void Build()
 		{
+			new GameObject("FrontendManager").AddComponent<FrontendManager>();
+
 			var background = new GameObject("Background Camera");
 			background.SetActive(false);
 			background.AddComponent<Camera>();

@@ -14,6 +14,9 @@ namespace Host
 	{
 		public const string FirstScene = "Splash Screen";
 
+		/// <summary>Set by --singleplayer: a single-player game starts when the front end first loads.</summary>
+		public static bool StartSinglePlayer;
+
 		public static void RegisterScenes()
 		{
 			Engine.RegisterScene(FirstScene, () =>
@@ -26,7 +29,15 @@ namespace Host
 				new GameObject("SplashScreen").AddComponent<SplashScreen>();
 			});
 			Engine.RegisterScene("QuitScene", () => { });
-			Engine.RegisterScene("Frontend", FrontendScene.Build);
+			Engine.RegisterScene("Frontend", () =>
+			{
+				FrontendScene.Build();
+				if (StartSinglePlayer)
+				{
+					StartSinglePlayer = false;
+					MetaGame.Instance.StartSinglePlayerGameOnLoad = true;
+				}
+			});
 
 			// The news feed's server is the stand-in on this machine.
 			WWW.Hosts["newsfeed.example"] = Environment.GetEnvironmentVariable("NEWSFEED_ADDRESS") ?? "127.0.0.1:8089";
@@ -41,6 +52,7 @@ namespace Host
 				frames = int.Parse(args[index + 1]);
 			}
 
+			StartSinglePlayer = Array.IndexOf(args, "--singleplayer") >= 0;
 			RegisterScenes();
 			Engine.LoadScene(FirstScene);
 			float frameTime = 1f / Application.targetFrameRate;

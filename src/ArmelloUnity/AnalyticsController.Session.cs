@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
+using RaldeRa.ArmelloEngine;
 using RaldeRa.Common;
 using RaldeRa.UnityCommon;
 using UnityEngine;
@@ -8,13 +9,15 @@ using UnityEngine;
 namespace RaldeRa.ArmelloUnity
 {
 	/// <summary>
-	/// Times the session by activity and counts its games; when the app quits the session is saved
-	/// as events to Analytics.json in the persistent data folder.
+	/// Times the session by activity (menus until a game launches, then the kind of game), the time
+	/// in the public queue, and counts the games started, resumed, abandoned, won and lost. When
+	/// the app quits the session is saved as events to Analytics.json in the persistent data folder.
 	/// </summary>
 	public partial class AnalyticsController
 	{
 		private ActiveSessionData _session;
 		private MessageRegister _messageRegister;
+		private bool _inPublicQueue;
 
 		public static string SavePath { get { return Path.Combine(Application.persistentDataPath, "Analytics.json"); } }
 
@@ -29,6 +32,68 @@ namespace RaldeRa.ArmelloUnity
 			_session.Init();
 			_messageRegister = new MessageRegister();
 			_messageRegister.Add<App.Message.AppQuit>(SaveSession);
+			_messageRegister.Add<PlayerSetup.Message.LaunchGame>(OnLaunchGame);
+			_messageRegister.Add<MetaGame.Message.DestroyGame>(OnDestroyGame);
+			_messageRegister.Add<Game.Message.End>(OnGameEnd);
+		}
+
+		private void Update()
+		{
+			MultiplayerController controller = NetworkManager.Instance.MultiplayerController;
+			bool inPublicQueue = controller.IsMatchmaking && controller.IsPublic;
+			if (inPublicQueue != _inPublicQueue)
+			{
+				_inPublicQueue = inPublicQueue;
+				if (inPublicQueue)
+				{
+					_session.JoinPublicQueue();
+				}
+				else
+				{
+					_session.LeavePublicQueue();
+				}
+			}
+		}
+
+		private void OnLaunchGame()
+		{
+			if (Game.Instance.LoadState == GameLoadState.Fresh)
+			{
+				_session.GamesStarted++;
+			}
+			else
+			{
+				_session.GamesResumed++;
+			}
+			if (MetaGame.Instance.IsSinglePlayer)
+			{
+				_session.ChangeSessionTimerType(SessionDurationType.Singleplayer);
+			}
+			else
+			{
+				_session.ChangeSessionTimerType(NetworkManager.Instance.MultiplayerController.IsPublic ? SessionDurationType.PublicMultiplayer : SessionDurationType.PrivateMultiplayer);
+			}
+		}
+
+		private void OnDestroyGame()
+		{
+			if (Game.HasInstance && Game.Instance.State == GameState.Play)
+			{
+				_session.GamesAbandoned++;
+			}
+			_session.ChangeSessionTimerType(SessionDurationType.Menus);
+		}
+
+		private void OnGameEnd()
+		{
+			if (Game.Instance.Winner == Game.Instance.LocalPlayer)
+			{
+				_session.GamesWon++;
+			}
+			else
+			{
+				_session.GamesLost++;
+			}
 		}
 
 		public override void DestroySingletonInstance()

@@ -182,10 +182,10 @@ namespace RaldeRa.ArmelloUnity
 		{
 			// If a Gameplay Modifier is set to activated and prevents progression, and the option isn't default, we mark the game as custom
 
-			foreach (KeyValuePair<GameplayModifierAsset, GameplayModifierOptionAsset> gameplayModifierPair in ActiveGameplayModifiers)
+			// Every type's modifiers count, not only this setup's, since each setup sets the flag.
+			foreach (GameplayModifierAsset gameplayModifier in MetaGame.Instance.GetActiveGameplayModifiers())
 			{
-				GameplayModifierAsset gameplayModifier = gameplayModifierPair.Key;
-				GameplayModifierOptionAsset selected = gameplayModifierPair.Value;
+				GameplayModifierOptionAsset selected = MetaGame.Instance.GetSelectedGameplayModifier(gameplayModifier);
 
 				// The default is looked up for multiplayer unless the meta game is single player,
 				// so the same selection can count as default in one mode and custom in the other.

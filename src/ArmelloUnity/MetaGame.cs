@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using RaldeRa.Common;
 using RaldeRa.UnityCommon;
-using RaldeRa.UnityCommon.StringTable;
+using Strings = RaldeRa.UnityCommon.StringTable.Strings;
 using RaldeRa.ArmelloEngine;
 using RaldeRa.ArmelloUnity.Ai;
 using RaldeRa.Serialization;

@@ -1,0 +1,134 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using RaldeRa.ArmelloEngine;
+using RaldeRa.ArmelloUnity;
+using RaldeRa.Common;
+using RaldeRa.Serialization;
+using RaldeRa.UnityCommon;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Frontend
+{
+	public class MetaGameTests
+	{
+		static GameplayModifierAsset Modifier(string id) { return GameDatabaseManager.Instance.GetGameplayModifierAsset(GameDatabaseAssetId.FromString(id)); }
+		static GameplayModifierOptionAsset Option(string id) { return GameDatabaseManager.Instance.GetGameplayModifierOptionAsset(GameDatabaseAssetId.FromString(id)); }
+
+		internal static FrontendManager Frontend()
+		{
+			Scene.Start();
+			Object.FindObjectOfType<SplashScreen>().ForceSkip();
+			for (int i = 0; i < 10 && Application.loadedLevelName != "Frontend"; i++) Scene.Frames(1);
+			Scene.Frames(1);
+			return FrontendManager.Instance;
+		}
+
+		[Fact]
+		public void LaunchArgumentStartsASinglePlayerGameWithAIPlayersAndSavedOptions()
+		{
+			Scene.Start();
+			OptionsController.Instance.SetGameplayOption(Modifier("ModifierQuickAITurns"), Option("QuickAITurnsOn"));
+			Host.Program.StartSinglePlayer = true;
+			Frontend();
+			Game game = Game.Instance;
+			Assert.Equal(GameMode.Singleplayer, game.GameMode);
+			Assert.Equal(new[] { PlayerType.Local, PlayerType.AI, PlayerType.AI, PlayerType.AI }, game.Players.Select(p => p.Info.Type));
+			Assert.True(game.IsMasterClient && game.IsAuthority && game.QuickAITurnsEnabled);
+			Assert.Equal(PlayerGameState.PreGameSetup, game.LocalPlayer.PlayerGameState);
+			Assert.False(MetaGame.Instance.StartSinglePlayerGameOnLoad);
+		}
+
+		[Fact]
+		public void OptionChangedInTheMenuIsSavedAndReachesTheNextGame()
+		{
+			FrontendManager frontend = Frontend();
+			OptionsController.Instance.SetGameplayOption(Modifier("ModifierQuickAITurns"), Option("QuickAITurnsOff"));
+			frontend.StateMachine.GetState<GameplayOptionsState>().Context = GameplayModifierMenuContext.Frontend;
+			frontend.StateMachine.ChangeState<GameplayOptionsState>();
+			GameplayModifierUIEntry entry = frontend.StateMachine.GetState<GameplayOptionsState>().Entries.Single();
+			Assert.Same(Option("QuickAITurnsOff"), entry.GetSelectedOptionAsset());
+			entry.SelectOption(Option("QuickAITurnsOn"));
+			UINavigationPanel.Instance.OnInputAction("Select");
+			Assert.True(frontend.StateMachine.IsCurrentState<MainMenuState>());
+			MetaGame.Instance.StartSingleplayerGame();
+			Assert.True(Game.Instance.QuickAITurnsEnabled);
+		}
+
+		[Fact]
+		public void CustomGameKeepsTheHouseRulesChosenInTheLobby()
+		{
+			FrontendManager frontend = Frontend();
+			SaveGame.Instance.SetBool(SaveGameCategory.Tutorial, "HOUSE_RULES_MESSAGE_VIEWED", false);
+			var rules = frontend.StateMachine.GetState<HouseRulesState>();
+			rules.Context = GameplayModifierMenuContext.CustomGameLobby;
+			frontend.StateMachine.ChangeState<HouseRulesState>();
+			Assert.Equal(StringTable.Strings.OPTIONS_HOUSE_RULES_FIRST_TIME_WARNING, frontend.Prompt.Text);
+			frontend.Prompt.Answer(true);
+			rules.Entries.Single(e => e.GameplayModifier == Modifier("HouseRuleNoProgress")).SelectOption(Option("HouseRuleNoProgressOn"));
+			UINavigationPanel.Instance.OnInputAction("Select");
+			Assert.Equal(GameMode.CustomSingleplayer, Game.Instance.GameMode);
+			Assert.Same(Option("HouseRuleNoProgressOn").GameplayModifierOptionData, Game.Instance.ActiveGameplayModifiers[Modifier("HouseRuleNoProgress").Data]);
+			Assert.False(Game.Instance.QuickAITurnsEnabled);
+		}
+
+		[Fact]
+		public void PrologueActIsReadyAtOnceAndLaunchesTheGameLoadingScene()
+		{
+			Frontend();
+			MetaGame.Instance.StartPrologueGame(PrologueAct.Act1);
+			Assert.True(Game.Instance.IsPrologue);
+			Assert.Single(Game.Instance.Players);
+			for (int i = 0; i < 5 && Application.loadedLevelName != "Game Loading"; i++) Scene.Frames(1);
+			Assert.Equal("Game Loading", Application.loadedLevelName);
+			Assert.False(FrontendManager.HasInstance);
+		}
+
+		[Fact]
+		public void SavedSinglePlayerGameIsContinued()
+		{
+			Frontend();
+			MetaGame.Instance.StartSingleplayerGame();
+			Game.Instance.LocalPlayer.Info.Name = "Old name";
+			MetaGame.Instance.Savegame.Save();
+			Assert.True(MetaGame.Instance.Savegame.Load());
+			Assert.Equal(GameLoadState.Loaded, Game.Instance.LoadState);
+			MetaGame.Instance.ContinueSingleplayerGame();
+			Assert.Equal(4, Game.Instance.Players.Count);
+			Assert.Equal(NetworkManager.Instance.MultiplayerController.GetPlayerName(), Game.Instance.LocalPlayer.Info.Name);
+			Assert.True(Game.Instance.IsMasterClient);
+		}
+
+		[Fact]
+		public void LeavingASinglePlayerGameAsksFirstThenDestroysIt()
+		{
+			FrontendManager frontend = Frontend();
+			MetaGame.Instance.StartSingleplayerGame();
+			bool left = false;
+			MetaGame.Instance.ShowPromptLeaveMultiplayer(() => { left = true; MetaGame.Instance.DestroyGame(); });
+			Assert.Equal(StringTable.Strings.UI_ASK_LEAVE_GAME, frontend.Prompt.Text);
+			Assert.True(Game.HasInstance);
+			frontend.Prompt.Answer(true);
+			Assert.True(left);
+			Assert.False(Game.HasInstance);
+			Assert.False(File.Exists(MetaSavegame.SavePath));
+		}
+
+		[Fact]
+		public void SessionTimesAndGameCountsAreSavedAsEventsOnQuit()
+		{
+			Frontend();
+			MetaGame.Instance.StartPrologueGame(PrologueAct.Act1);
+			Scene.Frames(3, 20);
+			MetaGame.Instance.DestroyGame();
+			IMessage<App.Message.AppQuit>.Send();
+			JObject saved = JObject.Parse(File.ReadAllText(AnalyticsController.SavePath));
+			var events = saved["EventNames"].Select(n => (string)n).Zip(saved["EventValues"].Select(v => (float)v)).ToDictionary(p => p.First, p => p.Second);
+			Assert.Equal(1, events["Session:Games:Started"]);
+			Assert.Equal(0, events["Session:Games:Abandoned"]);
+			Assert.InRange(events["Session:Session Time:Singleplayer"], 0.04f, 10f);
+			Assert.Equal(events["Session:Session Time:Menus"] + events["Session:Session Time:Singleplayer"], events["Session:Session Time:Total Session Time"], 3);
+		}
+	}
+}
