@@ -21,6 +21,8 @@ namespace Tests.Rules
 			var started = new List<ITurnTaker>();
 			var register = new MessageRegister();
 			TurnManager.Message.TurnTakerStartTurn.Register(register, started.Add);
+			var clock = new List<CircadianPeriod>();
+			TurnManager.Message.CircadianPeriodChanged.Register(register, clock.Add);
 			Player local = game.LocalPlayer, ai = game.AIPlayers.Single();
 			TurnManager turns = game.TurnManager;
 
@@ -36,7 +38,7 @@ namespace Tests.Rules
 
 			EndTurn(local);
 			Assert.Equal(PhaseType.Night, turns.CurrentPhase);
-			Assert.Equal(CircadianPeriod.EightPm, turns.CircadianPeriod);
+			Assert.Equal(new[] { CircadianPeriod.TenAm, CircadianPeriod.TwoPm, CircadianPeriod.EightPm }, clock);
 			Assert.Equal(new ITurnTaker[] { local, ai, game.King }, turns.TurnTakerOrderList);
 			Assert.Same(local, turns.Current);
 			Assert.Equal(TurnState.OffTurn, ai.TurnState);
@@ -46,6 +48,7 @@ namespace Tests.Rules
 			Assert.False(game.TileManager.TilesByType[TileType.StoneCircle].Any(t => t.StoneCircleHasSpiritStone()));
 			EndTurn(local);
 			Assert.Equal(new ITurnTaker[] { local, ai, local, ai, game.King, local }, started);
+			Assert.Equal(new[] { CircadianPeriod.Midnight, CircadianPeriod.FourAm, CircadianPeriod.SixAm }, clock.Skip(3));
 			Assert.Single(game.TileManager.TilesByType[TileType.StoneCircle], t => t.StoneCircleHasSpiritStone());
 			Assert.Equal(PhaseType.Day, turns.CurrentPhase);
 			Assert.Equal(2, game.TurnIndex);
@@ -103,6 +106,25 @@ namespace Tests.Rules
 			Assert.True(game.IsMasterClient);
 			Assert.Same(remote, game.TurnManager.Current);
 			Assert.Equal(TurnState.PreparingTurn, remote.TurnState);
+		}
+	
+		[Fact]
+		public void EventsWaitInOrderWhileAViewHoldsTheGameStart()
+		{
+			Game game = Games.Create(GameMode.Singleplayer, PlayerType.AI);
+			SimpleTransaction held = null;
+			var register = new MessageRegister();
+			Game.Message.Start.Register(register, transaction => { held = transaction; transaction.Accept(); });
+			game.Start();
+			register.Clear();
+			NetworkGameEvent<NetworkGameEvents.SetPlayerTurnPriority, PlayerId, int>.SendAsAuthority(PlayerId.Player1, 5);
+			Assert.Equal(0, game.LocalPlayer.TurnPriority);
+			Assert.Null(game.TurnManager.Current);
+
+			held.Complete();
+			Assert.Equal(5, game.LocalPlayer.TurnPriority);
+			Assert.Same(game.LocalPlayer, game.TurnManager.Current);
+			Assert.Equal(new ITurnTaker[] { game.AIPlayers.Single(), game.LocalPlayer }, game.TurnManager.TurnTakerOrderList);
 		}
 	}
 }
