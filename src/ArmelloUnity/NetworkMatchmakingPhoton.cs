@@ -242,7 +242,7 @@ namespace RaldeRa.ArmelloUnity
 			var code = (short)codeAndMsg[0];
 			if (code == ErrorCode.GameIdAlreadyExists)
 			{
-				Trace("OnPhotonJoinRoomFailed: Room name already exists");
+				Trace("OnPhotonCreateRoomFailed: Room name already exists");
 				OnCreateRoomFailed(NetworkErrorCode.RoomNameAlreadyExists);
 			}
 			else

@@ -94,8 +94,15 @@ namespace Tests.Network
 		/// <summary>Starts matchmaking as the program does, with Random seeded.</summary>
 		public static void Start(bool debug, bool createRoom, int seed)
 		{
-			Said.Clear();
 			UnityEngine.Random.seed = seed;
+			ListenToController();
+			NetworkMatchmaking.IsDebug = debug;
+			Controller.StartMatchmaking(createRoom);
+		}
+
+		public static void ListenToController()
+		{
+			Said.Clear();
 			if (!_listening)
 			{
 				_listening = true;
@@ -105,11 +112,10 @@ namespace Tests.Network
 				MultiplayerController.Message.RoomPublicChanged.Add(p => Said.Add("RoomPublicChanged " + p));
 				MultiplayerController.Message.TimeoutChanged.Add(t => Said.Add("TimeoutChanged " + t));
 			}
-			NetworkMatchmaking.IsDebug = debug;
-			Controller.StartMatchmaking(createRoom);
 		}
 
 		public static bool Says(string message) { return Said.Contains(message); }
+		public static string Prompt() { return FrontendManager.Instance.Prompt.Text; }
 		public static string State() { return Controller.StateMachine.CurrentState.GetType().Name; }
 		public static bool InRoom() { return State() == "InRoomState"; }
 		public static string RoomCode() { return Controller.GetPrivateRoomCode(); }
@@ -129,6 +135,8 @@ namespace Tests.Network
 				case "JoinLobby": c.JoinLobby(); break;
 				case "Stop": c.StopMatchmaking(); break;
 				case "Ready": Matchmaking.Player.IsReady = true; break;
+				case "InviteFriends": c.InviteFriends(); break;
+				case "JoinRoomInvite": MetaGame.Instance.JoinRoomInvite(arg); break;
 			}
 		}
 

@@ -1,4 +1,5 @@
 using RaldeRa.ArmelloUnity;
+using RaldeRa.UnityCommon;
 using Steamworks;
 using Xunit;
 
@@ -47,6 +48,33 @@ namespace Tests.Network
 			Assert.True(room.HasProperty(NetworkRoomSteam.PropertyVersion));
 			Assert.Equal("\"Code_4321\"", room.GetLobbyData()["name"]);
 			Assert.Equal(5, room.GetLobbyData().Count);
+		}
+
+		[Fact]
+		public void InvitingFriendsWhereInvitesAreUnsupportedShowsTheErrorAndStaysInTheRoom()
+		{
+			using (new Server())
+			{
+				Scene.Start();
+				Peer.Start(false, true, 1);
+				Server.Run(Peer.InRoom);
+				Peer.Do("InviteFriends", null);
+				Assert.Equal("InRoomState", Peer.State());
+				Assert.Equal(StringTable.Strings.MP_MSG_PS4_MATCHMAKING_ERROR, Peer.Prompt());
+			}
+		}
+
+		[Fact]
+		public void JoiningFromAnInviteWhereInvitesAreUnsupportedDisconnectsWithTheJoinError()
+		{
+			using (new Server())
+			{
+				Scene.Start();
+				Peer.ListenToController();
+				Peer.Do("JoinRoomInvite", "Code_1234");
+				Server.Run(() => Peer.Says("Error " + StringTable.Strings.MP_MSG_ROOM_JOIN_FAIL) && Peer.State() == "DisconnectedState");
+				Assert.Null(Peer.RoomName());
+			}
 		}
 	}
 }
