@@ -1,3 +1,4 @@
+using RaldeRa.ArmelloUnity;
 using RaldeRa.UnityCommon;
 using Xunit;
 
@@ -43,9 +44,10 @@ namespace Tests.Network
 			using (new Server())
 			using (Instance other = TwoInPrivateRooms(7, 7))
 			{
-				Assert.Matches("^[0-9]{4}$", Peer.RoomCode());
-				Assert.Matches("^[0-9]{4}$", (string)other.Call("RoomCode"));
-				Assert.NotEqual(other.Call("RoomCode"), Peer.RoomCode());
+				// Both drew the same first code; this one drew again after the clash.
+				UnityEngine.Random.seed = 7;
+				Assert.Equal("Code_" + other.Call("RoomCode"), CreatePrivateRoomState.GetRandomRoomNameWithCode());
+				Assert.Equal("Code_" + Peer.RoomCode(), CreatePrivateRoomState.GetRandomRoomNameWithCode());
 				Server.Run(() => Peer.DescribeMatch() == "Code_" + Peer.RoomCode() + " public=False/False master=True queue=Code_" + Peer.RoomCode());
 				Assert.Equal("open=True public=False max=4 version=dev ai=", Peer.DescribeRoom());
 
@@ -55,7 +57,7 @@ namespace Tests.Network
 		}
 
 		[Fact]
-		public void JoinsTheDebugRoomANamedRoomARoomByCodeOrReportsAMissingRoom()
+		public void JoinsTheDebugRoomOrANamedRoomOrReportsAMissingRoom()
 		{
 			using (new Server())
 			{
