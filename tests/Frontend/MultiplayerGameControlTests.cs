@@ -43,6 +43,20 @@ namespace Tests.Frontend
 		}
 
 		[Fact]
+		public void FailedInviteJoinShowsItsErrorOnceAndGoesBackToTheMainMenu()
+		{
+			using (new Server())
+			{
+				FrontendManager frontend = MetaGameTests.Frontend();
+				MetaGame.Instance.JoinRoomInvite("invite-1");
+				Assert.True(frontend.StateMachine.IsCurrentState<MultiplayerQueueState>());
+				Server.Run(() => frontend.Prompt.IsShown);
+				Assert.Equal(RaldeRa.UnityCommon.StringTable.Strings.MP_MSG_ROOM_JOIN_FAIL, frontend.Prompt.Text);
+				Assert.True(frontend.StateMachine.IsCurrentState<MainMenuState>());
+			}
+		}
+
+		[Fact]
 		public void OnlyTheMasterSendsOptionChangesAndEveryMemberReceivesThem()
 		{
 			using (new Server())
