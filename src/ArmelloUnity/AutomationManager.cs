@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using RaldeRa.UnityCommon;
 
@@ -14,8 +15,22 @@ namespace RaldeRa.ArmelloUnity
 			gameObject.AddComponent<MultiplayerAutomation>();
 		}
 
+		/// <summary>
+		/// Starts a scripted flow from the launch arguments: "--private-room NAME" joins or creates
+		/// that room, "--multiplayer" opens the queue.
+		/// </summary>
 		public void Start()
 		{
+			string[] args = Environment.GetCommandLineArgs();
+			int room = Array.IndexOf(args, "--private-room");
+			if (room >= 0 && room + 1 < args.Length)
+			{
+				StartCoroutine(GetComponent<MultiplayerAutomation>().StartPrivateRoom(args[room + 1]));
+			}
+			else if (Array.IndexOf(args, "--multiplayer") >= 0)
+			{
+				StartCoroutine(GetComponent<MultiplayerAutomation>().StartMPFromLaunch());
+			}
 		}
 	}
 }

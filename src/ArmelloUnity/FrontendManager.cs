@@ -33,9 +33,15 @@ namespace RaldeRa.ArmelloUnity
 			houseRules.WarningLabel = new GameObject("HouseRulesWarning").AddComponent<UILabel>();
 			houseRules.WarningLabel.transform.SetParent(transform, false);
 			StateMachine.AddState(houseRules);
+			StateMachine.AddState(gameObject.AddComponent<ChooseHeroState>());
 
 			MultiplayerShowEye(ShouldShowMultiplayerEye);
-			if (ShowMultiplayerQueueStateOnLoad)
+			if (ShowHeroSelectStateOnLoad)
+			{
+				ShowHeroSelectStateOnLoad = false;
+				StateMachine.ChangeState<ChooseHeroState>();
+			}
+			else if (ShowMultiplayerQueueStateOnLoad)
 			{
 				ShowMultiplayerQueueStateOnLoad = false;
 				MultiplayerShowQueue();
@@ -66,6 +72,7 @@ namespace RaldeRa.ArmelloUnity
 
 		public void SingleplayerStartGame()
 		{
+			StateMachine.ChangeState<ChooseHeroState>();
 		}
 
 		public void SingleplayerContinueGame()
@@ -89,6 +96,7 @@ namespace RaldeRa.ArmelloUnity
 
 		public void MultiplayerMatchmakingComplete()
 		{
+			StateMachine.ChangeState<ChooseHeroState>();
 		}
 
 		public void MultiplayerShowEye(bool showEye)

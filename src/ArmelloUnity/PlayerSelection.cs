@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RaldeRa.ArmelloEngine;
+using RaldeRa.Serialization;
 using UnityEngine;
 
 namespace RaldeRa.ArmelloUnity
@@ -12,7 +13,47 @@ namespace RaldeRa.ArmelloUnity
     /// </summary>
     public class PlayerSelection : MonoBehaviour
     {
+        private class NetworkMessages
+        {
+            public class HeroChosen : NetworkMessage<HeroChosen, PlayerId, GameDatabaseAssetId> { }
+        }
+
         public bool IsPlayerSelectionLocked { get; set; }
+
+        private void Awake()
+        {
+            NetworkMessages.HeroChosen.Add(OnHeroChosen);
+        }
+
+        /// <summary>
+        /// The hero a player is shown first: of the heroes no AI plays, the one at the player's
+        /// place among the humans, so that players who keep it never take the same hero.
+        /// </summary>
+        public GameDatabaseAssetId GetDefaultHero(Player player)
+        {
+            List<GameDatabaseAssetId> free = EngineDataManager.Instance.GetAll<HeroConfig>().Select(h => h.AssetId)
+                .Where(id => !Game.Instance.AIPlayers.Any(p => p.PreGameConfig.ChosenHeroAssetId == id)).ToList();
+            return free[Game.Instance.HumanPlayers.OrderBy(p => p.Info.Id).ToList().IndexOf(player) % free.Count];
+        }
+
+        /// <summary>A player's hero choice, made here and sent to the other players of a match.</summary>
+        public void ChooseHero(Player player, GameDatabaseAssetId heroAssetId)
+        {
+            OnHeroChosen(player.Info.Id, heroAssetId);
+            if (Game.Instance.IsMultiplayer)
+            {
+                NetworkMessages.HeroChosen.SendToOthers(player.Info.Id, heroAssetId);
+            }
+        }
+
+        private void OnHeroChosen(PlayerId playerId, GameDatabaseAssetId heroAssetId)
+        {
+            Player player = Game.HasInstance ? Game.Instance.PlayerManager.GetPlayer(playerId) : null;
+            if (player != null)
+            {
+                player.PreGameConfig.ChosenHeroAssetId = heroAssetId;
+            }
+        }
 
         public void BeginMatch()
         {
@@ -38,9 +79,13 @@ namespace RaldeRa.ArmelloUnity
             }
         }
 
-        /// <summary>Players who have not chosen when time runs out keep what they have.</summary>
+        /// <summary>Players who have not chosen when time runs out get the hero they were shown.</summary>
         public void ForcePlayerSelection()
         {
+            foreach (Player player in Game.Instance.HumanPlayers.Where(p => p.PreGameConfig.ChosenHeroAssetId == GameDatabaseAssetId.Invalid).ToList())
+            {
+                ChooseHero(player, GetDefaultHero(player));
+            }
         }
 
         public void MakeAISelections()

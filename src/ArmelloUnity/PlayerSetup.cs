@@ -17,6 +17,16 @@ namespace RaldeRa.ArmelloUnity
             public class PlayerChangedGameState : IMessage<PlayerChangedGameState, Player> { }
         }
 
+        private class NetworkMessages
+        {
+            public class PlayerGameStateChanged : NetworkMessage<PlayerGameStateChanged, PlayerId, PlayerGameState> { }
+        }
+
+        private void Awake()
+        {
+            NetworkMessages.PlayerGameStateChanged.Add(OnPlayerGameStateChanged);
+        }
+
         /// <summary>Every player of a new match starts in setup.</summary>
         public void BeginMatch()
         {
@@ -29,12 +39,26 @@ namespace RaldeRa.ArmelloUnity
         public void SetPlayerGameState(PlayerGameState state, bool isNetworked)
         {
             Player player = Game.Instance.LocalPlayer;
-            player.PlayerGameState = state;
-            Message.PlayerChangedGameState.Send(player, LogTag.Game);
+            OnPlayerGameStateChanged(player.Info.Id, state);
+            if (isNetworked && Game.Instance.IsMultiplayer)
+            {
+                NetworkMessages.PlayerGameStateChanged.SendToOthers(player.Info.Id, state);
+            }
 
-            if (Game.Instance.HumanPlayers.All(p => p.PlayerGameState == PlayerGameState.PreGameReady))
+            // A match is launched by the matchmaking once its master has seen every player ready.
+            if (!Game.Instance.IsMultiplayer && Game.Instance.HumanPlayers.All(p => p.PlayerGameState == PlayerGameState.PreGameReady))
             {
                 LaunchGame();
+            }
+        }
+
+        private void OnPlayerGameStateChanged(PlayerId playerId, PlayerGameState state)
+        {
+            Player player = Game.HasInstance ? Game.Instance.PlayerManager.GetPlayer(playerId) : null;
+            if (player != null)
+            {
+                player.PlayerGameState = state;
+                Message.PlayerChangedGameState.Send(player, LogTag.Game);
             }
         }
 

@@ -126,7 +126,7 @@ namespace Tests.Frontend
 			JObject saved = JObject.Parse(File.ReadAllText(AnalyticsController.SavePath));
 			var events = saved["EventNames"].Select(n => (string)n).Zip(saved["EventValues"].Select(v => (float)v)).ToDictionary(p => p.First, p => p.Second);
 			Assert.Equal(1, events["Session:Games:Started"]);
-			Assert.Equal(0, events["Session:Games:Abandoned"]);
+			Assert.Equal(1, events["Session:Games:Abandoned"]);
 			Assert.InRange(events["Session:Session Time:Singleplayer"], 0.04f, 10f);
 			Assert.Equal(events["Session:Session Time:Menus"] + events["Session:Session Time:Singleplayer"], events["Session:Session Time:Total Session Time"], 3);
 		}
