@@ -3,6 +3,7 @@ namespace RaldeRa.ArmelloUnity
     /// <summary>The canned lines of the lobby chat; each name is its string table key.</summary>
     public enum ChatMessage
     {
+        MP_CHAT_GREETING,
     }
 
     public static class ChatMessageCenter

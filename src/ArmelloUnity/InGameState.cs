@@ -81,15 +81,16 @@ namespace RaldeRa.ArmelloUnity
         private void OnMasterPlayerSwitched(NetworkPlayer oldMaster, NetworkPlayer newMaster)
         {
             Log.Trace(LogTag.NetworkGame, "The old masterclient left, we have a new masterclient: {0}", newMaster);
-            // The lookup result is used without a null check.
-            Player player = MetaGame.Instance.PlayerSetup.FindHumanPlayerById(newMaster.Id);
-            IMessage<Message.MasterClientSwitched, string, PlayerId>.Send(player.Info.Name, player.Info.Id, LogTag.NetworkGame);
-            // The game instance may not exist yet or may already be gone; only the notification is
-            // sent then.
-            if (Game.HasInstance)
+            // The switch is skipped, like a departure, if the new master is not a human in the player setup.
+            Player player = Game.HasInstance ? MetaGame.Instance.PlayerSetup.FindHumanPlayerById(newMaster.Id) : null;
+            if (player == null)
             {
-                Game.Instance.SetMasterClientPlayerId(player.Info.Id, false);
+                return;
             }
+            IMessage<Message.MasterClientSwitched, string, PlayerId>.Send(player.Info.Name, player.Info.Id, LogTag.NetworkGame);
+            // The authority goes with the master client when the old master held it.
+            Player oldMasterPlayer = MetaGame.Instance.PlayerSetup.FindHumanPlayerById(oldMaster.Id);
+            Game.Instance.SetMasterClientPlayerId(player.Info.Id, oldMasterPlayer != null && Game.Instance.AuthorityPlayerId == oldMasterPlayer.Info.Id);
         }
 
         #endregion

@@ -191,6 +191,7 @@ namespace RaldeRa.ArmelloUnity
         {
             // A new countdown message replaces any countdown already running.
             StopCountdown();
+            StopAllCoroutines();
             StartCoroutine(CountdownCoroutine(time));
         }
 

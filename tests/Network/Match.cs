@@ -1,0 +1,50 @@
+using System.Linq;
+using RaldeRa.ArmelloEngine;
+using RaldeRa.ArmelloUnity;
+using UnityEngine;
+
+namespace Tests.Network
+{
+	/// <summary>A room's way into a game as a test drives it, in this instance or through Instance.Call.</summary>
+	public static class Match
+	{
+		/// <summary>Runs the scripted private-room launch, as the launch argument does.</summary>
+		public static void Automate(string room)
+		{
+			var automation = AutomationManager.Instance.GetComponent<MultiplayerAutomation>();
+			automation.StartCoroutine(automation.StartPrivateRoom(room));
+		}
+
+		public static void Do(string action)
+		{
+			MatchmakingPlayers players = Peer.Controller.Players;
+			switch (action)
+			{
+				case "RecruitAI": players.RecruitAI(); break;
+				case "DismissAI": players.DismissAI(); break;
+				case "Kick": players.KickAllUnreadyPlayers(); break;
+				case "Unready": Peer.Matchmaking.Player.IsReady = false; break;
+				case "Chat": Peer.Controller.Chat.RPCMatchmakingChatMessage(ChatMessage.MP_CHAT_GREETING); break;
+				case "Confirm": FrontendManager.Instance.StateMachine.GetState<ChooseHeroState>().OnConfirmButtonPressed(); break;
+			}
+		}
+
+		/// <summary>The matchmaking state, the front end's state and the scene.</summary>
+		public static string Where()
+		{
+			string frontend = FrontendManager.HasInstance ? FrontendManager.Instance.StateMachine.CurrentState.GetType().Name : "-";
+			return Peer.State() + " " + frontend + " " + Application.loadedLevelName;
+		}
+
+		public static bool IsPlaying() { return Game.HasInstance && Game.Instance.State == GameState.Play; }
+
+		/// <summary>The game as this peer sees it: whose turn, the players with their heroes and places, the tiles.</summary>
+		public static string DescribeGame()
+		{
+			Game game = Game.Instance;
+			return string.Format("master={0} authority={1} players={2} tiles={3}", game.MasterClientPlayerId, game.AuthorityPlayerId,
+				string.Join(",", game.Players.OrderBy(p => p.Info.Id).Select(p => p.Info.Name + ":" + p.Hero.AssetIdString + "@" + p.Hero.MapPos)),
+				string.Join("", game.TileManager.AllTiles.Select(t => (int)t.Type)));
+		}
+	}
+}
