@@ -12,9 +12,11 @@ namespace RaldeRa.ArmelloUnity
 	/// </summary>
 	public class NetworkGameEventMessage : NetworkMessage<NetworkGameEventMessage, string, int, string>
 	{
+		/// <summary>Started for each match; a second start changes nothing.</summary>
 		public static void Register()
 		{
 			NetworkGameEvent.Transmit = Transmit;
+			Remove(OnReceived);
 			Add(OnReceived);
 		}
 

@@ -38,7 +38,6 @@ namespace RaldeRa.ArmelloUnity
 			Matchmaking = gameObject.AddComponent<NetworkMatchmakingPhoton>();
 			gameObject.AddComponent<NetworkServiceKeepAlive>();
 			Messaging = new NetworkMessaging(Matchmaking);
-			NetworkGameEventMessage.Register();
 			DLC = new DLCService();
 			// On an object of its own: Photon's callbacks by name to this object must not reach the
 			// controller's handlers of the same names, which the matchmaking's events call.

@@ -30,6 +30,8 @@ namespace RaldeRa.ArmelloUnity
         /// <summary>Every player of a new match starts in setup.</summary>
         public void BeginMatch()
         {
+            // The match's game events, which its authority sends, go to its other players.
+            NetworkGameEventMessage.Register();
             foreach (Player player in Game.Instance.Players)
             {
                 player.PlayerGameState = PlayerGameState.PreGameSetup;

@@ -25,8 +25,26 @@ namespace Tests.Network
 				case "Kick": players.KickAllUnreadyPlayers(); break;
 				case "Unready": Peer.Matchmaking.Player.IsReady = false; break;
 				case "Chat": Peer.Controller.Chat.RPCMatchmakingChatMessage(ChatMessage.MP_CHAT_GREETING); break;
-				case "Confirm": FrontendManager.Instance.StateMachine.GetState<ChooseHeroState>().OnConfirmButtonPressed(); break;
+				case "Timer":
+					Game.Instance.ActiveGameplayModifiers[new GameplayModifierEngineData()] = new GameplayModifierTimersEngineData { HeroSelectTimer = { Duration = 1 } };
+					Peer.Controller.StateMachine.GetState<InPlayerSelectionState>().SendPlayerSetupCountdown();
+					break;
+				case "Launch":
+					var automation = AutomationManager.Instance.GetComponent<MultiplayerAutomation>();
+					automation.StartCoroutine(automation.StartMPFromLaunch());
+					break;
 			}
+		}
+
+		public static string LastChatLine()
+		{
+			MatchmakingChatItem item = Peer.Controller.Chat.MatchmakingChatBacklog.Last();
+			return item.Sender + ": " + item.Message;
+		}
+
+		public static string Queue()
+		{
+			return string.Format("full={0} {1}", Peer.Controller.IsRoomFull, string.Join(",", PreGameQueue.Instance.Players.Select(p => p.GetType().Name.Replace("Queued", "").Replace("Player", "") + (p.IsReady ? " ready" : ""))));
 		}
 
 		/// <summary>The matchmaking state, the front end's state and the scene.</summary>

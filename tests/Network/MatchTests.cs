@@ -29,5 +29,34 @@ namespace Tests.Network
 				}
 			}
 		}
+	
+		[Fact]
+		public void ChatLineReachesEveryMemberOfTheRoom()
+		{
+			using (new Server())
+			using (Instance other = MatchmakingTests.TwoInOneRoom())
+			{
+				Other(other, "Do", "Chat");
+				string line = Peer.Matchmaking.Player.Name + ": " + Peer.Matchmaking.Player.Name + " says hello";
+				Server.Run(() => Match.LastChatLine() == line && (string)Other(other, "LastChatLine") == line, other);
+			}
+		}
+
+		[Fact]
+		public void QueueFillsWithAIKeepsReadyFlagsDismissesTheAIAndKicksTheUnready()
+		{
+			using (new Server())
+			using (Instance other = MatchmakingTests.TwoInOneRoom())
+			{
+				Assert.Equal("full=False Local,Remote", Match.Queue());
+				Other(other, "Do", "RecruitAI");
+				other.Call("Do", "Ready", null);
+				Server.Run(() => Match.Queue() == "full=True Local,Remote ready,AI ready,AI ready", other);
+				Other(other, "Do", "DismissAI");
+				Server.Run(() => Match.Queue() == "full=False Local,Remote ready", other);
+				Other(other, "Do", "Kick");
+				Server.Run(() => (int)other.Call("NumPlayers") == 1, other);
+			}
+		}
 	}
 }
