@@ -24,7 +24,8 @@ namespace RaldeRa.ArmelloUnity
 		{
 			if (Game.Instance.IsMultiplayer)
 			{
-				string args = JArray.FromObject(networkGameEvent.Args, Game.CreateJsonSerializer()).ToString(Formatting.None);
+				JsonSerializer serializer = Game.CreateJsonSerializer();
+				string args = new JArray(networkGameEvent.Args.Select(a => a == null ? JValue.CreateNull() : JToken.FromObject(a, serializer))).ToString(Formatting.None);
 				SendToOthers(networkGameEvent.Name, networkGameEvent.Index, args);
 			}
 		}

@@ -23,7 +23,9 @@ namespace Tests.Network
 				case "RecruitAI": players.RecruitAI(); break;
 				case "DismissAI": players.DismissAI(); break;
 				case "Kick": players.KickAllUnreadyPlayers(); break;
+				case "Ready": Peer.Matchmaking.Player.IsReady = true; break;
 				case "Unready": Peer.Matchmaking.Player.IsReady = false; break;
+				case "Leave": Peer.Controller.StopMatchmaking(); break;
 				case "Chat": Peer.Controller.Chat.RPCMatchmakingChatMessage(ChatMessage.MP_CHAT_GREETING); break;
 				case "Timer":
 					Game.Instance.ActiveGameplayModifiers[new GameplayModifierEngineData()] = new GameplayModifierTimersEngineData { HeroSelectTimer = { Duration = 1 } };
@@ -55,6 +57,8 @@ namespace Tests.Network
 		}
 
 		public static bool IsPlaying() { return Game.HasInstance && Game.Instance.State == GameState.Play; }
+		public static bool IsMasterAndAuthority() { return Game.Instance.IsMasterClient && Game.Instance.IsAuthority; }
+		public static bool IsMasterAndNotAuthority() { return Peer.IsMaster() && !Game.Instance.IsAuthority; }
 
 		/// <summary>The game as this peer sees it: whose turn, the players with their heroes and places, the tiles.</summary>
 		public static string DescribeGame()

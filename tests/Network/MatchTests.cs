@@ -1,44 +1,72 @@
 using RaldeRa.ArmelloEngine;
-using RaldeRa.ArmelloUnity;
 using Xunit;
 
 namespace Tests.Network
 {
-	/// <summary>From a full room to a running game, with two instances of the started program.</summary>
+	/// <summary>
+	/// From a full room to a running game, with two instances of the started program, each of its
+	/// own so that nothing of an earlier test's program takes part.
+	/// </summary>
 	public class MatchTests
 	{
-		static object Other(Instance other, string method, params object[] args) { return other.Call(typeof(Match), method, args); }
+		const string Selection = "InPlayerSelectionState ChooseHeroState Frontend";
+
+		static object M(Instance i, string method, params object[] args) { return i.Call(typeof(Match), method, args); }
+		static bool All(Instance a, Instance b, string method, object value) { return Equals(M(a, method), value) && Equals(M(b, method), value); }
+
+		/// <summary>Two programs, the second joined to the first's private room by its code.</summary>
+		static void InOneRoom(Instance a, Instance b)
+		{
+			a.Call("Start", false, true, 1);
+			Server.Run(() => (bool)a.Call("InRoom"), a);
+			b.Call("Start", false, true, 2);
+			Server.Run(() => (bool)b.Call("InRoom"), a, b);
+			b.Call("Do", "JoinRoomCode", (string)a.Call("RoomCode"));
+			Server.Run(() => (bool)b.Call("InRoom") && Equals(b.Call("RoomName"), a.Call("RoomName")) && (int)b.Call("NumPlayers") == 2, a, b);
+		}
+
+		/// <summary>The room filled with AI by its master and everyone ready: the countdown runs out into hero selection.</summary>
+		static void InHeroSelection(Instance a, Instance b)
+		{
+			InOneRoom(a, b);
+			M(a, "Do", "RecruitAI");
+			M(a, "Do", "Ready");
+			M(b, "Do", "Ready");
+			Server.Run(() => All(a, b, "Where", Selection), a, b);
+		}
 
 		[Fact]
-		public void ScriptedPrivateRoomLaunchesMeetChooseHeroesAndPlayTheSameGame()
+		public void ScriptedPrivateRoomLaunchesPlayTheSameGameAndTheHostsDepartureHandsOverMasterAndAuthority()
 		{
 			using (new Server())
+			using (var a = new Instance())
+			using (var b = new Instance())
 			{
-				Scene.Start();
-				using (var other = new Instance())
-				{
-					Other(other, "Automate", "Friends");
-					Server.Run(() => (bool)other.Call("InRoom"), other);
-					Match.Automate("Friends");
-					Server.Run(() => Peer.InRoom() && Peer.NumPlayers() == 2, other);
-					Other(other, "Do", "RecruitAI");
-					Server.Run(() => Peer.State() == "InPlayerSelectionState", other);
-					Server.Run(() => Match.IsPlaying() && (bool)Other(other, "IsPlaying"), other);
-					Assert.Equal("InGameState - Game Loading", Match.Where());
-					Assert.Equal(Other(other, "DescribeGame"), Match.DescribeGame());
-				}
+				M(a, "Automate", "Friends");
+				Server.Run(() => (bool)a.Call("InRoom"), a);
+				M(b, "Automate", "Friends");
+				Server.Run(() => (bool)b.Call("InRoom") && (int)b.Call("NumPlayers") == 2, a, b);
+				M(a, "Do", "RecruitAI");
+				Server.Run(() => All(a, b, "IsPlaying", true), a, b);
+				Assert.Equal("InGameState - Game Loading", M(a, "Where"));
+				Assert.Equal(M(a, "DescribeGame"), M(b, "DescribeGame"));
+
+				M(a, "Do", "Leave");
+				Server.Run(() => (bool)M(b, "IsMasterAndAuthority"), b);
 			}
 		}
-	
+
 		[Fact]
 		public void ChatLineReachesEveryMemberOfTheRoom()
 		{
 			using (new Server())
-			using (Instance other = MatchmakingTests.TwoInOneRoom())
+			using (var a = new Instance())
+			using (var b = new Instance())
 			{
-				Other(other, "Do", "Chat");
-				string line = Peer.Matchmaking.Player.Name + ": " + Peer.Matchmaking.Player.Name + " says hello";
-				Server.Run(() => Match.LastChatLine() == line && (string)Other(other, "LastChatLine") == line, other);
+				InOneRoom(a, b);
+				M(b, "Do", "Chat");
+				string name = System.Environment.UserName;
+				Server.Run(() => All(a, b, "LastChatLine", name + ": " + name + " says hello"), a, b);
 			}
 		}
 
@@ -46,16 +74,79 @@ namespace Tests.Network
 		public void QueueFillsWithAIKeepsReadyFlagsDismissesTheAIAndKicksTheUnready()
 		{
 			using (new Server())
-			using (Instance other = MatchmakingTests.TwoInOneRoom())
+			using (var a = new Instance())
+			using (var b = new Instance())
 			{
-				Assert.Equal("full=False Local,Remote", Match.Queue());
-				Other(other, "Do", "RecruitAI");
-				other.Call("Do", "Ready", null);
-				Server.Run(() => Match.Queue() == "full=True Local,Remote ready,AI ready,AI ready", other);
-				Other(other, "Do", "DismissAI");
-				Server.Run(() => Match.Queue() == "full=False Local,Remote ready", other);
-				Other(other, "Do", "Kick");
-				Server.Run(() => (int)other.Call("NumPlayers") == 1, other);
+				InOneRoom(a, b);
+				Assert.Equal("full=False Local,Remote", M(b, "Queue"));
+				M(a, "Do", "RecruitAI");
+				M(a, "Do", "Ready");
+				Server.Run(() => Equals(M(b, "Queue"), "full=True Local,Remote ready,AI ready,AI ready"), a, b);
+				M(a, "Do", "DismissAI");
+				Server.Run(() => Equals(M(b, "Queue"), "full=False Local,Remote ready"), a, b);
+				M(a, "Do", "Kick");
+				Server.Run(() => (int)a.Call("NumPlayers") == 1, a, b);
+			}
+		}
+
+		[Fact]
+		public void CountdownOfAFullReadyRoomCancelsWhenAPlayerUnreadiesAndLaunchesHeroSelectionWhenItRunsOut()
+		{
+			using (new Server())
+			using (var a = new Instance())
+			using (var b = new Instance())
+			{
+				InOneRoom(a, b);
+				M(a, "Do", "RecruitAI");
+				M(a, "Do", "Ready");
+				M(b, "Do", "Ready");
+				Server.Run(() => Equals(a.Call("State"), "CountdownState") && Equals(b.Call("State"), "CountdownState"), a, b);
+				M(b, "Do", "Unready");
+				Server.Run(() => (bool)a.Call("InRoom") && (bool)b.Call("InRoom"), a, b);
+				M(a, "Do", "Ready");
+				M(b, "Do", "Ready");
+				Server.Run(() => All(a, b, "Where", Selection), a, b);
+			}
+		}
+
+		[Fact]
+		public void HeroSelectTimerForcesTheMissingChoiceAndLaunchesTheSameGameOnEveryPeer()
+		{
+			using (new Server())
+			using (var a = new Instance())
+			using (var b = new Instance())
+			{
+				InHeroSelection(a, b);
+				M(b, "Do", "Confirm");
+				M(a, "Do", "Timer");
+				Server.Run(() => All(a, b, "IsPlaying", true), a, b);
+				Assert.Equal(M(a, "DescribeGame"), M(b, "DescribeGame"));
+			}
+		}
+
+		[Fact]
+		public void APlayerDroppingOutOfHeroSelectionReturnsTheOthersToTheRoom()
+		{
+			using (new Server())
+			using (var a = new Instance())
+			using (var b = new Instance())
+			{
+				InHeroSelection(a, b);
+				M(a, "Do", "Leave");
+				Server.Run(() => Equals(M(b, "Where"), "InRoomState MultiplayerQueueState Frontend"), a, b);
+				Assert.False((bool)M(b, "IsPlaying"));
+			}
+		}
+
+		[Fact]
+		public void LaunchIntoMultiplayerOpensTheQueueInARoomOfOnesOwn()
+		{
+			using (new Server())
+			using (var a = new Instance())
+			{
+				M(a, "Do", "Launch");
+				Server.Run(() => Equals(M(a, "Where"), "InRoomState MultiplayerQueueState Frontend"), a);
+				Assert.StartsWith("Code_", (string)a.Call("RoomName"));
 			}
 		}
 	}

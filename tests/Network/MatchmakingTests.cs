@@ -107,7 +107,7 @@ namespace Tests.Network
 			}
 		}
 
-		internal static Instance TwoInOneRoom()
+		static Instance TwoInOneRoom()
 		{
 			Instance other = TwoInPrivateRooms(1, 2);
 			Peer.Do("JoinRoomCode", (string)other.Call("RoomCode"));
