@@ -10,6 +10,7 @@ namespace Tests.UnityCommon
 	{
 		class LevelWatcher : MonoBehaviour
 		{
+			public float Value { get; set; }
 			public static List<string> Loaded = new List<string>();
 			void OnLevelWasLoaded(int level) { Loaded.Add(Application.loadedLevelName); }
 		}
@@ -32,11 +33,17 @@ namespace Tests.UnityCommon
 			new GameObject("watcher").AddComponent<LevelWatcher>();
 			Object.DontDestroyOnLoad(Object.FindObjectOfType<LevelWatcher>());
 			LevelWatcher.Loaded.Clear();
+			var watcher = Object.FindObjectOfType<LevelWatcher>();
+			Go.to(watcher, 1f, new GoTweenConfig().floatProp("Value", 1f));
 			App.Instance.LoadLevel("Target");
 			Scene.Frames(4);
 			Assert.Equal(new[] { "QuitScene", "Target" }, LevelWatcher.Loaded);
 			Assert.Null(GameObject.Find("Bootstrap [Splash Screen]"));
 			Assert.True(App.HasInstance);
+			// The level load killed the tween, so the value stays where it was.
+			float value = watcher.Value;
+			Scene.Frames(2, 20);
+			Assert.Equal(value, watcher.Value);
 		}
 	}
 }
