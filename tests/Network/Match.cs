@@ -27,15 +27,19 @@ namespace Tests.Network
 				case "Unready": Peer.Matchmaking.Player.IsReady = false; break;
 				case "Leave": Peer.Controller.StopMatchmaking(); break;
 				case "Chat": Peer.Controller.Chat.RPCMatchmakingChatMessage(ChatMessage.MP_CHAT_GREETING); break;
-				case "Timer":
-					Game.Instance.ActiveGameplayModifiers[new GameplayModifierEngineData()] = new GameplayModifierTimersEngineData { HeroSelectTimer = { Duration = 1 } };
-					Peer.Controller.StateMachine.GetState<InPlayerSelectionState>().SendPlayerSetupCountdown();
-					break;
 				case "Launch":
 					var automation = AutomationManager.Instance.GetComponent<MultiplayerAutomation>();
 					automation.StartCoroutine(automation.StartMPFromLaunch());
 					break;
 			}
+		}
+
+		/// <summary>The master sets a hero-select timer of the given seconds and sends its countdown.</summary>
+		public static void Timer(int seconds)
+		{
+			Game.Instance.ActiveGameplayModifiers.Clear();
+			Game.Instance.ActiveGameplayModifiers[new GameplayModifierEngineData()] = new GameplayModifierTimersEngineData { HeroSelectTimer = { Duration = seconds } };
+			Peer.Controller.StateMachine.GetState<InPlayerSelectionState>().SendPlayerSetupCountdown();
 		}
 
 		public static string LastChatLine()

@@ -110,7 +110,7 @@ namespace Tests.Network
 		}
 
 		[Fact]
-		public void HeroSelectTimerForcesTheMissingChoiceAndLaunchesTheSameGameOnEveryPeer()
+		public void RestartedHeroSelectTimerRunsOutOnceThenForcesTheMissingChoiceAndLaunchesTheSameGameOnEveryPeer()
 		{
 			using (new Server())
 			using (var a = new Instance())
@@ -118,7 +118,11 @@ namespace Tests.Network
 			{
 				InHeroSelection(a, b);
 				M(b, "Do", "Confirm");
-				M(a, "Do", "Timer");
+				M(a, "Timer", 1);
+				M(a, "Timer", 4);
+				var restarted = System.DateTime.UtcNow;
+				Server.Run(() => System.DateTime.UtcNow > restarted.AddSeconds(2), a, b);
+				Assert.Equal(Selection, M(a, "Where"));
 				Server.Run(() => All(a, b, "IsPlaying", true), a, b);
 				Assert.Equal(M(a, "DescribeGame"), M(b, "DescribeGame"));
 			}
