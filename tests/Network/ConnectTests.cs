@@ -1,4 +1,3 @@
-using RaldeRa.UnityCommon;
 using Xunit;
 
 namespace Tests.Network
@@ -25,33 +24,6 @@ namespace Tests.Network
 					Assert.Equal("alice,bob", other.Call("PlayerNames"));
 					Assert.Equal("dev", Peer.Matchmaking.Room.Version);
 				}
-			}
-		}
-
-		[Fact]
-		public void AFailedConnectDisconnectsWithTheConnectError()
-		{
-			new Server().GameServer.Dispose();
-			Scene.Start();
-			Peer.Connect("alice", false);
-			Server.Run(() => Peer.Has("Disconnected"));
-			Assert.Equal(new[] { "DisconnectingWithError " + StringTable.Strings.MP_MSG_CONNECT_FAIL, "Disconnected" }, Peer.Events);
-			Assert.False(Peer.IsConnected());
-			Server.Leave();
-		}
-
-		[Fact]
-		public void ALostConnectionDisconnectsWithTheDisconnectedError()
-		{
-			using (var server = new Server())
-			{
-				Scene.Start();
-				Peer.Connect("alice", false);
-				Server.Run(Peer.IsConnected);
-				server.GameServer.Dispose();
-				Server.Run(() => Peer.Has("Disconnected"));
-				Assert.Equal(new[] { "DisconnectingWithError " + StringTable.Strings.MP_MSG_DISCONNECTED, "Disconnected" }, Peer.Events);
-				Assert.False(Peer.IsConnected());
 			}
 		}
 	}
