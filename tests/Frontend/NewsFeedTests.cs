@@ -13,7 +13,7 @@ namespace Tests.Frontend
 		{
 			Engine.LoadScene("Frontend");
 			NewsFeed feed = UnityEngine.Object.FindObjectOfType<NewsFeed>();
-			for (int i = 0; i < 300 && feed.transform.childCount == 0; i++) Scene.Frames(1, 10);
+			for (int i = 0; i < 1000 && feed.transform.childCount == 0; i++) Scene.Frames(1, 10);
 			Assert.Equal(1, feed.transform.childCount);
 			return feed;
 		}

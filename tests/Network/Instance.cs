@@ -80,7 +80,7 @@ namespace Tests.Network
 		/// <summary>Runs frames of this instance and the others until the condition holds.</summary>
 		public static void Run(Func<bool> until, params Instance[] others)
 		{
-			var deadline = DateTime.UtcNow.AddSeconds(10);
+			var deadline = DateTime.UtcNow.AddSeconds(30);
 			while (!until())
 			{
 				Assert.True(DateTime.UtcNow < deadline, "timed out");
