@@ -9,30 +9,30 @@ namespace RaldeRa.ArmelloUnity
 {
 	/// <summary>
 	/// A matchmaking backend: connects, creates and joins rooms, keeps the room's players, and
-	/// reports what happens through its events. NetworkMatchmakingCommon raises them.
+	/// reports what happens through its events.
 	/// </summary>
 	public abstract class NetworkMatchmaking : MonoBehaviour
 	{
 		/// <summary>Set when matchmaking starts; debug matchmaking meets in the debug room.</summary>
 		public static bool IsDebug { get; set; }
 
-		public abstract event Action<NetworkErrorCode> InitializeFailed;
-		public abstract event Action<NetworkErrorCode> ConnectFailed;
-		public abstract event Action<NetworkErrorCode> CreateRoomFailed;
-		public abstract event Action<NetworkErrorCode> JoinRoomFailed;
-		public abstract event Action<NetworkErrorCode> JoinRandomRoomFailed;
-		public abstract event Action<string> DisconnectingWithError;
-		public abstract event Action Disconnected;
-		public abstract event Action CreatedRoom;
-		public abstract event Action JoinedRoom;
-		public abstract event Action LeftRoom;
-		public abstract event Action RoomPropertiesChanged;
-		public abstract event Action<NetworkPlayer> RemotePlayerConnected;
-		public abstract event Action<NetworkPlayer> RemotePlayerDisconnected;
-		public abstract event Action<NetworkPlayer, NetworkPlayer> MasterPlayerSwitched;
-		public abstract event Action<NetworkPlayer> PlayerPropertiesChanged;
-		public abstract event Action<string> FriendRequestJoinRoom;
-		public abstract event Action InviteFriendsFinished;
+		public event Action<NetworkErrorCode> InitializeFailed;
+		public event Action<NetworkErrorCode> ConnectFailed;
+		public event Action<NetworkErrorCode> CreateRoomFailed;
+		public event Action<NetworkErrorCode> JoinRoomFailed;
+		public event Action<NetworkErrorCode> JoinRandomRoomFailed;
+		public event Action<string> DisconnectingWithError;
+		public event Action Disconnected;
+		public event Action CreatedRoom;
+		public event Action JoinedRoom;
+		public event Action LeftRoom;
+		public event Action RoomPropertiesChanged;
+		public event Action<NetworkPlayer> RemotePlayerConnected;
+		public event Action<NetworkPlayer> RemotePlayerDisconnected;
+		public event Action<NetworkPlayer, NetworkPlayer> MasterPlayerSwitched;
+		public event Action<NetworkPlayer> PlayerPropertiesChanged;
+		public event Action<string> FriendRequestJoinRoom;
+		public event Action InviteFriendsFinished;
 
 		public abstract bool IsInitialized { get; }
 		public abstract bool IsConnected { get; }
@@ -66,9 +66,6 @@ namespace RaldeRa.ArmelloUnity
 		public abstract string GetPlatformBuildId();
 		public abstract string GetPlayerName();
 
-		/// <summary>Reports the error, disconnects, then reports the disconnect.</summary>
-		public abstract void DisconnectWithError(string message, params object[] args);
-
 		public NetworkPlayer FindPlayerById(NetworkPlayerId id)
 		{
 			return Players.FirstOrDefault(p => p.Id == id);
@@ -77,6 +74,91 @@ namespace RaldeRa.ArmelloUnity
 		public NetworkPlayer FindPlayerByFollowId(NetworkPlayerId followId)
 		{
 			return Players.FirstOrDefault(p => p.FollowId == followId);
+		}
+
+		/// <summary>Reports the error, disconnects, then reports the disconnect.</summary>
+		public void DisconnectWithError(string message, params object[] args)
+		{
+			string error = args.Length > 0 ? string.Format(message, args) : message;
+			Trace("DisconnectWithError: {0}", error);
+			DisconnectingWithError?.Invoke(error);
+			Disconnect();
+			Disconnected?.Invoke();
+		}
+
+		protected void Trace(string format, params object[] args)
+		{
+			Log.Trace(LogTag.Network, GetType().Name + ": " + format, args);
+		}
+
+		protected void OnInitialized()
+		{
+			Trace("Initialized");
+		}
+
+		protected void OnConnected()
+		{
+			Trace("Connected");
+		}
+
+		protected void OnConnectFailed(NetworkErrorCode error)
+		{
+			ConnectFailed?.Invoke(error);
+		}
+
+		protected void OnCreateRoomFailed(NetworkErrorCode error)
+		{
+			CreateRoomFailed?.Invoke(error);
+		}
+
+		protected void OnJoinRoomFailed(NetworkErrorCode error)
+		{
+			JoinRoomFailed?.Invoke(error);
+		}
+
+		protected void OnJoinRandomRoomFailed(NetworkErrorCode error)
+		{
+			JoinRandomRoomFailed?.Invoke(error);
+		}
+
+		protected virtual void OnCreatedRoom()
+		{
+			CreatedRoom?.Invoke();
+		}
+
+		protected virtual void OnJoinedRoom()
+		{
+			JoinedRoom?.Invoke();
+		}
+
+		protected virtual void OnLeftRoom()
+		{
+			LeftRoom?.Invoke();
+		}
+
+		protected void OnRoomPropertiesChanged()
+		{
+			RoomPropertiesChanged?.Invoke();
+		}
+
+		protected void OnRemotePlayerConnected(NetworkPlayer player)
+		{
+			RemotePlayerConnected?.Invoke(player);
+		}
+
+		protected void OnRemotePlayerDisconnected(NetworkPlayer player)
+		{
+			RemotePlayerDisconnected?.Invoke(player);
+		}
+
+		protected void OnMasterPlayerSwitched(NetworkPlayer oldMaster, NetworkPlayer newMaster)
+		{
+			MasterPlayerSwitched?.Invoke(oldMaster, newMaster);
+		}
+
+		protected void OnPlayerPropertiesChanged(NetworkPlayer player)
+		{
+			PlayerPropertiesChanged?.Invoke(player);
 		}
 
 		protected virtual void Awake()
