@@ -41,9 +41,7 @@ namespace Tests.Frontend
 		[Fact]
 		public void StagePlacesLocalAndRemoteHeroModels()
 		{
-			Game game = Tests.Rules.CardGame.Create();
-			game.PlayerManager.InitAIPlayer(PlayerId.Player3, null);
-			game.PlayerManager.InitAIPlayer(PlayerId.Player4, null);
+			Game game = Tests.Rules.Games.Create(GameMode.Singleplayer, PlayerType.AI, PlayerType.AI, PlayerType.AI);
 			Engine.LoadScene("Frontend");
 			var stage = Object.FindObjectOfType<HeroSelectCameraController>();
 			var heroes = new List<HeroAsset>(GameDatabaseManager.Instance.GetAssets<HeroAsset>());
