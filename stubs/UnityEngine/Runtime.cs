@@ -67,7 +67,13 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = 60;
 		public static bool runInBackground { get; set; }
 		public static string version { get; set; } = "1.0";
-		public static string persistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data");
+		/// <summary>The folder exists whenever the game reads it, as Unity creates it before the game runs.</summary>
+		public static string persistentDataPath
+		{
+			get { return System.IO.Directory.CreateDirectory(_persistentDataPath).FullName; }
+			set { _persistentDataPath = value; }
+		}
+		static string _persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data");
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 
 		/// <summary>The scene loads at the end of the current frame, as in Unity.</summary>
