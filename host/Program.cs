@@ -67,6 +67,7 @@ namespace Host
 					Thread.Sleep(TimeSpan.FromSeconds(left));
 				}
 			}
+			Engine.Quit();
 			return 0;
 		}
 	}

@@ -82,6 +82,12 @@ namespace UnityEngine
 			if (_pendingScene != null) LoadScene(_pendingScene);
 		}
 
+		/// <summary>Ends the run as Unity does: every live behaviour gets OnApplicationQuit.</summary>
+		public static void Quit()
+		{
+			foreach (Behaviour b in LiveBehaviours()) SendMessage(b, "OnApplicationQuit");
+		}
+
 		static void FlushDestroys()
 		{
 			foreach (Object o in _pendingDestroy.ToArray()) Destroy(o, true);

@@ -116,6 +116,26 @@ namespace Tests.Frontend
 		}
 
 		[Fact]
+		public void OnANewMachineALeftGameIsDestroyedAndTheNextOneToo()
+		{
+			string dataPath = Application.persistentDataPath;
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "new-machine-" + System.Guid.NewGuid());
+			try
+			{
+				Frontend();
+				MetaGame.Instance.StartSingleplayerGame();
+				MetaGame.Instance.DestroyGame();
+				MetaGame.Instance.StartSingleplayerGame();
+				MetaGame.Instance.DestroyGame();
+				Assert.False(Game.HasInstance);
+			}
+			finally
+			{
+				Application.persistentDataPath = dataPath;
+			}
+		}
+
+		[Fact]
 		public void SessionTimesAndGameCountsAreSavedAsEventsOnQuit()
 		{
 			Frontend();

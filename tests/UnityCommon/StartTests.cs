@@ -26,6 +26,22 @@ namespace Tests.UnityCommon
 		}
 
 		[Fact]
+		public void ProgramEndTellsTheAppItIsQuitting()
+		{
+			Engine.Reset();
+			try
+			{
+				Host.Program.Main(new[] { "--frames", "3" });
+				Assert.True(App.IsQuitting);
+			}
+			finally
+			{
+				typeof(App).GetField("_isQuitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+				PhotonHandler.AppQuits = false;
+			}
+		}
+
+		[Fact]
 		public void LoadLevelPassesThroughQuitSceneBeforeTheTarget()
 		{
 			Scene.Start();
