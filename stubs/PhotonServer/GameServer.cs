@@ -162,8 +162,9 @@ namespace PhotonServer
 					Peer kicked;
 					if (peer.Room != null && peer.Room.Master == peer.Actor && peer.Room.Actors.TryGetValue((int)op["actor"], out kicked) && kicked != peer)
 					{
+						// As Photon does, the kicked client's connection is closed.
 						Leave(kicked);
-						kicked.Send(Event("left"));
+						kicked.Client.Close();
 					}
 					break;
 				case "rpc":

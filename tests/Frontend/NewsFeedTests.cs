@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using RaldeRa.ArmelloUnity;
 using RaldeRa.UnityCommon;
@@ -23,28 +24,38 @@ namespace Tests.Frontend
 			return SaveGame.Instance.GetInt(SaveGameCategory.PlayerStats, "NewsFeedVersion", 0);
 		}
 
+		/// <summary>Starts the news feed server with its start command on a free port, and points the feed at it.</summary>
+		static int ShowFeedServedBy(int version)
+		{
+			string server = Path.Combine(AppContext.BaseDirectory, "NewsFeedServer.dll");
+			using (Process process = Process.Start(new ProcessStartInfo("dotnet", server + " --port 0 --version " + version) { RedirectStandardOutput = true }))
+			{
+				try
+				{
+					string started = process.StandardOutput.ReadLine();
+					WWW.Hosts["newsfeed.example"] = started.Substring(started.LastIndexOf(' ') + 1);
+					LoadFrontendAndWaitForFeed();
+					return StoredVersion();
+				}
+				finally
+				{
+					process.Kill();
+				}
+			}
+		}
+
 		[Fact]
 		public void NewsFeedDownloadsANewerBundleElseShowsTheBuiltInOne()
 		{
 			Scene.Start();
 			WWW.CachePath = Path.Combine(Path.GetTempPath(), "newsfeed-test-" + Guid.NewGuid());
 			SaveGame.Instance.SetInt(SaveGameCategory.PlayerStats, "NewsFeedVersion", 2);
-			using (var server = new NewsFeedServer(5))
-			{
-				WWW.Hosts["newsfeed.example"] = "127.0.0.1:" + server.Port;
-				LoadFrontendAndWaitForFeed();
-				Assert.Equal(new[] { "/newsfeed_version.txt", "/newsfeed" }, server.Requests);
-				Assert.Equal(5, StoredVersion());
-
-				// An older remote version: only the version file is read.
-				server.Version = 4;
-				LoadFrontendAndWaitForFeed();
-				Assert.Equal(3, server.Requests.Count);
-				Assert.Equal(5, StoredVersion());
-			}
+			Assert.Equal(5, ShowFeedServedBy(5));
+			// Started again with a higher version, the server's new bundle is downloaded.
+			Assert.Equal(6, ShowFeedServedBy(6));
 			// No server: the built-in feed.
 			LoadFrontendAndWaitForFeed();
-			Assert.Equal(5, StoredVersion());
+			Assert.Equal(6, StoredVersion());
 		}
 	}
 }

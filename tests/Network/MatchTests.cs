@@ -85,7 +85,8 @@ namespace Tests.Network
 				M(a, "Do", "DismissAI");
 				Server.Run(() => Equals(M(b, "Queue"), "full=False Local,Remote ready"), a, b);
 				M(a, "Do", "Kick");
-				Server.Run(() => (int)a.Call("NumPlayers") == 1, a, b);
+				Server.Run(() => (int)a.Call("NumPlayers") == 1 && Equals(M(b, "Where"), "DisconnectedState MainMenuState Frontend"), a, b);
+				Assert.Equal("Disconnected from the game server", b.Call("Prompt"));
 			}
 		}
 

@@ -38,16 +38,18 @@ namespace Tests.Network
 		}
 
 		[Fact]
-		public void TheMasterRoleGoesOnWhenTheMasterLeavesAndAKickedPlayerLeavesTheRoom()
+		public void TheMasterRoleGoesOnWhenTheMasterLeavesAndAKickedPlayerIsDisconnected()
 		{
 			using (new Server())
 			using (Instance other = InOneRoom())
 			{
 				Assert.True(Peer.IsMaster());
 				Peer.Kick("bob");
-				Server.Run(() => (bool)other.Call("Has", "LeftRoom") && Peer.Has("RemotePlayerDisconnected bob"), other);
+				Server.Run(() => (bool)other.Call("Has", "Disconnected") && Peer.Has("RemotePlayerDisconnected bob"), other);
 				Assert.Equal(1, Peer.NumPlayers());
 
+				other.Call("Connect", "bob", false);
+				Server.Run(() => (bool)other.Call("IsConnected"), other);
 				other.Call("Join", "Code_2222");
 				Server.Run(() => (bool)other.Call("IsInRoom"), other);
 				Peer.Leave();
