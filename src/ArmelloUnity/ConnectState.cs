@@ -88,7 +88,8 @@ namespace RaldeRa.ArmelloUnity
             Log.Trace("    Player: {0}", player);
             Log.Trace(string.Empty);
 
-            if (Matchmaking.Connect(versionId, playerName, followId) == false)
+            // A session still connected from an earlier match is kept; only a new one connects.
+            if (!Matchmaking.IsConnected && Matchmaking.Connect(versionId, playerName, followId) == false)
             {
                 DisconnectWithError(StringTable.Strings.MP_MSG_PS4_MATCHMAKING_ERROR);
                 yield break;

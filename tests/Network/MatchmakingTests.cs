@@ -39,6 +39,22 @@ namespace Tests.Network
 		}
 
 		[Fact]
+		public void MultiplayerStartedAgainAfterLeavingOpensANewRoom()
+		{
+			using (new Server())
+			{
+				Tests.Frontend.MetaGameTests.Frontend();
+				MetaGame.Instance.StartMultiplayer();
+				Server.Run(Peer.InRoom);
+				string first = Peer.RoomName();
+				Peer.Do("Stop", null);
+				MetaGame.Instance.StartMultiplayer();
+				Server.Run(Peer.InRoom);
+				Assert.NotEqual(first, Peer.RoomName());
+			}
+		}
+
+		[Fact]
 		public void CreatesAPrivateRoomWithACodeAndTriesAnotherCodeOnAClash()
 		{
 			using (new Server())
