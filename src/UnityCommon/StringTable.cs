@@ -567,10 +567,7 @@ namespace RaldeRa.UnityCommon {
         }
 
         public string FormatGender(string text, Gender gender, string tag = "HEROGENDER") {
-            if(gender == Gender.Male || gender == Gender.Unknown)
-                return Regex.Replace(text, @"\$" + tag + @"\$\{(.+)\[f\]\|(.+)\[m\]\}", (gender == Gender.Unknown) ? "$1" : "$2");
-
-            return text;
+            return Regex.Replace(text, @"\$" + tag + @"\$\{(.+)\[f\]\|(.+)\[m\]\}", (gender == Gender.Male) ? "$2" : "$1");
         }
 
         public string FormatLineReplacements(string text, params object[] replacements) {

@@ -68,6 +68,14 @@ namespace Tests.UnityCommon
 		}
 
 		[Fact]
+		public void FemaleHeroLineTakesTheFemaleForm()
+		{
+			StringTable table = Started();
+			string line = table.FormatLineReplacement(table.GetText("STATUS_HERO_FACED_PERIL"), Key.hero, "<stringtableid=HERO_RAT_01_NAME>");
+			Assert.EndsWith(", and she won", line);
+		}
+
+		[Fact]
 		public void FormatSentenceCapitalisesAndEndsEnglishSentences()
 		{
 			StringTable table = Started();
