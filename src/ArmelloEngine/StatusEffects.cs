@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 
 namespace RaldeRa.ArmelloEngine
@@ -11,6 +12,24 @@ namespace RaldeRa.ArmelloEngine
 		public string Name;
 		public int Duration;
 		public List<SpecialStatusType> GrantedSpecialStatuses = new List<SpecialStatusType>();
+		/// <summary>Where its explodes, non-explodes and limited ones count (empty or All: everywhere); its resolutions follow Contexts alone.</summary>
+		public List<PhaseType> Phases = new List<PhaseType>();
+		public List<StatusEffectContext> Contexts = new List<StatusEffectContext>();
+		public StatusEffectCombatRole CombatRole;
+		public List<DiceSymbol> Explodes = new List<DiceSymbol>();
+		public List<DiceSymbol> NonExplodes = new List<DiceSymbol>();
+		/// <summary>One entry for each time the symbol may explode or pierce.</summary>
+		public List<DiceSymbol> LimitedExplodes = new List<DiceSymbol>();
+		public List<DiceSymbol> LimitedPierces = new List<DiceSymbol>();
+		/// <summary>What a symbol resolves to on the holder's dice, and on the holder's opponent's.</summary>
+		public Dictionary<DiceSymbol, SymbolResolver.Resolution> SymbolResolutions = new Dictionary<DiceSymbol, SymbolResolver.Resolution>();
+		public Dictionary<DiceSymbol, SymbolResolver.Resolution> OpponentSymbolResolutions = new Dictionary<DiceSymbol, SymbolResolver.Resolution>();
+		/// <summary>The stat the holder fights with; None leaves it.</summary>
+		public CreatureStatsType CombatStat;
+		/// <summary>A replaced item of these types goes back to the hand.</summary>
+		public List<CardType> KeptCardTypes = new List<CardType>();
+		/// <summary>A burned card of these types explodes.</summary>
+		public List<CardType> BonusExplodeCardTypes = new List<CardType>();
 
 		public StatusEffectConfig()
 		{
@@ -24,6 +43,18 @@ namespace RaldeRa.ArmelloEngine
 				Name = other.Name;
 				Duration = other.Duration;
 				GrantedSpecialStatuses = new List<SpecialStatusType>(other.GrantedSpecialStatuses);
+				Phases = new List<PhaseType>(other.Phases);
+				Contexts = new List<StatusEffectContext>(other.Contexts);
+				CombatRole = other.CombatRole;
+				Explodes = new List<DiceSymbol>(other.Explodes);
+				NonExplodes = new List<DiceSymbol>(other.NonExplodes);
+				LimitedExplodes = new List<DiceSymbol>(other.LimitedExplodes);
+				LimitedPierces = new List<DiceSymbol>(other.LimitedPierces);
+				SymbolResolutions = new Dictionary<DiceSymbol, SymbolResolver.Resolution>(other.SymbolResolutions);
+				OpponentSymbolResolutions = new Dictionary<DiceSymbol, SymbolResolver.Resolution>(other.OpponentSymbolResolutions);
+				CombatStat = other.CombatStat;
+				KeptCardTypes = new List<CardType>(other.KeptCardTypes);
+				BonusExplodeCardTypes = new List<CardType>(other.BonusExplodeCardTypes);
 			}
 		}
 	}
@@ -137,23 +168,59 @@ namespace RaldeRa.ArmelloEngine
 			return _statusEffects.Exists(s => s.DoesGrantSpecialStatus(type));
 		}
 
-		public bool CanKeepCard(Card card) { return false; }
+		public bool CanKeepCard(Card card) { return _statusEffects.Exists(s => s.Config.KeptCardTypes.Contains(card.Type)); }
 
-		public List<StatusEffect> ChangeCombatStat(Creature self, Creature opponent) { return new List<StatusEffect>(); }
+		/// <summary>Each effect that names a combat stat sets it, the last one added last.</summary>
+		public List<StatusEffect> ChangeCombatStat(Creature self, Creature opponent)
+		{
+			List<StatusEffect> switchers = _statusEffects.FindAll(s => s.Config.CombatStat != CreatureStatsType.None);
+			foreach (StatusEffect switcher in switchers)
+			{
+				self.CurrentCombatConfig.CombatStat = switcher.Config.CombatStat;
+			}
+			return switchers;
+		}
 
-		public void ChangeSymbolResolution(ref SymbolResolver.Resolution resolution, DiceSymbol symbol, RollResolveType resolveType) { }
+		public void ChangeSymbolResolution(ref SymbolResolver.Resolution resolution, DiceSymbol symbol, RollResolveType resolveType)
+		{
+			ChangeResolution(ref resolution, symbol, resolveType, false);
+		}
 
-		public void ChangeOpponentSymbolResolution(ref SymbolResolver.Resolution resolution, DiceSymbol symbol, RollResolveType resolveType) { }
+		public void ChangeOpponentSymbolResolution(ref SymbolResolver.Resolution resolution, DiceSymbol symbol, RollResolveType resolveType)
+		{
+			ChangeResolution(ref resolution, symbol, resolveType, true);
+		}
 
-		public List<DiceSymbol> GetExplodes(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole) { return new List<DiceSymbol>(); }
+		private void ChangeResolution(ref SymbolResolver.Resolution resolution, DiceSymbol symbol, RollResolveType resolveType, bool opponent)
+		{
+			StatusEffectContext context = resolveType == RollResolveType.Combat ? StatusEffectContext.Combat : StatusEffectContext.Peril;
+			foreach (StatusEffect statusEffect in _statusEffects)
+			{
+				SymbolResolver.Resolution changed;
+				Dictionary<DiceSymbol, SymbolResolver.Resolution> resolutions = opponent ? statusEffect.Config.OpponentSymbolResolutions : statusEffect.Config.SymbolResolutions;
+				if ((statusEffect.Config.Contexts.Count == 0 || statusEffect.Config.Contexts.Contains(context)) && resolutions.TryGetValue(symbol, out changed))
+				{
+					resolution = changed;
+				}
+			}
+		}
 
-		public IEnumerable<DiceSymbol> GetNonExplodes(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole) { return new List<DiceSymbol>(); }
+		/// <summary>The effects that count in that phase, context and combat role.</summary>
+		private IEnumerable<StatusEffectConfig> ConfigsIn(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole)
+		{
+			return _statusEffects.Select(s => s.Config).Where(c => (c.Phases.Count == 0 || c.Phases.Contains(phase)) && (c.Contexts.Count == 0 || c.Contexts.Contains(context))
+				&& (c.CombatRole == StatusEffectCombatRole.All || c.CombatRole == combatRole));
+		}
 
-		public List<DiceSymbol> GetLimitedExplodes(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole) { return new List<DiceSymbol>(); }
+		public List<DiceSymbol> GetExplodes(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole) { return ConfigsIn(phase, context, combatRole).SelectMany(c => c.Explodes).ToList(); }
 
-		public List<DiceSymbol> GetLimitedPierces(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole) { return new List<DiceSymbol>(); }
+		public IEnumerable<DiceSymbol> GetNonExplodes(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole) { return ConfigsIn(phase, context, combatRole).SelectMany(c => c.NonExplodes).ToList(); }
 
-		public bool ResolveBonusExplode(CardType burnedCardType) { return false; }
+		public List<DiceSymbol> GetLimitedExplodes(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole) { return ConfigsIn(phase, context, combatRole).SelectMany(c => c.LimitedExplodes).ToList(); }
+
+		public List<DiceSymbol> GetLimitedPierces(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole) { return ConfigsIn(phase, context, combatRole).SelectMany(c => c.LimitedPierces).ToList(); }
+
+		public bool ResolveBonusExplode(CardType burnedCardType) { return _statusEffects.Exists(s => s.Config.BonusExplodeCardTypes.Contains(burnedCardType)); }
 
 		public void OnSaveGamePreSerialize()
 		{

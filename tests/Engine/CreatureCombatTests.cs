@@ -47,5 +47,23 @@ namespace Tests.Rules
 			hero.CreatureStats.ChangeStatRelative(CreatureStatsType.Rot, Game.Instance.Config.CorruptedRot, CreatureHealthChangeSource.None, CreatureResourceChangeSource.None, null);
 			Assert.Equal(new[] { DiceSymbol.Rot }, hero.GetExplodes(PhaseType.Day, StatusEffectContext.Combat));
 		}
+
+		[Fact]
+		public void StatusEffectsOfEquippedCardsChangeExplodesResolutionsAndTheCombatStat()
+		{
+			Game game = Games.Create(GameMode.Singleplayer);
+			game.Start();
+			Hero hero = game.LocalPlayer.Hero;
+			KingsGuard guard = game.KingsGuards[0];
+			foreach (string card in new[] { "CardWarHorn", "CardMoonCharm", "CardTactician" }) hero.EquipCard(CardGame.NewCard(card));
+			game.Combat.Begin(hero, guard);
+
+			Assert.Equal(new[] { DiceSymbol.Sword, DiceSymbol.WyldTree }, hero.GetExplodes(PhaseType.Day, StatusEffectContext.Combat, StatusEffectCombatRole.Attacker));
+			Assert.Equal(new[] { DiceSymbol.WyldTree }, hero.GetExplodes(PhaseType.Day, StatusEffectContext.Peril));
+			Assert.Equal(Resolution.Hit, Resolve(hero, DiceSymbol.Moon, PhaseType.Day));
+			Assert.Equal(Resolution.Miss, guard.ResolveSymbol(DiceSymbol.Moon, guard.CurrentCombatConfig, PhaseType.Night, RollResolveType.Combat));
+			Assert.Single(hero.SetCombatStat(guard));
+			Assert.Equal(CreatureStatsType.Wits, hero.CurrentCombatConfig.CombatStat);
+		}
 	}
 }

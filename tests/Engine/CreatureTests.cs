@@ -142,6 +142,18 @@ namespace Tests.Rules
 		}
 
 		[Fact]
+		public void AStatusEffectSendsAReplacedItemBackToTheHand()
+		{
+			Game game = Create();
+			Hero hero = game.LocalPlayer.Hero;
+			hero.EquipCard(CardGame.NewCard("CardQuartermaster"));
+			Card replaced = CardGame.NewCard("CardSword");
+			hero.EquipCard(replaced, null, null, 0);
+			hero.EquipCard(CardGame.NewCard("CardTreasure"), null, null, 0);
+			Assert.Contains(replaced, game.LocalPlayer.Cards);
+		}
+
+		[Fact]
 		public void TakesDamageDiesAndCollectsASpiritStone()
 		{
 			Game game = Create();
