@@ -1,4 +1,5 @@
 using RaldeRa.ArmelloEngine;
+using RaldeRa.ArmelloUnity;
 using UnityEngine;
 
 namespace Host
@@ -24,6 +25,32 @@ namespace Host
 			{
 				Game.Instance.Start();
 			}
+		}
+
+		/// <summary>
+		/// The scene's objects: this, the overlay, the map camera and the game-UI and overlay-UI
+		/// cameras, and the camera manager, which takes those cameras when it comes up.
+		/// </summary>
+		public static void Build()
+		{
+			new GameObject("Game").AddComponent<GameScene>();
+			new GameObject("OverlayUI").AddComponent<OverlayUI>();
+
+			var map = new GameObject("Map Camera");
+			map.tag = "MainCamera";
+			map.AddComponent<Camera>();
+			map.AddComponent<MapCameraController>();
+			AddUICamera("Game UI Camera", Layer.GameUI);
+			AddUICamera("Overlay UI Camera", Layer.OverlayUI);
+
+			new GameObject("CameraManager").AddComponent<CameraManager>();
+		}
+
+		private static void AddUICamera(string name, int layer)
+		{
+			var camera = new GameObject(name);
+			camera.AddComponent<Camera>().cullingMask = Layer.ToMask(layer);
+			camera.AddComponent<UICamera>().eventReceiverMask = Layer.ToMask(layer);
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace Host
 				new GameObject("SplashScreen").AddComponent<SplashScreen>();
 			});
 			Engine.RegisterScene("QuitScene", () => { });
-			Engine.RegisterScene("Game Loading", () => new GameObject("Game").AddComponent<GameScene>());
+			Engine.RegisterScene("Game Loading", GameScene.Build);
 			Engine.RegisterScene("Frontend", () =>
 			{
 				FrontendScene.Build();

@@ -578,6 +578,7 @@ public class Game : ISaveGameData
 
     private void OnStartGame(NetworkGameEvent networkGameEvent, SimpleTransaction networkEventProcessedTransaction)
     {
+        State = GameState.Play;
         if (IsAuthority)
         {
             networkEventProcessedTransaction.InsertCompleteAction(() => {

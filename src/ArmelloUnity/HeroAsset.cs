@@ -9,6 +9,10 @@ namespace RaldeRa.ArmelloUnity
 		[SerializeField]
 		private string _combatPanelSpriteName;
 
+		[SerializeField]
+		[Localized]
+		private string _description;
+
 		public GameObject HeroSelectModelPrefab;
 
 		public HeroAsset()
@@ -17,6 +21,8 @@ namespace RaldeRa.ArmelloUnity
 		}
 
 		public HeroConfig HeroConfig { get { return (HeroConfig)CreatureConfig; } }
+
+		public string DescriptionStringTableId { get { return _description; } }
 
 		public override string CombatPanelSpriteName { get { return _combatPanelSpriteName; } }
 	}

@@ -88,6 +88,7 @@ namespace RaldeRa.ArmelloUnity
          }
 
          _particleSystem.SetParticles(_particles, cnt);
+         _renderedCamera = null;
       }
       #endregion
 

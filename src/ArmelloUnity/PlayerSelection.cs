@@ -52,6 +52,10 @@ namespace RaldeRa.ArmelloUnity
             if (player != null)
             {
                 player.PreGameConfig.ChosenHeroAssetId = heroAssetId;
+                if (FrontendManager.HasInstance)
+                {
+                    FrontendManager.Instance.StateMachine.GetState<ChooseHeroState>().OnHeroChosen(player, heroAssetId);
+                }
             }
         }
 

@@ -112,5 +112,23 @@ namespace Tests.Rules
 			game.SeedInstanceIdGeneratorOnLocalPlayerId();
 			Assert.Equal(new[] { 7, 11 }, new[] { (int)game.GenerateInstanceId(), (int)game.GenerateInstanceId() });
 		}
+
+		[Fact]
+		public void APeerThatBecameTheAuthorityAfterTheStartDoesNotStartTheGameAgain()
+		{
+			Game game = Games.Create(GameMode.Multiplayer, PlayerType.Remote, PlayerType.AI);
+			int starts = 0;
+			var register = new MessageRegister();
+			Game.Message.Start.Register(register, t => starts++);
+			// The authority's start reaches this peer, then the authority leaves and this peer takes over.
+			game.SetMasterClientPlayerId(PlayerId.Player2);
+			game.NetworkGameSequenceManager.Receive(new NetworkGameEvent { Name = "StartGame", Args = new object[0] });
+			game.SetMasterClientPlayerId(PlayerId.Player1);
+			UnityEngine.Engine.LoadScene("Game Loading");
+			Scene.Frames(2);
+			register.Clear();
+			Assert.Equal(1, starts);
+			Assert.Equal(GameState.Play, game.State);
+		}
 	}
 }

@@ -7,37 +7,25 @@ namespace Tests.Frontend
 {
 	public class CameraTests
 	{
-		static Camera AddCamera(string name, int mask)
-		{
-			var go = new GameObject(name);
-			Camera camera = go.AddComponent<Camera>();
-			camera.cullingMask = mask;
-			return camera;
-		}
-
 		[Fact]
-		public void CameraManagerCachesCamerasAndSwitchesEncounterAndWorldRendering()
+		public void GameSceneBringsUpCameraManagerWhichSwitchesEncounterAndWorldRendering()
 		{
 			Scene.Start();
-			Camera map = AddCamera("Map Camera", 0x7);
-			map.tag = "MainCamera";
-			MapCameraController mapController = map.gameObject.AddComponent<MapCameraController>();
-			Camera gameUI = AddCamera("Game UI", Layer.ToMask(Layer.GameUI) | Layer.ToMask(Layer.WorldOnlyUI));
-			UICamera gameNGUI = gameUI.gameObject.AddComponent<UICamera>();
-			gameNGUI.eventReceiverMask = gameUI.cullingMask;
-			UICamera overlayNGUI = AddCamera("Overlay UI", Layer.ToMask(Layer.OverlayUI)).gameObject.AddComponent<UICamera>();
 			var world = new List<bool>();
 			CameraManager.Message.WorldRenderingActiveChanged.Add(world.Add);
 			try
 			{
+				Engine.LoadScene("Game Loading");
+				Assert.True(CameraManager.HasInstance);
 				CameraManager manager = CameraManager.Instance;
-				Assert.Same(map, manager.MapCamera);
-				Assert.Same(gameNGUI, manager.MainUINGUICamera);
-				Assert.Same(gameUI, manager.MainUICamera);
-				Assert.Same(overlayNGUI, manager.OverlayUINGUICamera);
+				Camera map = manager.MapCamera, gameUI = manager.MainUICamera;
+				UICamera gameNGUI = manager.MainUINGUICamera;
+				Assert.Same(map, Camera.main);
+				Assert.NotEqual(0, gameUI.cullingMask & Layer.ToMask(Layer.GameUI));
+				Assert.NotEqual(0, manager.OverlayUICamera.cullingMask & Layer.ToMask(Layer.OverlayUI));
 				Assert.Equal(new[] { true }, world);
 
-				int encounter = Layer.ToMask(Layer.EncounterUI), worldOnly = Layer.ToMask(Layer.WorldOnlyUI);
+				int encounter = Layer.ToMask(Layer.EncounterUI), worldOnly = Layer.ToMask(Layer.WorldOnlyUI), mapMask = map.cullingMask;
 				manager.EncounterRenderingEnabled = true;
 				Assert.True(DiceController.Instance.DiceVisible);
 				Assert.NotEqual(0, gameUI.cullingMask & encounter);
@@ -48,15 +36,15 @@ namespace Tests.Frontend
 				Assert.Equal(0, gameUI.cullingMask & worldOnly);
 				Assert.Equal(0, gameNGUI.eventReceiverMask & worldOnly);
 				manager.WorldRenderingEnabled = true;
-				Assert.Equal(0x7, map.cullingMask);
+				Assert.Equal(mapMask, map.cullingMask);
 				Assert.NotEqual(0, gameUI.cullingMask & worldOnly);
 
 				// In the map camera's debug mode nothing changes and nothing is announced.
-				mapController.IsDebug = true;
+				manager.MapCameraController.IsDebug = true;
 				manager.EncounterRenderingEnabled = false;
 				manager.WorldRenderingEnabled = false;
 				Assert.True(manager.EncounterRenderingEnabled);
-				Assert.Equal(0x7, map.cullingMask);
+				Assert.Equal(mapMask, map.cullingMask);
 				Assert.Equal(new[] { true, false, true }, world);
 			}
 			finally

@@ -57,5 +57,29 @@ namespace Tests.Frontend
 			Assert.Equal(1f, renderer.drawnParticles[0].size, 3);
 			Assert.Equal(3f, renderer.material.GetMatrix("_Scaling")[1, 1], 3);
 		}
+
+		[Fact]
+		public void ParticlesNoLongerDrawnKeepTheirOwnSizeAndTurn()
+		{
+			Scene.Start();
+			Camera camera = new GameObject("camera").AddComponent<Camera>();
+			var fx = new GameObject("fx");
+			fx.SetActive(false);
+			fx.transform.localScale = Vector3.one * 4;
+			fx.transform.rotation = Quaternion.Euler(0, 0, 60);
+			ParticleSystem particles = fx.AddComponent<ParticleSystem>();
+			fx.AddComponent<ParticleSystemRenderer>();
+			fx.AddComponent<ParticleScaling>();
+			fx.SetActive(true);
+			particles.SetParticles(new[] { new ParticleSystem.Particle { size = 1, rotation = 10 } }, 1);
+
+			Scene.Frames(1);
+			camera.cullingMask = 0;
+			Scene.Frames(2);
+			var after = new ParticleSystem.Particle[1];
+			particles.GetParticles(after);
+			Assert.Equal(1f, after[0].size, 3);
+			Assert.Equal(10f, after[0].rotation, 2);
+		}
 	}
 }

@@ -39,6 +39,31 @@ namespace Tests.Frontend
 		}
 
 		[Fact]
+		public void HeroChoiceSetsTheStageUpListsThePlayersShowsOthersChoicesAndClearsOnLeaving()
+		{
+			Host.Program.StartSinglePlayer = true;
+			FrontendManager frontend = MetaGameTests.Frontend();
+			Scene.Frames(1);
+			Game game = Game.Instance;
+			var stage = Object.FindObjectOfType<HeroSelectCameraController>();
+			var list = Object.FindObjectOfType<HeroSelectPlayerList>();
+			HeroAsset shown = GameDatabaseManager.Instance.GetAsset<HeroAsset>(MetaGame.Instance.PlayerSelection.GetDefaultHero(game.LocalPlayer));
+			Assert.Equal(shown.LocalizedName, Object.FindObjectOfType<HeroSelectDescription>().Name.text);
+			Assert.Equal(4, list.HeroList.Count);
+			Assert.Equal(game.LocalPlayer.Info.Name, stage.LocalPlayerNameLabel.text);
+			GameObject model = Object.FindObjectsOfType<Animator>().Single(a => a.gameObject.activeSelf && a.transform.localPosition == stage.LocalPlayerPosition).gameObject;
+
+			MetaGame.Instance.PlayerSelection.ChooseHero(game.Players.Last(), shown.AssetId);
+			Assert.Equal(stage.OtherPlayer3Position, model.transform.localPosition);
+
+			frontend.StateMachine.ChangeState<MainMenuState>();
+			Scene.Frames(1);
+			Assert.Empty(list.HeroList);
+			Assert.False(stage.LocalPlayerNameLabel.gameObject.activeSelf);
+			Assert.True(model == null);
+		}
+
+		[Fact]
 		public void StagePlacesLocalAndRemoteHeroModels()
 		{
 			Game game = Tests.Rules.Games.Create(GameMode.Singleplayer, PlayerType.AI, PlayerType.AI, PlayerType.AI);

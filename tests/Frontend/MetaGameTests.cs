@@ -116,6 +116,21 @@ namespace Tests.Frontend
 		}
 
 		[Fact]
+		public void InTheGameSceneTheOverlayShowsTheLeavePromptAndItsOKRuns()
+		{
+			Host.Program.StartSinglePlayer = true;
+			Frontend().StateMachine.GetState<ChooseHeroState>().OnConfirmButtonPressed();
+			for (int i = 0; i < 10 && Application.loadedLevelName != "Game Loading"; i++) Scene.Frames(1);
+			Assert.True(OverlayUI.HasInstance);
+			bool left = false;
+			MetaGame.Instance.ShowPromptLeaveMultiplayer(() => left = true);
+			UIPrompt prompt = OverlayUI.Instance.Prompt;
+			Assert.Equal(StringTable.Strings.UI_ASK_LEAVE_GAME, prompt.Text);
+			prompt.Answer(true);
+			Assert.True(left);
+		}
+
+		[Fact]
 		public void SessionTimesAndGameCountsAreSavedAsEventsOnQuit()
 		{
 			Frontend();
