@@ -216,7 +216,8 @@ namespace RaldeRa.ArmelloUnity
 
             float openedTime = Time.realtimeSinceStartup;
 
-            // StopCountdown clears IsCountdown, which ends this loop at the next tick.
+            // StopCountdown clears IsCountdown, which ends this loop at the next tick; a new countdown
+            // stops the coroutine outright before starting its own.
             while (IsCountdown)
             {
                 float timeSince = Time.realtimeSinceStartup - openedTime;

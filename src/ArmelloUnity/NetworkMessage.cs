@@ -26,14 +26,9 @@ namespace RaldeRa.ArmelloUnity
 			if (_type.IsDispatchLogging) Send(LogTag.Network); else Send();
 		});
 
-		public static bool IsDispatchLoggingEnabled { get { return _type.IsDispatchLogging; } set { _type.IsDispatchLogging = value; } }
-		public static bool IsNetworkLoggingEnabled { get { return _type.IsNetworkLogging; } set { _type.IsNetworkLogging = value; } }
-
 		public static void SendToAll() { SendTo(MessageTarget.All); }
 		public static void SendToOthers() { SendTo(MessageTarget.Others); }
-		public static void SendToMaster() { SendTo(MessageTarget.Master); }
 		public static void SendTo(MessageTarget target) { Messaging.Send(_type, target, new object[0]); }
-		public static void SendTo(NetworkPlayerId target) { Messaging.SendTo(_type, target, new object[0]); }
 
 		/// <summary>Sent to everyone, the sender included, only when the sender is the master client.</summary>
 		public static void SendIfMaster()
@@ -51,14 +46,8 @@ namespace RaldeRa.ArmelloUnity
 			if (_type.IsDispatchLogging) Send((T1)a[0], LogTag.Network); else Send((T1)a[0]);
 		});
 
-		public static bool IsDispatchLoggingEnabled { get { return _type.IsDispatchLogging; } set { _type.IsDispatchLogging = value; } }
-		public static bool IsNetworkLoggingEnabled { get { return _type.IsNetworkLogging; } set { _type.IsNetworkLogging = value; } }
-
 		public static void SendToAll(T1 arg1) { SendTo(MessageTarget.All, arg1); }
-		public static void SendToOthers(T1 arg1) { SendTo(MessageTarget.Others, arg1); }
-		public static void SendToMaster(T1 arg1) { SendTo(MessageTarget.Master, arg1); }
 		public static void SendTo(MessageTarget target, T1 arg1) { Messaging.Send(_type, target, new object[] { arg1 }); }
-		public static void SendTo(NetworkPlayerId target, T1 arg1) { Messaging.SendTo(_type, target, new object[] { arg1 }); }
 
 		/// <summary>Sent to everyone, the sender included, only when the sender is the master client.</summary>
 		public static void SendIfMaster(T1 arg1)
@@ -76,20 +65,10 @@ namespace RaldeRa.ArmelloUnity
 			if (_type.IsDispatchLogging) Send((T1)a[0], (T2)a[1], LogTag.Network); else Send((T1)a[0], (T2)a[1]);
 		});
 
-		public static bool IsDispatchLoggingEnabled { get { return _type.IsDispatchLogging; } set { _type.IsDispatchLogging = value; } }
-		public static bool IsNetworkLoggingEnabled { get { return _type.IsNetworkLogging; } set { _type.IsNetworkLogging = value; } }
-
 		public static void SendToAll(T1 arg1, T2 arg2) { SendTo(MessageTarget.All, arg1, arg2); }
 		public static void SendToOthers(T1 arg1, T2 arg2) { SendTo(MessageTarget.Others, arg1, arg2); }
-		public static void SendToMaster(T1 arg1, T2 arg2) { SendTo(MessageTarget.Master, arg1, arg2); }
 		public static void SendTo(MessageTarget target, T1 arg1, T2 arg2) { Messaging.Send(_type, target, new object[] { arg1, arg2 }); }
 		public static void SendTo(NetworkPlayerId target, T1 arg1, T2 arg2) { Messaging.SendTo(_type, target, new object[] { arg1, arg2 }); }
-
-		/// <summary>Sent to everyone, the sender included, only when the sender is the master client.</summary>
-		public static void SendIfMaster(T1 arg1, T2 arg2)
-		{
-			if (Messaging.IsMasterClient) SendToAll(arg1, arg2);
-		}
 
 		private static NetworkMessaging Messaging { get { return MonoBehaviourSingleton<NetworkManager>.Instance.Messaging; } }
 	}
@@ -104,17 +83,10 @@ namespace RaldeRa.ArmelloUnity
 		public static bool IsDispatchLoggingEnabled { get { return _type.IsDispatchLogging; } set { _type.IsDispatchLogging = value; } }
 		public static bool IsNetworkLoggingEnabled { get { return _type.IsNetworkLogging; } set { _type.IsNetworkLogging = value; } }
 
-		public static void SendToAll(T1 arg1, T2 arg2, T3 arg3) { SendTo(MessageTarget.All, arg1, arg2, arg3); }
 		public static void SendToOthers(T1 arg1, T2 arg2, T3 arg3) { SendTo(MessageTarget.Others, arg1, arg2, arg3); }
 		public static void SendToMaster(T1 arg1, T2 arg2, T3 arg3) { SendTo(MessageTarget.Master, arg1, arg2, arg3); }
 		public static void SendTo(MessageTarget target, T1 arg1, T2 arg2, T3 arg3) { Messaging.Send(_type, target, new object[] { arg1, arg2, arg3 }); }
 		public static void SendTo(NetworkPlayerId target, T1 arg1, T2 arg2, T3 arg3) { Messaging.SendTo(_type, target, new object[] { arg1, arg2, arg3 }); }
-
-		/// <summary>Sent to everyone, the sender included, only when the sender is the master client.</summary>
-		public static void SendIfMaster(T1 arg1, T2 arg2, T3 arg3)
-		{
-			if (Messaging.IsMasterClient) SendToAll(arg1, arg2, arg3);
-		}
 
 		private static NetworkMessaging Messaging { get { return MonoBehaviourSingleton<NetworkManager>.Instance.Messaging; } }
 	}

@@ -1,7 +1,6 @@
 // Stand-in for the news feed's web server: serves, on a loopback port, the version file
 // (/newsfeed_version.txt) and the asset bundle (/newsfeed) whose prefab is a blank placeholder.
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -15,9 +14,6 @@ public sealed class NewsFeedServer : IDisposable
 
 	/// <summary>The version the version file gives.</summary>
 	public int Version;
-
-	/// <summary>The paths asked for, in order.</summary>
-	public readonly List<string> Requests = new List<string>();
 
 	public int Port { get; private set; }
 
@@ -46,7 +42,6 @@ public sealed class NewsFeedServer : IDisposable
 			try { context = await _listener.GetContextAsync(); }
 			catch (Exception) { return; }
 			string path = context.Request.Url.AbsolutePath;
-			lock (Requests) Requests.Add(path);
 			string body = path == "/newsfeed_version.txt" ? Version + "\n" : path == "/newsfeed" ? Bundle : null;
 			context.Response.StatusCode = body == null ? 404 : 200;
 			byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");

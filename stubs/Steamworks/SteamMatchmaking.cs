@@ -48,6 +48,7 @@ namespace Steamworks
 		class Lobby
 		{
 			public int MemberLimit;
+			public bool Joinable = true;
 			public readonly Dictionary<string, string> Data = new Dictionary<string, string>();
 			public readonly Dictionary<CSteamID, Dictionary<string, string>> Members = new Dictionary<CSteamID, Dictionary<string, string>>();
 		}
@@ -104,6 +105,6 @@ namespace Steamworks
 		public static int GetLobbyMemberLimit(CSteamID lobby) { return Get(lobby).MemberLimit; }
 		public static bool SetLobbyMemberLimit(CSteamID lobby, int limit) { Get(lobby).MemberLimit = limit; return true; }
 		public static int GetNumLobbyMembers(CSteamID lobby) { return Get(lobby).Members.Count; }
-		public static bool SetLobbyJoinable(CSteamID lobby, bool joinable) { return true; }
+		public static bool SetLobbyJoinable(CSteamID lobby, bool joinable) { Get(lobby).Joinable = joinable; return true; }
 	}
 }

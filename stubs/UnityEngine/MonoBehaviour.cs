@@ -29,7 +29,6 @@ namespace UnityEngine
 		public bool isDone { get; internal set; } = true;
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	/// <summary>A running coroutine: a stack of enumerators, the innermost on top.</summary>
@@ -47,8 +46,6 @@ namespace UnityEngine
 	{
 		readonly List<Coroutine> _coroutines = new List<Coroutine>();
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			var co = new Coroutine { Root = routine };
@@ -65,18 +62,6 @@ namespace UnityEngine
 
 		static IEnumerator EmptyRoutine() { yield break; }
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in _coroutines.ToArray()) if (co.Root == routine) { co.Done = true; _coroutines.Remove(co); }
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine == null) return;
-			routine.Done = true;
-			_coroutines.Remove(routine);
-		}
-
 		public void StopAllCoroutines() { ClearCoroutines(); }
 
 		internal void ClearCoroutines()
@@ -92,8 +77,6 @@ namespace UnityEngine
 			yield return new WaitForSeconds(time);
 			Engine.SendMessage(this, methodName);
 		}
-
-		public static void print(object message) { Debug.Log(message); }
 
 		internal void StepCoroutines(bool endOfFrame)
 		{

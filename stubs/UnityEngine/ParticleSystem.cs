@@ -10,7 +10,6 @@ namespace UnityEngine
 		{
 			public Vector3 position { get; set; }
 			public Vector3 velocity { get; set; }
-			public float lifetime { get; set; }
 			public float rotation { get; set; }
 			public float size { get; set; }
 		}
@@ -34,12 +33,6 @@ namespace UnityEngine
 		{
 			_particles = new Particle[size];
 			Array.Copy(particles, _particles, size);
-		}
-
-		public void Emit(int count)
-		{
-			int old = _particles.Length;
-			Array.Resize(ref _particles, old + count);
 		}
 
 		internal void Simulate(float deltaTime)

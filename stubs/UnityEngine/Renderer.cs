@@ -19,7 +19,6 @@ namespace UnityEngine
 		public void SetMatrix(string name, Matrix4x4 matrix) { _matrices[name] = matrix; }
 		public Matrix4x4 GetMatrix(string name) { Matrix4x4 m; return _matrices.TryGetValue(name, out m) ? m : Matrix4x4.identity; }
 		public void SetFloat(string name, float value) { _floats[name] = value; }
-		public float GetFloat(string name) { float f; return _floats.TryGetValue(name, out f) ? f : 0f; }
 	}
 
 	public class Renderer : Component

@@ -62,8 +62,6 @@ namespace UnityEngine
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
-		public static void UnloadAsset(Object asset) { }
-
 		static string AssetName(string file)
 		{
 			string f = Path.GetFileName(file);

@@ -44,8 +44,6 @@ namespace UnityEngine
 
 	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
-	public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, WindowsEditor, OSXEditor, LinuxEditor, PS4, XboxOne }
-
 	public enum SystemLanguage
 	{
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
@@ -59,13 +57,9 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int loadedLevel { get; internal set; } = -1;
 		public static bool isPlaying { get; set; } = true;
-		public static bool isEditor { get { return false; } }
-		public static bool isLoadingLevel { get { return false; } }
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static int targetFrameRate { get; set; } = 60;
-		public static bool runInBackground { get; set; }
 		public static string version { get; set; } = "1.0";
 		/// <summary>The folder exists whenever the game reads it, as Unity creates it before the game runs.</summary>
 		public static string persistentDataPath
@@ -74,21 +68,13 @@ namespace UnityEngine
 			set { _persistentDataPath = value; }
 		}
 		static string _persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data");
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
 
 		/// <summary>The scene loads at the end of the current frame, as in Unity.</summary>
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 		public static void LoadLevel(int index) { Engine.RequestLoad(index); }
 
-		public static AsyncOperation LoadLevelAsync(string name)
-		{
-			Engine.RequestLoad(name);
-			return new AsyncOperation();
-		}
-
 		public static void Quit() { Engine.QuitRequested = true; }
 
-		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 	}
 
 	public static class Debug
@@ -96,15 +82,10 @@ namespace UnityEngine
 		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-		public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
-		public static void Break() { }
 	}
 
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
@@ -141,7 +122,6 @@ namespace UnityEngine
 		public static string deviceModel { get { return "PC"; } }
 		public static string deviceName { get { return Environment.MachineName; } }
 		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-		public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
 		public static int graphicsDeviceID { get { return 0; } }
 		public static string graphicsDeviceName { get { return "None"; } }
 		public static string graphicsDeviceVendor { get { return "None"; } }
@@ -179,39 +159,12 @@ namespace UnityEngine
 	public class SerializeField : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public class HideInInspector : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-
-	[AttributeUsage(AttributeTargets.Field)]
 	public class RangeAttribute : Attribute
 	{
 		public readonly float min, max;
 		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-
 	[AttributeUsage(AttributeTargets.Class)]
 	public class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public class DisallowMultipleComponent : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } }
 }

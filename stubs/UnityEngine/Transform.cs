@@ -79,20 +79,11 @@ namespace UnityEngine
 			return Vector3.InverseScale(Quaternion.Inverse(localRotation) * (local - localPosition), localScale);
 		}
 
-		public Vector3 TransformVector(Vector3 v)
-		{
-			Vector3 local = localRotation * Vector3.Scale(localScale, v);
-			return _parent == null ? local : _parent.TransformVector(local);
-		}
-
 		public Vector3 InverseTransformVector(Vector3 v)
 		{
 			Vector3 local = _parent == null ? v : _parent.InverseTransformVector(v);
 			return Vector3.InverseScale(Quaternion.Inverse(localRotation) * local, localScale);
 		}
-
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
@@ -101,11 +92,6 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRotation = localRotation * q;
 			else rotation = q * rotation;
 		}
-
-		public void Translate(Vector3 translation) { position += rotation * translation; }
-
-		public void LookAt(Transform target) { LookAt(target.position); }
-		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
 
 		internal void CopyFrom(Transform other)
 		{

@@ -5,7 +5,7 @@ namespace Tests.Network
 	public class MessageTests
 	{
 		[Fact]
-		public void MessagesReachAllOthersTheMasterOrOnePlayer()
+		public void MessagesReachAllOthersOrTheMaster()
 		{
 			Peer.Listen();
 			try
@@ -19,12 +19,11 @@ namespace Tests.Network
 					other.Call("Say", "master", "3");
 					other.Call("Say", "ifMaster", "4");
 					Peer.Say("ifMaster", "5");
-					Peer.Say("bob", "6");
 					other.Call("Say", "all", "7");
 					// The two instances send at once, so only the order of one sender's messages is kept.
-					Server.Run(() => Peer.Heard().Length == 4 && ((string[])other.Call("Heard")).Length == 5, other);
+					Server.Run(() => Peer.Heard().Length == 4 && ((string[])other.Call("Heard")).Length == 4, other);
 					Assert.Equal(new[] { "Hello 1", "Hello 3", "Hello 5", "Hello 7" }, Peer.Heard());
-					Assert.Equal(new[] { "Hello 1", "Hello 2", "Hello 5", "Hello 6", "Hello 7" }, other.Call("Heard"));
+					Assert.Equal(new[] { "Hello 1", "Hello 2", "Hello 5", "Hello 7" }, other.Call("Heard"));
 				}
 			}
 			finally

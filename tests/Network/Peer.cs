@@ -170,10 +170,9 @@ namespace Tests.Network
 			switch (how)
 			{
 				case "all": Hello.SendToAll(text); break;
-				case "others": Hello.SendToOthers(text); break;
-				case "master": Hello.SendToMaster(text); break;
+				case "others": Hello.SendTo(MessageTarget.Others, text); break;
+				case "master": Hello.SendTo(MessageTarget.Master, text); break;
 				case "ifMaster": Hello.SendIfMaster(text); break;
-				default: Hello.SendTo(Matchmaking.Players.First(p => p.Name == how).Id, text); break;
 			}
 		}
 	}
