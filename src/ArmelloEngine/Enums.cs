@@ -15,7 +15,7 @@ namespace RaldeRa.ArmelloEngine
 	public enum PhaseType { Day, Night }
 
 	/// <summary>The clock of a round; EnumSize is the number of periods.</summary>
-	public enum CircadianPeriod { SixAm, TenAm, TwoPm, SixPm, EightPm, Midnight, FourAm, EnumSize }
+	public enum CircadianPeriod { SixAm, TenAm, TwoPm, SixPm, EightPm, Midnight, TwoAm, FourAm, EnumSize }
 
 	public enum TurnState { OffTurn, PreparingTurn, OnTurn }
 

@@ -17,13 +17,14 @@ namespace Tests.Rules
 		[Fact]
 		public void DayAndNightTurnsRunInPriorityOrderWithTheKingsNightTurnAndDawnGuards()
 		{
-			Game game = Games.Create(GameMode.Singleplayer, PlayerType.AI);
+			Game game = Games.Create(GameMode.Singleplayer, PlayerType.AI, PlayerType.AI, PlayerType.AI);
 			var started = new List<ITurnTaker>();
 			var register = new MessageRegister();
 			TurnManager.Message.TurnTakerStartTurn.Register(register, started.Add);
 			var clock = new List<CircadianPeriod>();
 			TurnManager.Message.CircadianPeriodChanged.Register(register, clock.Add);
-			Player local = game.LocalPlayer, ai = game.AIPlayers.Single();
+			Player local = game.LocalPlayer;
+			Player[] ai = game.AIPlayers.ToArray();
 			TurnManager turns = game.TurnManager;
 
 			game.Start();
@@ -34,21 +35,21 @@ namespace Tests.Rules
 			Assert.Equal(TurnState.OnTurn, local.TurnState);
 			Assert.Equal(GameplayState.TakingTurn, game.GameplayState);
 			Assert.Equal(CircadianPeriod.SixAm, turns.CircadianPeriod);
-			Assert.Equal(new Player[] { local, ai }, game.PlayerPrestigeRanking.Select(game.PlayerManager.GetPlayer));
+			Assert.Equal(new[] { local }.Concat(ai), game.PlayerPrestigeRanking.Select(game.PlayerManager.GetPlayer));
 
 			EndTurn(local);
 			Assert.Equal(PhaseType.Night, turns.CurrentPhase);
-			Assert.Equal(new[] { CircadianPeriod.TenAm, CircadianPeriod.TwoPm, CircadianPeriod.EightPm }, clock);
-			Assert.Equal(new ITurnTaker[] { local, ai, game.King }, turns.TurnTakerOrderList);
+			Assert.Equal(new[] { CircadianPeriod.TenAm, CircadianPeriod.TwoPm, CircadianPeriod.SixPm, CircadianPeriod.EightPm }, clock);
+			Assert.Equal(new ITurnTaker[] { local }.Concat(ai).Append(game.King), turns.TurnTakerOrderList);
 			Assert.Same(local, turns.Current);
-			Assert.Equal(TurnState.OffTurn, ai.TurnState);
+			Assert.Equal(TurnState.OffTurn, ai[0].TurnState);
 
 			KingsGuard guard = game.KingsGuards.First(g => g.PatrolType == PatrolType.World);
 			game.CreatureManager.ResetAndRemoveNPC(guard);
 			Assert.False(game.TileManager.TilesByType[TileType.StoneCircle].Any(t => t.StoneCircleHasSpiritStone()));
 			EndTurn(local);
-			Assert.Equal(new ITurnTaker[] { local, ai, local, ai, game.King, local }, started);
-			Assert.Equal(new[] { CircadianPeriod.Midnight, CircadianPeriod.FourAm, CircadianPeriod.SixAm }, clock.Skip(3));
+			Assert.Equal(new ITurnTaker[] { local }.Concat(ai).Append(local).Concat(ai).Append(game.King).Append(local), started);
+			Assert.Equal(new[] { CircadianPeriod.Midnight, CircadianPeriod.TwoAm, CircadianPeriod.FourAm, CircadianPeriod.SixAm }, clock.Skip(4));
 			Assert.Single(game.TileManager.TilesByType[TileType.StoneCircle], t => t.StoneCircleHasSpiritStone());
 			Assert.Equal(PhaseType.Day, turns.CurrentPhase);
 			Assert.Equal(2, game.TurnIndex);
