@@ -571,13 +571,14 @@ public class Game : ISaveGameData
 
         if (IsAuthority)
         {
-            PlayerManager.SetupInitialPlayerPrestigePositions();
             NetworkGameEvent<NetworkGameEvents.StartGame>.SendAsAuthority();
         }
     }
 
     private void OnStartGame(NetworkGameEvent networkGameEvent, SimpleTransaction networkEventProcessedTransaction)
     {
+        PlayerManager.SetupInitialPlayerPrestigePositions();
+
         if (IsAuthority)
         {
             networkEventProcessedTransaction.InsertCompleteAction(() => {

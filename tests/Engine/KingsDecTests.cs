@@ -83,6 +83,7 @@ namespace Tests.Rules
 			try
 			{
 				Game game = Games.Create(GameMode.Multiplayer, PlayerType.Remote);
+				game.Start();
 				Enact(Effect.Tax2Gold);
 				var expected = game.Heroes.Select(h => (h.MapPos, h.Stat(CreatureStatsType.Gold), h.Stat(CreatureStatsType.Prestige))).ToList();
 				game.ClearAndReset();
