@@ -53,7 +53,7 @@ namespace Tests.Rules
 			Assert.True(other.IsVisibleToLocalPlayer());
 			NetworkGameEvent<NetworkGameEvents.ChangePhaseBegin>.SendAsAuthority();
 			Assert.Equal(PhaseType.Night, game.TurnManager.CurrentPhase);
-			other.AddStatusEffect(Grants(SpecialStatusType.Stealth));
+			Assert.Equal("AmuletNinjaStealth", other.Amulet.AssetIdString);
 			Assert.True(other.Stealth.IsActive);
 			Assert.False(other.IsVisibleToLocalPlayer());
 			Assert.False(other.IsVisibleTo(game.King));
