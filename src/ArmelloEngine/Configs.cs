@@ -42,6 +42,7 @@ namespace RaldeRa.ArmelloEngine
 		public List<GameplayModifierBooleanEngineData> GameplayModifierBooleanOptions = new List<GameplayModifierBooleanEngineData>();
 		/// <summary>Options the engine does not read itself (house rules the game only records).</summary>
 		public List<GameplayModifierOptionEngineData> GameplayModifierOptions = new List<GameplayModifierOptionEngineData>();
+		public List<GameplayModifierTimersEngineData> GameplayModifierTimersOptions = new List<GameplayModifierTimersEngineData>();
 	}
 
 	/// <summary>Tiles of one type on the board: at the given positions, then Count more at random.</summary>

@@ -58,6 +58,7 @@ namespace RaldeRa.ArmelloUnity
 			records.AddRange(Config.GameplayModifiers);
 			records.AddRange(Config.GameplayModifierBooleanOptions);
 			records.AddRange(Config.GameplayModifierOptions);
+			records.AddRange(Config.GameplayModifierTimersOptions);
 			foreach (EngineData record in records)
 			{
 				yield return record;

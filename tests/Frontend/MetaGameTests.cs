@@ -47,7 +47,7 @@ namespace Tests.Frontend
 			OptionsController.Instance.SetGameplayOption(Modifier("ModifierQuickAITurns"), Option("QuickAITurnsOff"));
 			frontend.StateMachine.GetState<GameplayOptionsState>().Context = GameplayModifierMenuContext.Frontend;
 			frontend.StateMachine.ChangeState<GameplayOptionsState>();
-			GameplayModifierUIEntry entry = frontend.StateMachine.GetState<GameplayOptionsState>().Entries.Single();
+			GameplayModifierUIEntry entry = frontend.StateMachine.GetState<GameplayOptionsState>().Entries.Single(e => e.GameplayModifier == Modifier("ModifierQuickAITurns"));
 			Assert.Same(Option("QuickAITurnsOff"), entry.GetSelectedOptionAsset());
 			entry.SelectOption(Option("QuickAITurnsOn"));
 			UINavigationPanel.Instance.OnInputAction("Select");

@@ -42,6 +42,8 @@ namespace Tests.Network
 			Peer.Controller.StateMachine.GetState<InPlayerSelectionState>().SendPlayerSetupCountdown();
 		}
 
+		public static bool IsCountingDown() { return Peer.Controller.StateMachine.GetState<InPlayerSelectionState>().IsCountdown; }
+
 		public static string LastChatLine()
 		{
 			MatchmakingChatItem item = Peer.Controller.Chat.MatchmakingChatBacklog.Last();

@@ -90,7 +90,7 @@ namespace Tests.Network
 		}
 
 		[Fact]
-		public void CountdownOfAFullReadyRoomCancelsWhenAPlayerUnreadiesAndLaunchesHeroSelectionWhenItRunsOut()
+		public void CountdownOfAFullReadyRoomCancelsWhenAPlayerUnreadiesAndLaunchesHeroSelectionWithItsTimerWhenItRunsOut()
 		{
 			using (new Server())
 			using (var a = new Instance())
@@ -106,6 +106,7 @@ namespace Tests.Network
 				M(a, "Do", "Ready");
 				M(b, "Do", "Ready");
 				Server.Run(() => All(a, b, "Where", Selection), a, b);
+				Server.Run(() => All(a, b, "IsCountingDown", true), a, b);
 			}
 		}
 
