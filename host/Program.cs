@@ -17,6 +17,9 @@ namespace Host
 		/// <summary>Set by --singleplayer: a single-player game starts when the front end first loads.</summary>
 		public static bool StartSinglePlayer;
 
+		/// <summary>Set by --continue: the saved single-player game the front end loads is continued.</summary>
+		public static bool ContinueSinglePlayer;
+
 		public static void RegisterScenes()
 		{
 			Engine.RegisterScene(FirstScene, () =>
@@ -38,6 +41,11 @@ namespace Host
 					StartSinglePlayer = false;
 					MetaGame.Instance.StartSinglePlayerGameOnLoad = true;
 				}
+				else if (ContinueSinglePlayer && MetaGame.Instance.Savegame.GameExists())
+				{
+					ContinueSinglePlayer = false;
+					MetaGame.Instance.ContinueSingleplayerGame();
+				}
 			});
 
 			// The news feed's server is the stand-in on this machine.
@@ -54,6 +62,7 @@ namespace Host
 			}
 
 			StartSinglePlayer = Array.IndexOf(args, "--singleplayer") >= 0;
+			ContinueSinglePlayer = Array.IndexOf(args, "--continue") >= 0;
 			RegisterScenes();
 			Engine.LoadScene(FirstScene);
 			float frameTime = 1f / Application.targetFrameRate;

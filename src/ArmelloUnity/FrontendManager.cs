@@ -48,6 +48,11 @@ namespace RaldeRa.ArmelloUnity
 			}
 			else
 			{
+				// The main menu offers to continue the saved game, if there is one.
+				if (!MetaGame.Instance.Savegame.GameExists())
+				{
+					MetaGame.Instance.Savegame.Load();
+				}
 				StateMachine.ChangeState<MainMenuState>();
 			}
 		}
@@ -77,6 +82,7 @@ namespace RaldeRa.ArmelloUnity
 
 		public void SingleplayerContinueGame()
 		{
+			MetaGame.Instance.PlayerSetup.SendPlayerReady();
 		}
 
 		public void LaunchGame()

@@ -87,6 +87,7 @@ namespace RaldeRa.ArmelloUnity
       MessageRegister.Add<RaldeRa.ArmelloUnity.MultiplayerController.Message.FriendRequestJoinRoom, string>(HandleFriendRequestJoinRoom);
 
       MessageRegister.Add<PlayerSetup.Message.LaunchGame>(HandleLaunchGame);
+      MessageRegister.Add<App.Message.AppQuit>(HandleAppQuit);
 
       PlayerChat = gameObject.AddComponent<PlayerChat>();
       PlayerSetup = gameObject.AddComponent<PlayerSetup>();
@@ -580,6 +581,17 @@ namespace RaldeRa.ArmelloUnity
         Cursor.visible = false;
 
         MonoBehaviourSingleton<App>.Instance.LoadLevel(GameLoadingScene);
+      }
+    }
+
+    /// <summary>
+    /// A singleplayer game in play is saved when the app quits, to be continued on the next start.
+    /// </summary>
+    private void HandleAppQuit()
+    {
+      if (IsSinglePlayer && Savegame.GameExists() && Game.Instance.State == GameState.Play)
+      {
+        Savegame.Save();
       }
     }
 

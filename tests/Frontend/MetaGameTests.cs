@@ -85,19 +85,39 @@ namespace Tests.Frontend
 			Assert.False(FrontendManager.HasInstance);
 		}
 
+		/// <summary>Whose turn it is, the clock, the gameplay state, and each player's hero with its stats and cards.</summary>
+		static string DescribeGame()
+		{
+			Game game = Game.Instance;
+			return string.Format("turn {0} {1} {2} {3} {4} ", game.TurnIndex, game.TurnManager.CurrentPhase, game.TurnManager.CircadianPeriod, game.TurnManager.Current.Id, game.GameplayState)
+				+ string.Join(" ", game.Players.Select(p => string.Format("{0}@{1} {2} [{3}]", p.Hero.AssetIdString, p.Hero.MapPos,
+					string.Join(",", System.Enum.GetValues<CreatureStatsType>().Skip(1).Select(p.Hero.CreatureStats.GetStat)), string.Join(",", p.Cards.Select(c => c.InstanceId)))));
+		}
+
 		[Fact]
 		public void SavedSinglePlayerGameIsContinued()
 		{
-			Frontend();
+			FrontendManager frontend = Frontend();
 			MetaGame.Instance.StartSingleplayerGame();
+			frontend.StateMachine.GetState<ChooseHeroState>().OnConfirmButtonPressed();
+			for (int i = 0; i < 10 && Game.Instance.State != GameState.Play; i++) Scene.Frames(1);
+			NetworkGameEvent<NetworkGameEvents.EndTurn, TurnTakerId>.SendAsAuthority(Game.Instance.LocalPlayer.Id);
 			Game.Instance.LocalPlayer.Info.Name = "Old name";
-			MetaGame.Instance.Savegame.Save();
-			Assert.True(MetaGame.Instance.Savegame.Load());
-			Assert.Equal(GameLoadState.Loaded, Game.Instance.LoadState);
-			MetaGame.Instance.ContinueSingleplayerGame();
-			Assert.Equal(4, Game.Instance.Players.Count);
+			string played = DescribeGame();
+			// The program quits, and its game goes with it.
+			IMessage<App.Message.AppQuit>.Send();
+			Game.Instance.ClearAndReset();
+
+			// The program starts again to continue: its front end loads the saved game, which goes on in the game scene.
+			Host.Program.ContinueSinglePlayer = true;
+			Frontend();
+			for (int i = 0; i < 5 && Application.loadedLevelName != "Game Loading"; i++) Scene.Frames(1);
+			Scene.Frames(1);
+			Assert.Equal("Game Loading", Application.loadedLevelName);
+			Assert.Equal(played, DescribeGame());
 			Assert.Equal(NetworkManager.Instance.MultiplayerController.GetPlayerName(), Game.Instance.LocalPlayer.Info.Name);
 			Assert.True(Game.Instance.IsMasterClient);
+			MetaGame.Instance.DestroyGame();
 		}
 
 		[Fact]
