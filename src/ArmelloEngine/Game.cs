@@ -571,7 +571,6 @@ public class Game : ISaveGameData
 
         if (IsAuthority)
         {
-            PlayerManager.SetupInitialPlayerPrestigePositions();
             NetworkGameEvent<NetworkGameEvents.StartGame>.SendAsAuthority();
         }
     }
@@ -579,6 +578,8 @@ public class Game : ISaveGameData
     private void OnStartGame(NetworkGameEvent networkGameEvent, SimpleTransaction networkEventProcessedTransaction)
     {
         State = GameState.Play;
+        PlayerManager.SetupInitialPlayerPrestigePositions();
+
         if (IsAuthority)
         {
             networkEventProcessedTransaction.InsertCompleteAction(() => {

@@ -79,6 +79,11 @@ namespace RaldeRa.UnityCommon
 
 		private void OnApplicationQuit()
 		{
+			// Quit has sent the quit message already; a quit any other way sends it here.
+			if (!_isQuitting)
+			{
+				RaldeRa.Common.IMessage<App.Message.AppQuit>.Send();
+			}
 			_isQuitting = true;
 		}
  
