@@ -26,16 +26,21 @@ namespace Tests.UnityCommon
 		}
 
 		[Fact]
-		public void ProgramEndTellsTheAppItIsQuitting()
+		public void ProgramEndTellsTheAppItIsQuittingAndSendsTheQuitMessage()
 		{
 			Engine.Reset();
+			int quitMessages = 0;
+			System.Action quit = () => quitMessages++;
+			RaldeRa.Common.IMessage<App.Message.AppQuit>.Add(quit);
 			try
 			{
 				Host.Program.Main(new[] { "--frames", "3" });
 				Assert.True(App.IsQuitting);
+				Assert.Equal(1, quitMessages);
 			}
 			finally
 			{
+				RaldeRa.Common.IMessage<App.Message.AppQuit>.Remove(quit);
 				typeof(App).GetField("_isQuitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 				PhotonHandler.AppQuits = false;
 			}
