@@ -68,7 +68,7 @@ namespace RaldeRa.ArmelloUnity
 			foreach (Player player in Game.Instance.Players)
 			{
 				UILabel item = new GameObject(player.Info.Name).AddComponent<UILabel>();
-				item.text = StringTable.Instance.GetText(player.Info.Name);
+				item.text = player.Info.Name;
 				playerList.AddItem(item.transform);
 				_stage.OnHeroChosen(player, player == Game.Instance.LocalPlayer ? shownHero : player.PreGameConfig.ChosenHeroAssetId);
 			}
