@@ -31,13 +31,23 @@ namespace Tests.Frontend
 			Scene.Start();
 			OptionsController.Instance.SetGameplayOption(Modifier("ModifierQuickAITurns"), Option("QuickAITurnsOn"));
 			Host.Program.StartSinglePlayer = true;
-			Frontend();
+			FrontendManager frontend = Frontend();
 			Game game = Game.Instance;
 			Assert.Equal(GameMode.Singleplayer, game.GameMode);
 			Assert.Equal(new[] { PlayerType.Local, PlayerType.AI, PlayerType.AI, PlayerType.AI }, game.Players.Select(p => p.Info.Type));
 			Assert.True(game.IsMasterClient && game.IsAuthority && game.QuickAITurnsEnabled);
 			Assert.Equal(PlayerGameState.PreGameSetup, game.LocalPlayer.PlayerGameState);
 			Assert.False(MetaGame.Instance.StartSinglePlayerGameOnLoad);
+
+			// The hero choice is shown first; confirming it goes into the running game.
+			var choose = frontend.StateMachine.GetState<ChooseHeroState>();
+			Assert.True(frontend.StateMachine.IsCurrentState<ChooseHeroState>());
+			choose.OnConfirmButtonPressed();
+			Assert.Equal(ChooseHeroState.DisplayState.StartGame, choose.CurrentChooseHeroState);
+			for (int i = 0; i < 10 && Game.Instance.State != GameState.Play; i++) Scene.Frames(1);
+			Assert.Equal("Game Loading", Application.loadedLevelName);
+			Assert.Equal(GameState.Play, Game.Instance.State);
+			Assert.Equal(4, Game.Instance.Players.Select(p => p.Hero.CreatureConfig.AssetId).Distinct().Count());
 		}
 
 		[Fact]

@@ -1,3 +1,4 @@
+using System;
 using RaldeRa.ArmelloUnity;
 using RaldeRa.UnityCommon;
 using Xunit;
@@ -172,8 +173,12 @@ namespace Tests.Network
 		}
 
 		[Fact]
-		public void APeerSilentForFourSecondsIsShownAsTimedOut()
+		public void APeerSilentForFourSecondsIsTimedOutUntilItIsHeardAgain()
 		{
+			int changes = 0;
+			Action<NetworkPlayer> onChanged = p => changes++;
+			NetworkPlayer.Message.TimedOutChanged.Add(onChanged);
+			// Game time runs four times as fast in both instances, so 4 s pass in one real second.
 			Peer.SetTimeScale(4);
 			try
 			{
@@ -181,14 +186,27 @@ namespace Tests.Network
 				using (Instance other = TwoInOneRoom())
 				{
 					other.Call("SetTimeScale", 4f);
+					DateTime until = DateTime.UtcNow.AddSeconds(2);
+					Server.Run(() => DateTime.UtcNow > until, other);
+					string heard = Peer.DescribeKeepAlive();
+					Assert.StartsWith("timedOut=False alive=1", heard);
+					Assert.DoesNotContain("confirmedMessage=0", heard);
+					Assert.Equal(0, changes);
+
+					// The other instance stops running frames: nothing more comes from it.
 					Server.Run(() => Peer.Says("TimeoutChanged True"));
+					Assert.StartsWith("timedOut=True alive=0", Peer.DescribeKeepAlive());
 					Assert.True(Peer.Controller.IsTimedOut);
+					Assert.Equal(1, changes);
 					Server.Run(() => Peer.Says("TimeoutChanged False"), other);
+					Assert.StartsWith("timedOut=False", Peer.DescribeKeepAlive());
+					Assert.Equal(2, changes);
 				}
 			}
 			finally
 			{
 				Peer.SetTimeScale(1);
+				NetworkPlayer.Message.TimedOutChanged.Remove(onChanged);
 			}
 		}
 	}

@@ -150,10 +150,11 @@ namespace Tests.Network
 		public static void Frames(int count) { Scene.Frames(count); }
 		public static void SetTimeScale(float scale) { UnityEngine.Time.timeScale = scale; }
 
-		public static string DescribeKeepAlive(string name)
+		/// <summary>The keep-alive's view of the other player in the room.</summary>
+		public static string DescribeKeepAlive()
 		{
 			NetworkServiceKeepAlive keepAlive = NetworkManager.Instance.GetComponent<NetworkServiceKeepAlive>();
-			NetworkPlayer p = Matchmaking.Players.First(x => x.Name == name);
+			NetworkPlayer p = Matchmaking.Players.First(x => !x.IsLocal);
 			return string.Format("timedOut={0} alive={1} confirmedMessage={2}", p.IsTimedOut, keepAlive.NumAlive, p.LastConfirmedMessageId);
 		}
 

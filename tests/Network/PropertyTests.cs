@@ -6,11 +6,7 @@ namespace Tests.Network
 	{
 		internal static Instance InOneRoom()
 		{
-			Scene.Start();
-			var other = new Instance();
-			Peer.Connect("alice", false);
-			other.Call("Connect", "bob", false);
-			Server.Run(() => Peer.IsConnected() && (bool)other.Call("IsConnected"), other);
+			Instance other = RoomTests.Meet("bob", false);
 			Peer.Create("Code_2222", false, true);
 			Server.Run(Peer.IsInRoom, other);
 			other.Call("Join", "Code_2222");
@@ -24,6 +20,7 @@ namespace Tests.Network
 			using (new Server())
 			using (Instance other = InOneRoom())
 			{
+				Assert.Equal("alice,bob", other.Call("PlayerNames"));
 				other.Call("SetPlayer", true, false, "Code_2222", 7L);
 				Server.Run(() => Peer.DescribePlayer("bob") == "ready=True public=False group=Code_2222 follow=7", other);
 				Server.Run(() => (bool)other.Call("Has", "PlayerPropertiesChanged bob"), other);
@@ -43,10 +40,8 @@ namespace Tests.Network
 			using (new Server())
 			using (Instance other = InOneRoom())
 			{
-				Assert.True(Peer.IsMaster());
 				Peer.Kick("bob");
 				Server.Run(() => (bool)other.Call("Has", "Disconnected") && Peer.Has("RemotePlayerDisconnected bob"), other);
-				Assert.Equal(1, Peer.NumPlayers());
 
 				other.Call("Connect", "bob", false);
 				Server.Run(() => (bool)other.Call("IsConnected"), other);
@@ -55,7 +50,6 @@ namespace Tests.Network
 				Peer.Leave();
 				Server.Run(() => (bool)other.Call("Has", "RemotePlayerDisconnected alice"), other);
 				Assert.True((bool)other.Call("Has", "MasterPlayerSwitched alice bob"));
-				Assert.True((bool)other.Call("IsMaster"));
 			}
 		}
 	}

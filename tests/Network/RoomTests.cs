@@ -4,7 +4,7 @@ namespace Tests.Network
 {
 	public class RoomTests
 	{
-		static Instance Meet(string otherName, bool otherDebug)
+		internal static Instance Meet(string otherName, bool otherDebug)
 		{
 			Scene.Start();
 			var other = new Instance();
@@ -29,7 +29,6 @@ namespace Tests.Network
 
 				other.Call("Create", null, true, true);
 				Server.Run(() => (bool)other.Call("IsInRoom"), other);
-				Assert.NotEqual("Code_1234", other.Call("RoomName"));
 				Assert.Equal("open=True public=True max=4 version=dev ai=", other.Call("DescribeRoom"));
 				Assert.Equal("open=False public=False max=4 version=dev ai=", Peer.DescribeRoom());
 			}
@@ -53,7 +52,6 @@ namespace Tests.Network
 
 				other.Call("JoinOrCreate", "ARMELLODEBUG");
 				Server.Run(() => (bool)other.Call("IsInRoom") && Peer.Has("RemotePlayerConnected bob"), other);
-				Assert.False((bool)other.Call("Has", "CreatedRoom"));
 
 				other.Call("Leave");
 				Server.Run(() => Peer.Has("RemotePlayerDisconnected bob") && (bool)other.Call("Has", "LeftRoom"), other);

@@ -24,17 +24,10 @@ namespace Tests.UnityCommon
 			Assert.Equal("OK", table.GetText(StringTable.CalculateIdHash("UI_OK")));
 			Assert.Equal("NOT_A_KEY", table.GetText("NOT_A_KEY"));
 			Assert.False(table.HasText("NOT_A_KEY"));
-			Assert.Equal("House rules change how a game plays.\nGames with \"house rules\" on don't count toward progress.", table.GetText("OPTIONS_HOUSE_RULES_FIRST_TIME_WARNING"));
-			Assert.Equal("Tell us what happened,\nand what you expected instead.", table.GetText("REPORT_BUG_DESCRIPTION_INSTRUCTIONS").Replace("\r", ""));
-		}
-
-		[Fact]
-		public void GeneratedStringsReturnTheTableTextOrTheirKey()
-		{
-			Started();
-			Assert.Equal("OK", StringTable.Strings.UI_OK);
 			Assert.Equal("She finished every quest", StringTable.Strings.ACCOLADE_ALLQUESTSCOMPLETED_FEMALE);
 			Assert.Equal("PAUSE_MENU_QUIT", StringTable.Strings.PAUSE_MENU_QUIT);
+			Assert.Equal("House rules change how a game plays.\nGames with \"house rules\" on don't count toward progress.", table.GetText("OPTIONS_HOUSE_RULES_FIRST_TIME_WARNING"));
+			Assert.Equal("Tell us what happened,\nand what you expected instead.", table.GetText("REPORT_BUG_DESCRIPTION_INSTRUCTIONS").Replace("\r", ""));
 		}
 
 		[Fact]
