@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Threading;
 using RaldeRa.ArmelloUnity;
 using RaldeRa.UnityCommon;
@@ -14,7 +15,7 @@ namespace Host
 	{
 		public const string FirstScene = "Splash Screen";
 
-		/// <summary>Set by --singleplayer: a single-player game starts when the front end first loads.</summary>
+		/// <summary>Set by --singleplayer: a single-player game starts, and the front end's first load shows its hero choice.</summary>
 		public static bool StartSinglePlayer;
 
 		/// <summary>Set by --continue: the saved single-player game the front end loads is continued.</summary>
@@ -29,19 +30,19 @@ namespace Host
 				Bootstrap bootstrap = bootstrapObject.AddComponent<Bootstrap>();
 				bootstrap.Singletons.Add(Resources.Load<App>("Singletons/App"));
 				bootstrapObject.SetActive(true);
-				new GameObject("SplashScreen").AddComponent<SplashScreen>();
+				SplashScreen splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
+				if (StartSinglePlayer)
+				{
+					StartSinglePlayer = false;
+					splash.StartCoroutine(StartSinglePlayerOnLoad());
+				}
 			});
 			Engine.RegisterScene("QuitScene", () => { });
 			Engine.RegisterScene("Game Loading", GameScene.Build);
 			Engine.RegisterScene("Frontend", () =>
 			{
 				FrontendScene.Build();
-				if (StartSinglePlayer)
-				{
-					StartSinglePlayer = false;
-					MetaGame.Instance.StartSinglePlayerGameOnLoad = true;
-				}
-				else if (ContinueSinglePlayer && MetaGame.Instance.Savegame.GameExists())
+				if (ContinueSinglePlayer && MetaGame.Instance.Savegame.GameExists())
 				{
 					ContinueSinglePlayer = false;
 					MetaGame.Instance.ContinueSingleplayerGame();
@@ -50,6 +51,16 @@ namespace Host
 
 			// The news feed's server is the stand-in on this machine.
 			WWW.Hosts["newsfeed.example"] = Environment.GetEnvironmentVariable("NEWSFEED_ADDRESS") ?? "127.0.0.1:8089";
+		}
+
+		/// <summary>Sets the flag once the singletons are up, before the splash loads the front end.</summary>
+		private static IEnumerator StartSinglePlayerOnLoad()
+		{
+			while (Bootstrap.IsLoading)
+			{
+				yield return null;
+			}
+			MetaGame.Instance.StartSinglePlayerGameOnLoad = true;
 		}
 
 		public static int Main(string[] args)

@@ -9,8 +9,6 @@ namespace Tests
 		public static void Start()
 		{
 			Engine.Reset();
-			// A started program opens the front end's main menu, whatever an earlier test's game left set.
-			RaldeRa.ArmelloUnity.FrontendManager.ShowHeroSelectStateOnLoad = false;
 			Host.Program.RegisterScenes();
 			Engine.LoadScene(Host.Program.FirstScene);
 			Frames(3);

@@ -19,12 +19,14 @@ namespace RaldeRa.UnityCommon
 	}
 
 	/// <summary>
-	/// One live instance of T that survives level loads. Instance is set before InitSingletonInstance
+	/// One live instance of T. One brought up from its prefab or on first use survives level loads;
+	/// one that a scene places leaves with its scene. Instance is set before InitSingletonInstance
 	/// runs, so the initialisation may read it.
 	/// </summary>
 	public class MonoBehaviourSingleton<T> : MonoBehaviourSingletonBase where T : MonoBehaviourSingleton<T>
 	{
 		private static T _instance;
+		private static bool _generating;
 
 		public static bool HasInstance { get { return _instance != null; } }
 
@@ -48,6 +50,7 @@ namespace RaldeRa.UnityCommon
 				return;
 			}
 			T prefab = Resources.Load<T>("Singletons/" + typeof(T).Name);
+			_generating = true;
 			if (prefab != null)
 			{
 				Instantiate(prefab.gameObject);
@@ -56,6 +59,7 @@ namespace RaldeRa.UnityCommon
 			{
 				new GameObject(typeof(T).Name).AddComponent<T>();
 			}
+			_generating = false;
 		}
 
 		/// <summary>Called when the single instance is destroyed, to undo InitSingletonInstance.</summary>
@@ -74,7 +78,9 @@ namespace RaldeRa.UnityCommon
 
 		private IEnumerable BootstrapInstance()
 		{
+			_generating = true;
 			Instantiate(gameObject);
+			_generating = false;
 			yield return null;
 		}
 
@@ -87,7 +93,10 @@ namespace RaldeRa.UnityCommon
 			}
 			_instance = (T)this;
 			name = typeof(T).Name;
-			DontDestroyOnLoad(gameObject);
+			if (_generating)
+			{
+				DontDestroyOnLoad(gameObject);
+			}
 			InitSingletonInstance();
 		}
 

@@ -51,6 +51,30 @@ namespace Tests.Frontend
 		}
 
 		[Fact]
+		public void ASecondGameInOneRunHasTheCamerasAndOverlayOfItsOwnScene()
+		{
+			Host.Program.StartSinglePlayer = true;
+			Frontend().StateMachine.GetState<ChooseHeroState>().OnConfirmButtonPressed();
+			for (int i = 0; i < 10 && Application.loadedLevelName != "Game Loading"; i++) Scene.Frames(1);
+			Assert.True(CameraManager.HasInstance && OverlayUI.HasInstance);
+
+			// Back in the front end the game scene's singletons are gone, and the main menu opens.
+			App.Instance.LoadLevel("Frontend");
+			for (int i = 0; i < 5 && Application.loadedLevelName != "Frontend"; i++) Scene.Frames(1);
+			Assert.False(CameraManager.HasInstance || OverlayUI.HasInstance);
+			Assert.True(FrontendManager.Instance.StateMachine.IsCurrentState<MainMenuState>());
+
+			MetaGame.Instance.StartSingleplayerGame();
+			FrontendManager.Instance.StateMachine.GetState<ChooseHeroState>().OnConfirmButtonPressed();
+			for (int i = 0; i < 10 && Application.loadedLevelName != "Game Loading"; i++) Scene.Frames(1);
+			CameraManager manager = CameraManager.Instance;
+			Assert.Same(Object.FindObjectOfType<MapCameraController>(), manager.MapCameraController);
+			Assert.Same(Camera.main, manager.MapCamera);
+			Assert.True(manager.MainUICamera != null && manager.OverlayUICamera != null);
+			Assert.Null(Object.FindObjectOfType<Blur>());
+		}
+
+		[Fact]
 		public void OptionChangedInTheMenuIsSavedAndReachesTheNextGame()
 		{
 			FrontendManager frontend = Frontend();
