@@ -122,6 +122,11 @@ namespace RaldeRa.ArmelloEngine
 		{
 			CreatureStats stats = Hero.CreatureStats;
 			stats.ChangeStatRelative(CreatureStatsType.ActionPoints, stats.GetStat(CreatureStatsType.RefillActionPoints) - stats.GetStat(CreatureStatsType.ActionPoints), CreatureHealthChangeSource.None, CreatureResourceChangeSource.None, null);
+			// A departed player's turn is ended by the authority at once.
+			if (PlayerGameState == PlayerGameState.Left && Game.Instance.IsAuthority)
+			{
+				NetworkGameEvent<NetworkGameEvents.EndTurn, TurnTakerId>.SendAsAuthority(Id);
+			}
 		}
 
 		public virtual void EndTurn(SimpleTransaction endTurnTransaction)
@@ -341,10 +346,22 @@ namespace RaldeRa.ArmelloEngine
 			return player;
 		}
 
-		/// <summary>A human who dropped out of the match: marked as gone.</summary>
+		/// <summary>
+		/// A human who dropped out of the match: marked as gone. The authority stays with a program
+		/// still in the game (the master client, already switched if the master left), which ends
+		/// the player's turn in progress.
+		/// </summary>
 		public void HandlePlayerLeft(Player player)
 		{
 			player.PlayerGameState = PlayerGameState.Left;
+			if (Game.Instance.AuthorityPlayerId == player.Info.Id)
+			{
+				Game.Instance.SetAuthorityPlayerId(Game.Instance.MasterClientPlayerId);
+			}
+			if (player.TurnState == TurnState.OnTurn && Game.Instance.IsAuthority)
+			{
+				NetworkGameEvent<NetworkGameEvents.EndTurn, TurnTakerId>.SendAsAuthority(player.Id);
+			}
 		}
 
 		/// <summary>

@@ -428,6 +428,11 @@ namespace RaldeRa.ArmelloEngine
                 if (nextTurnTaker != null)
                 {
                     var player = nextTurnTaker as RemotePlayer;
+                    // A departed player's program is gone: the authority stays here and ends that turn.
+                    if (player != null && player.PlayerGameState == PlayerGameState.Left)
+                    {
+                        player = null;
+                    }
                     if (player != null)
                     {
                         Log.Trace(LogTag.Gameplay, "OnTurnListMoveNext - changing authority player id from {0} to {1}", Game.Instance.AuthorityPlayerId, player.Info.Id);

@@ -27,6 +27,7 @@ namespace Tests.Network
 				case "Unready": Peer.Matchmaking.Player.IsReady = false; break;
 				case "Leave": Peer.Controller.StopMatchmaking(); break;
 				case "Chat": Peer.Controller.Chat.RPCMatchmakingChatMessage(ChatMessage.MP_CHAT_GREETING); break;
+				case "EndTurn": NetworkGameEvent<NetworkGameEvents.EndTurn, TurnTakerId>.SendAsAuthority(Game.Instance.LocalPlayer.Id); break;
 				case "Launch":
 					var automation = AutomationManager.Instance.GetComponent<MultiplayerAutomation>();
 					automation.StartCoroutine(automation.StartMPFromLaunch());
@@ -63,6 +64,10 @@ namespace Tests.Network
 		}
 
 		public static bool IsPlaying() { return Game.HasInstance && Game.Instance.State == GameState.Play; }
+		/// <summary>Whether this peer's player is on turn, where the game waits, as no one plays it here.</summary>
+		public static bool IsOnTurn() { return Game.Instance.TurnManager.Current == Game.Instance.LocalPlayer && Game.Instance.LocalPlayer.TurnState == TurnState.OnTurn; }
+		public static int Round() { return Game.Instance.TurnIndex; }
+		public static bool HasDeparted() { return Game.Instance.Players.Any(p => p.PlayerGameState == PlayerGameState.Left); }
 		public static bool IsMasterAndAuthority() { return Game.Instance.IsMasterClient && Game.Instance.IsAuthority; }
 		public static bool IsMasterAndNotAuthority() { return Peer.IsMaster() && !Game.Instance.IsAuthority; }
 

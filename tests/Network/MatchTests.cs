@@ -35,6 +35,17 @@ namespace Tests.Network
 			Server.Run(() => All(a, b, "Where", Selection), a, b);
 		}
 
+		/// <summary>Both programs launched into the private room by script, its free seats filled with AI, playing one game.</summary>
+		static void Playing(Instance a, Instance b)
+		{
+			M(a, "Automate", "Friends");
+			Server.Run(() => (bool)a.Call("InRoom"), a);
+			M(b, "Automate", "Friends");
+			Server.Run(() => (bool)b.Call("InRoom") && (int)b.Call("NumPlayers") == 2, a, b);
+			M(a, "Do", "RecruitAI");
+			Server.Run(() => All(a, b, "IsPlaying", true), a, b);
+		}
+
 		[Fact]
 		public void ScriptedPrivateRoomLaunchesPlayTheSameGameAndTheHostsDepartureHandsOverMasterAndAuthority()
 		{
@@ -42,17 +53,42 @@ namespace Tests.Network
 			using (var a = new Instance())
 			using (var b = new Instance())
 			{
-				M(a, "Automate", "Friends");
-				Server.Run(() => (bool)a.Call("InRoom"), a);
-				M(b, "Automate", "Friends");
-				Server.Run(() => (bool)b.Call("InRoom") && (int)b.Call("NumPlayers") == 2, a, b);
-				M(a, "Do", "RecruitAI");
-				Server.Run(() => All(a, b, "IsPlaying", true), a, b);
+				Playing(a, b);
 				Assert.Equal("InGameState - Game Loading", M(a, "Where"));
 				Assert.Equal(M(a, "DescribeGame"), M(b, "DescribeGame"));
 
 				M(a, "Do", "Leave");
 				Server.Run(() => (bool)M(b, "IsMasterAndAuthority"), b);
+			}
+		}
+
+		/// <summary>
+		/// The game waits in the turn of one of the two humans, as no one plays it. The other human
+		/// leaves, or the one on turn does; the one who stays sees the turns go on past the departed
+		/// player, round to its own turn, and stays master and authority.
+		/// </summary>
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void TheTurnsOfAHumanWhoLeftTheGameAreEndedByTheProgramThatStays(bool leavesInOwnTurn)
+		{
+			using (new Server())
+			using (var a = new Instance())
+			using (var b = new Instance())
+			{
+				Playing(a, b);
+				Server.Run(() => (bool)M(a, "IsOnTurn") || (bool)M(b, "IsOnTurn"), a, b);
+				Instance onTurn = (bool)M(a, "IsOnTurn") ? a : b, other = onTurn == a ? b : a;
+				Instance leaver = leavesInOwnTurn ? onTurn : other, stayer = leavesInOwnTurn ? other : onTurn;
+				M(leaver, "Do", "Leave");
+				Server.Run(() => (bool)M(stayer, "HasDeparted"), stayer);
+				int round = (int)M(stayer, "Round");
+				if (!leavesInOwnTurn)
+				{
+					M(stayer, "Do", "EndTurn");
+				}
+				Server.Run(() => (bool)M(stayer, "IsOnTurn") && (leavesInOwnTurn || (int)M(stayer, "Round") > round), stayer);
+				Assert.True((bool)M(stayer, "IsMasterAndAuthority"));
 			}
 		}
 
