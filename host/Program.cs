@@ -73,7 +73,7 @@ namespace Host
 			}
 
 			StartSinglePlayer = Array.IndexOf(args, "--singleplayer") >= 0;
-			ContinueSinglePlayer = Array.IndexOf(args, "--continue") >= 0;
+			ContinueSinglePlayer = !StartSinglePlayer && Array.IndexOf(args, "--continue") >= 0;
 			RegisterScenes();
 			Engine.LoadScene(FirstScene);
 			float frameTime = 1f / Application.targetFrameRate;
