@@ -122,8 +122,13 @@ namespace RaldeRa.ArmelloEngine
 		{
 			CreatureStats stats = Hero.CreatureStats;
 			stats.ChangeStatRelative(CreatureStatsType.ActionPoints, stats.GetStat(CreatureStatsType.RefillActionPoints) - stats.GetStat(CreatureStatsType.ActionPoints), CreatureHealthChangeSource.None, CreatureResourceChangeSource.None, null);
-			// A departed player's turn is ended by the authority at once.
-			if (PlayerGameState == PlayerGameState.Left && Game.Instance.IsAuthority)
+			EndTurnIfLeft();
+		}
+
+		/// <summary>The authority ends a departed player's turn at once.</summary>
+		public void EndTurnIfLeft()
+		{
+			if (PlayerGameState == PlayerGameState.Left && TurnState == TurnState.OnTurn && Game.Instance.IsAuthority)
 			{
 				NetworkGameEvent<NetworkGameEvents.EndTurn, TurnTakerId>.SendAsAuthority(Id);
 			}
@@ -358,10 +363,7 @@ namespace RaldeRa.ArmelloEngine
 			{
 				Game.Instance.SetAuthorityPlayerId(Game.Instance.MasterClientPlayerId);
 			}
-			if (player.TurnState == TurnState.OnTurn && Game.Instance.IsAuthority)
-			{
-				NetworkGameEvent<NetworkGameEvents.EndTurn, TurnTakerId>.SendAsAuthority(player.Id);
-			}
+			player.EndTurnIfLeft();
 		}
 
 		/// <summary>
