@@ -27,12 +27,12 @@ namespace RaldeRa.ArmelloEngine
 
         public CardInstanceData(CardInstanceData instanceData)
         {
-            // Source is not copied here, so a copy keeps its default Source.
             InstanceId = instanceData.InstanceId;
             IsTemporary = instanceData.IsTemporary;
             Symbol = instanceData.Symbol;
             PreviousSymbol = instanceData.PreviousSymbol;
             SkinIndex = instanceData.SkinIndex;
+            Source = instanceData.Source;
         }
 
         [JsonProperty]

@@ -140,10 +140,10 @@ namespace RaldeRa.ArmelloUnity
 			{
 				// Time.time is scaled game time, so pauses with timeScale 0 are not counted.
 				float elapsed = Time.time - _runningTimerStartTime;
-				// Charges elapsed time to the current type; the timer type stays set, so a second
-				// call adds from time zero.
+				// Charges elapsed time to the current type; the timer type stays set and restarts
+				// now, so a second call adds only the time since.
 				_durationEvents[_runningTimerType] += elapsed;
-				_runningTimerStartTime = 0;
+				_runningTimerStartTime = Time.time;
 			}
 
 			public void JoinPublicQueue()

@@ -15,13 +15,15 @@ namespace RaldeRa.ArmelloUnity
         {
             base.StateEnter();
             // The handler is removed again in StateExit, so the version check only runs while this
-            // state is active.
-            MatchmakingInvite.RoomPropertiesChanged += OnRoomPropertiesChanged;
+            // state is active. With no invite connection the coroutine reports the failed join.
+            if (MatchmakingInvite != null)
+                MatchmakingInvite.RoomPropertiesChanged += OnRoomPropertiesChanged;
         }
 
         public override void StateExit()
         {
-            MatchmakingInvite.RoomPropertiesChanged -= OnRoomPropertiesChanged;
+            if (MatchmakingInvite != null)
+                MatchmakingInvite.RoomPropertiesChanged -= OnRoomPropertiesChanged;
             base.StateExit();
         }
 

@@ -68,9 +68,13 @@ namespace RaldeRa.ArmelloUnity
 			// Readies only once the room is full, so the game starts with every seat taken.
 			Matchmaking.Player.IsReady = true;
 
-			// This wait and the next have no disconnect exit.
+			// The wait for the hero choice below has no disconnect exit.
 			while (!MultiplayerController.StateMachine.IsCurrentState<InPlayerSelectionState>())
 			{
+				if (MultiplayerController.StateMachine.IsCurrentState<DisconnectedState>())
+				{
+					yield break;
+				}
 				yield return null;
 			}
 

@@ -71,8 +71,42 @@ namespace RaldeRa.ArmelloUnity
 		/// </summary>
 		public float JerkPenaltyTimeRemaining => Mathf.Max(0, _jerkPenaltyTime - Time.realtimeSinceStartup);
 
+		/// <summary>
+		/// Undoes Initialize's subscriptions, so a destroyed controller's handlers no longer run.
+		/// </summary>
 		protected override void OnDestroy()
 		{
+			if (MonoBehaviourSingleton<NetworkManager>.HasInstance)
+			{
+				Matchmaking.DisconnectingWithError -= OnDisconnectingWithError;
+				Matchmaking.Disconnected -= OnDisconnected;
+				Matchmaking.RemotePlayerConnected -= OnRemotePlayerConnected;
+				Matchmaking.RemotePlayerDisconnected -= OnRemotePlayerDisconnected;
+				Matchmaking.MasterPlayerSwitched -= OnMasterPlayerSwitched;
+				Matchmaking.CreatedRoom -= OnCreatedRoom;
+				Matchmaking.JoinedRoom -= OnJoinedRoom;
+				Matchmaking.LeftRoom -= OnLeftRoom;
+				Matchmaking.RoomPropertiesChanged -= OnRoomPropertiesChanged;
+				Matchmaking.PlayerPropertiesChanged -= OnPlayerPropertiesChanged;
+
+				if (MatchmakingFollow != null)
+				{
+					MatchmakingFollow.DisconnectingWithError -= OnDisconnectingWithError;
+					MatchmakingFollow.Disconnected -= OnDisconnected;
+					MatchmakingFollow.RemotePlayerDisconnected -= OnRemotePlayerDisconnectedFollow;
+				}
+
+				if (MatchmakingInvite != null)
+				{
+					MatchmakingInvite.FriendRequestJoinRoom -= OnFriendRequestJoinRoom;
+				}
+			}
+
+			NetworkMessages.MatchmakingCountdown.Remove(OnMatchmakingCountdown);
+			NetworkMessages.ChangePublic.Remove(OnChangePublic);
+			NetworkMessages.Ping.Remove(OnPing);
+			NetworkMessages.PingResponse.Remove(OnPingResponse);
+			NetworkPlayer.Message.TimedOutChanged.Remove(OnTimedOutChanged);
 			base.OnDestroy();
 		}
 
@@ -361,9 +395,8 @@ namespace RaldeRa.ArmelloUnity
 			
 			Trace("JoinRoom: Connecting to room {0}", roomName);
 			
-			// Only acts when already in a different room; when not in any room or already in this
-			// code's room, nothing happens.
-			if (Matchmaking.Room != null && Matchmaking.Room.Name != roomName)
+			// Nothing happens when already in this code's room.
+			if (Matchmaking.Room == null || Matchmaking.Room.Name != roomName)
 			{
 				LeaveRoom();
 				

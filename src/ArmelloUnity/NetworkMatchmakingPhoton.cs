@@ -211,8 +211,10 @@ namespace RaldeRa.ArmelloUnity
 		{
 			Trace("OnLeftRoom");
 			// Local state is cleared through LeaveRoom. Photon's room is already gone, so only the
-			// local reset and SyncPlayerList run.
+			// local reset and SyncPlayerList run; a PrepareForRoom still waiting keeps its flag.
+			bool isEnteringLobby = IsEnteringLobby;
 			LeaveRoom();
+			IsEnteringLobby = isEnteringLobby;
 			base.OnLeftRoom();
 		}
 

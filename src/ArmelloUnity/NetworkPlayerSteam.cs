@@ -21,10 +21,13 @@ namespace RaldeRa.ArmelloUnity
         private Dictionary<string, object> _propertyCache = new Dictionary<string, object>();
 
         /// <summary>
-        /// Used before any lobby exists: PlayerSteamID, the lobby and the name stay unset.
+        /// Used before any lobby exists: the lobby and the name stay unset, and PlayerSteamID is
+        /// the local user's for the local player.
         /// </summary>
         public NetworkPlayerSteam(bool isLocal, int orderInRoom)
         {
+            if (isLocal)
+                PlayerSteamID = SteamUser.GetSteamID();
             _isLocal = isLocal;
             _sortOrder = orderInRoom;
         }

@@ -91,9 +91,9 @@ namespace RaldeRa.ArmelloUnity
                 foreach (NetworkPlayer player in Matchmaking.Players)
                 {
                     if (player.IsLocal) continue;
-                    // With per-peer mode off, the master is skipped here, so it is never marked
-                    // timed out by this check.
-                    if (!KeepAliveAllPeers && player.IsMaster) continue;
+                    // With per-peer mode off, a client other than the master hears only from the
+                    // master, so only the master is checked there.
+                    if (!KeepAliveAllPeers && !Matchmaking.IsMasterClient && !player.IsMaster) continue;
                     player.TimeSinceKeepAlive += UnityEngine.Time.fixedDeltaTime;
                     if (player.TimeSinceKeepAlive > KeepAliveTimeout)
                     {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -212,12 +213,23 @@ namespace Tests.Frontend
 			Scene.Frames(3, 20);
 			MetaGame.Instance.DestroyGame();
 			IMessage<App.Message.AppQuit>.Send();
-			JObject saved = JObject.Parse(File.ReadAllText(AnalyticsController.SavePath));
-			var events = saved["EventNames"].Select(n => (string)n).Zip(saved["EventValues"].Select(v => (float)v)).ToDictionary(p => p.First, p => p.Second);
+			var events = SavedSessionEvents();
 			Assert.Equal(1, events["Session:Games:Started"]);
 			Assert.Equal(1, events["Session:Games:Abandoned"]);
 			Assert.InRange(events["Session:Session Time:Singleplayer"], 0.04f, 10f);
 			Assert.Equal(events["Session:Session Time:Menus"] + events["Session:Session Time:Singleplayer"], events["Session:Session Time:Total Session Time"], 3);
+
+			// A later save adds only the time since the last one.
+			float savedAt = Time.time;
+			Scene.Frames(3, 20);
+			IMessage<App.Message.AppQuit>.Send();
+			Assert.Equal(Time.time - savedAt, SavedSessionEvents()["Session:Session Time:Menus"] - events["Session:Session Time:Menus"], 3);
+		}
+
+		static Dictionary<string, float> SavedSessionEvents()
+		{
+			JObject saved = JObject.Parse(File.ReadAllText(AnalyticsController.SavePath));
+			return saved["EventNames"].Select(n => (string)n).Zip(saved["EventValues"].Select(v => (float)v)).ToDictionary(p => p.First, p => p.Second);
 		}
 	}
 }

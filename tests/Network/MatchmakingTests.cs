@@ -98,7 +98,7 @@ namespace Tests.Network
 		}
 
 		[Fact]
-		public void JoinsARoomByItsCodeFromItsOwnPrivateRoom()
+		public void JoinsARoomByItsCodeFromItsOwnPrivateRoomOrFromTheLobby()
 		{
 			using (new Server())
 			using (Instance other = TwoInPrivateRooms(1, 2))
@@ -106,6 +106,11 @@ namespace Tests.Network
 				Peer.Do("JoinRoomCode", (string)other.Call("RoomCode"));
 				Server.Run(() => Peer.InRoom() && Peer.NumPlayers() == 2, other);
 				Assert.Equal(other.Call("RoomName"), Peer.RoomName());
+
+				Peer.Do("JoinLobby", null);
+				Server.Run(() => Peer.State() == "JoinLobbyState" && Peer.RoomName() == null, other);
+				Peer.Do("JoinRoomCode", (string)other.Call("RoomCode"));
+				Server.Run(() => Peer.InRoom() && Peer.NumPlayers() == 2, other);
 			}
 		}
 
@@ -172,9 +177,13 @@ namespace Tests.Network
 			}
 		}
 
-		[Fact]
-		public void APeerSilentForFourSecondsIsTimedOutUntilItIsHeardAgain()
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void APeerSilentForFourSecondsIsTimedOutUntilItIsHeardAgain(bool keepAliveAllPeers)
 		{
+			// Off, this client (not the master) keeps alive with the master alone.
+			NetworkServiceKeepAlive.KeepAliveAllPeers = keepAliveAllPeers;
 			int changes = 0;
 			Action<NetworkPlayer> onChanged = p => changes++;
 			NetworkPlayer.Message.TimedOutChanged.Add(onChanged);
@@ -205,8 +214,25 @@ namespace Tests.Network
 			}
 			finally
 			{
+				NetworkServiceKeepAlive.KeepAliveAllPeers = true;
 				Peer.SetTimeScale(1);
 				NetworkPlayer.Message.TimedOutChanged.Remove(onChanged);
+			}
+		}
+
+		[Fact]
+		public void AControllerNoLongerHandlesMessagesOnceDestroyed()
+		{
+			using (new Server())
+			{
+				Scene.Start();
+				MultiplayerController destroyed = Peer.Controller;
+				Scene.Start();
+				Peer.Start(false, true, 1);
+				Server.Run(Peer.InRoom);
+				Peer.Matchmaking.Player.IsTimedOut = true;
+				Assert.True(Peer.Controller.IsTimedOut);
+				Assert.False(destroyed.IsTimedOut);
 			}
 		}
 	}

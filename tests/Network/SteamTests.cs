@@ -29,6 +29,13 @@ namespace Tests.Network
 			Assert.False(seen.IsReady);
 			Assert.Null(seen.FriendGroup);
 			Assert.Equal(1, SteamMatchmaking.GetNumLobbyMembers(lobby));
+
+			// The local player made before any lobby reads its own values back once in one.
+			var early = new NetworkPlayerSteam(true, 0);
+			early.FriendGroup = "Code_5678";
+			early.LobbySteamID = new CSteamID(9003);
+			early.OnLobbyDataUpdate();
+			Assert.Equal("Code_5678", early.FriendGroup);
 		}
 
 		[Fact]
