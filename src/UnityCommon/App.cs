@@ -63,7 +63,7 @@ namespace RaldeRa.UnityCommon
 			// different sequence.
 			UnityEngine.Random.seed = Environment.TickCount;
 
-			UnityEngine.Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+			UnityEngine.Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		}
 
 		private void Update()
