@@ -64,7 +64,7 @@ namespace RaldeRa.ArmelloUnity
 
         public static string GetRandomRoomNameWithCode()
         {
-            return "Code_" + GetRandomDigitString(4);
+            return MultiplayerController.RoomCodePrefix + GetRandomDigitString(MultiplayerController.RoomCodeNumDigits);
         }
 
         #endregion

@@ -44,7 +44,7 @@ namespace RaldeRa.ArmelloUnity
                 Trace("CreateRoomCoroutine: Creating room with name: {0}", roomName);
             }
             bool isPublic = Controller.IsPublic;
-            int maxPlayers = 4;
+            int maxPlayers = Game.MaxPlayers;
 
             // Stored on the player before creation, so it matches the room's public flag.
             Matchmaking.Player.IsJoinedPublic = Controller.IsPublic;

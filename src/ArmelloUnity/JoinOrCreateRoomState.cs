@@ -1,3 +1,4 @@
+using RaldeRa.ArmelloEngine;
 using RaldeRa.UnityCommon;
 using System.Collections;
 
@@ -28,7 +29,7 @@ namespace RaldeRa.ArmelloUnity
             yield return StartCoroutine(Matchmaking.PrepareForRoom());
 
             var isPublic = Controller.IsPublic;
-            var maxPlayers = 4;
+            var maxPlayers = Game.MaxPlayers;
             Matchmaking.Player.IsJoinedPublic = isPublic;
             if (!Matchmaking.JoinOrCreateRoom(roomName, maxPlayers, isPublic))
             {
