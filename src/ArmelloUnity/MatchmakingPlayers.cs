@@ -200,11 +200,11 @@ namespace RaldeRa.ArmelloUnity
             RefreshQueueAIPlayers();
         }
 
-        void RefreshQueuedPlayer(QueuedPlayer queuedPlayer, NetworkPlayer photonPlayer)
+        void RefreshQueuedPlayer(QueuedPlayer queuedPlayer, NetworkPlayer networkPlayer)
         {
             // A property that is missing defaults to not ready and to no friend group.
-            queuedPlayer.IsReady = photonPlayer.GetProperty("ready", false);
-            queuedPlayer.FriendGroup = photonPlayer.GetProperty("friend_group", (string)null);
+            queuedPlayer.IsReady = networkPlayer.GetProperty("ready", false);
+            queuedPlayer.FriendGroup = networkPlayer.GetProperty("friend_group", (string)null);
         }
 
         void RefreshQueueAIPlayers()
@@ -250,10 +250,10 @@ namespace RaldeRa.ArmelloUnity
 
             List<int> queuedAIPlayerIds = new List<int>();
             // fill the rest of the athelete queue with AI (starting from the highest player id)
-            int numAIPlayers = 4 - numHumanPlayers;
+            int numAIPlayers = Game.MaxPlayers - numHumanPlayers;
             for (int i = 0; i < numAIPlayers; i++)
             {
-                int nextQueuedAIPlayerId = 4 - i;
+                int nextQueuedAIPlayerId = Game.MaxPlayers - i;
                 queuedAIPlayerIds.Add(nextQueuedAIPlayerId);
             }
 
@@ -272,7 +272,7 @@ namespace RaldeRa.ArmelloUnity
 
             // Reopens all 4 seats; setting the property to null makes the other clients clear
             // their AI entries.
-            Matchmaking.Room.MaxPlayers = 4;
+            Matchmaking.Room.MaxPlayers = Game.MaxPlayers;
             PreGameQueue.Instance.ClearAIPlayers();
             Matchmaking.Room.SetProperty<int[]>(QueueAIPlayers, null);
         }

@@ -259,9 +259,7 @@ namespace RaldeRa.ArmelloUnity
     {
       MultiplayerController.SetJerkTimer();
 
-      // The 60 is passed as the first format argument of the penalty message; it is not tied to
-      // any timer value in this class.
-      var message = string.Format(Strings.MP_MSG_JERK_ABANDON, 60);
+      var message = string.Format(Strings.MP_MSG_JERK_ABANDON, MultiplayerController.TimePenaltyForQuittingGame);
 
       ShowMessage(message);
     }
@@ -270,7 +268,7 @@ namespace RaldeRa.ArmelloUnity
     {
       MultiplayerController.SetJerkTimer();
 
-      var message = string.Format(Strings.MP_MSG_JERK_KICKED, 60);
+      var message = string.Format(Strings.MP_MSG_JERK_KICKED, MultiplayerController.TimePenaltyForQuittingGame);
 
       ShowMessage(message);
     }

@@ -573,8 +573,7 @@ namespace RaldeRa.ArmelloUnity
 			}
 
 			var p = (NetworkPlayerPhoton)player;
-			var result = PhotonNetwork.SetMasterClient(p.PhotonPlayer);
-			return result;
+			return PhotonNetwork.SetMasterClient(p.PhotonPlayer);
 		}
 		#endregion Server Actions
 

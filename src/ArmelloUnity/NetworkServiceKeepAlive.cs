@@ -34,15 +34,15 @@ namespace RaldeRa.ArmelloUnity
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 foreach (NetworkPlayer peer in Matchmaking.Peers)
                 {
                     if (!peer.IsTimedOut)
                     {
-                        num++;
+                        count++;
                     }
                 }
-                return num;
+                return count;
             }
         }
 
@@ -50,15 +50,15 @@ namespace RaldeRa.ArmelloUnity
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 foreach (NetworkPlayer peer in Matchmaking.Peers)
                 {
                     if (peer.IsTimedOut)
                     {
-                        num++;
+                        count++;
                     }
                 }
-                return num;
+                return count;
             }
         }
 
