@@ -165,11 +165,11 @@ namespace RaldeRa.ArmelloEngine
 				case CardEffectType.PalacePeril:
 					// Prepare retreat form the palace, which is the last position before the player moved to the palace
 					Pos retreatPos = _creature.LastPos;
-					Tile curTile = Game.Instance.TileManager.GetTile(retreatPos);
+					Tile lastTile = Game.Instance.TileManager.GetTile(retreatPos);
 					// The last position can itself be a palace tile, and retreating there would
 					// put the creature straight back into the palace, so no preferred position is
 					// offered.
-					if(curTile.Category == TileCategory.Palace)
+					if(lastTile.Category == TileCategory.Palace)
 						retreatPos = Pos.InvalidPos; // Don't allow a retreat to the Palace
 					Pos palaceRetreatMapPos = _creature.GetRetreatPos (retreatPos);
 						
@@ -511,10 +511,10 @@ namespace RaldeRa.ArmelloEngine
 		
 		void Crooks(PlayedCardData playedCardData, CardEffect effect)
 		{
- 			CreatureStats sourceCreatureStats = _creature.CreatureStats;
+ 			CreatureStats targetCreatureStats = _creature.CreatureStats;
 			
 			// With no gold the target pays 1 health and 1 action point instead of 1 gold.
-			if (sourceCreatureStats.Gold < 1)
+			if (targetCreatureStats.Gold < 1)
 			{					
 				RemoveHealth(1, playedCardData.Card, playedCardData.SourceTurnTaker);
 				RemoveActionPoints(1, playedCardData.Card, playedCardData.SourceTurnTaker);
@@ -886,16 +886,16 @@ namespace RaldeRa.ArmelloEngine
 		
 		void PickPockets (PlayedCardData playedCardData, CardEffect effect)
 		{
-			CreatureStats sourceCreatureStats = _creature.CreatureStats;
+			CreatureStats targetCreatureStats = _creature.CreatureStats;
 
 			// Do a different effect when the player has no gold to spare
-			if (sourceCreatureStats.Gold < 1) {
+			if (targetCreatureStats.Gold < 1) {
 				StealEquippedItems (playedCardData, effect);
 			} else {
 				Player player = playedCardData.SourcePlayer;
 				if (player != null) {
 					// Steal 1 gold
-					sourceCreatureStats.StealStatViaCard (1, CreatureStatsType.Gold, player.Creature.CreatureStats, playedCardData.Card, CreatureStealType.Steal);
+					targetCreatureStats.StealStatViaCard (1, CreatureStatsType.Gold, player.Creature.CreatureStats, playedCardData.Card, CreatureStealType.Steal);
 				} else {
 					ChangeStatFromCard (CreatureStatsType.Gold, -1, playedCardData.Card, playedCardData.SourceTurnTaker);
 				}
@@ -915,8 +915,8 @@ namespace RaldeRa.ArmelloEngine
 		void Raybeam(PlayedCardData playedCardData, CardEffect effect)
 		{
 			Pos ourPos = _creature.MapPos;
-			Pos n2Pos = playedCardData.SourceCreature.MapPos;
-			int distance = Pos.HexDistance(ourPos, n2Pos);
+			Pos sourcePos = playedCardData.SourceCreature.MapPos;
+			int distance = Pos.HexDistance(ourPos, sourcePos);
 			// Damage falls by one per hex of distance with a floor of 1: adjacent (1) deals 3,
 			// distance 3 or more deals 1, and the same hex deals 4.
 			int damage = Math.Max(4 - distance, 1);

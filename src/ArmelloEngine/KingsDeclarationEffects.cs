@@ -431,11 +431,11 @@ namespace RaldeRa.ArmelloEngine
       List<InstanceId> result = new List<InstanceId>();
       foreach ( var player in Game.Instance.Players )
       {
-        List<Card> hand = player.Hero.EquippedItems;
+        List<Card> equippedItems = player.Hero.EquippedItems;
         List<Card> items = new List<Card>();
 
         // See if we have actual Items
-        foreach ( var card in hand )
+        foreach ( var card in equippedItems )
         {
           if ( card.Type == CardType.Item )
           {
@@ -446,7 +446,7 @@ namespace RaldeRa.ArmelloEngine
         // No items to return - aka minor items
         if ( items.Count == 0 )
         {
-          foreach ( var card in hand )
+          foreach ( var card in equippedItems )
           {
             if ( card.Type == CardType.Treasure )
             {
