@@ -158,9 +158,9 @@ namespace RaldeRa.ArmelloEngine
             {
                 // The change message fires only when the value actually differs, so setting the
                 // same state twice sends nothing.
-                var oldPhase = _creatureState;
+                var oldState = _creatureState;
                 _creatureState = value;
-                if (oldPhase != _creatureState)
+                if (oldState != _creatureState)
                 {
                     Message.CreatureStateChanged.Send(this, _creatureState, LogTag.Gameplay);
                 }
@@ -216,8 +216,7 @@ namespace RaldeRa.ArmelloEngine
         {
             get
             {
-                const bool includeTileEncounterStates = true;
-                return !IsIdle || CurrentTileEncounter != null || GetTile().ActiveTileEncounter == includeTileEncounterStates;
+                return !IsIdle || CurrentTileEncounter != null || GetTile().ActiveTileEncounter;
             }
         }
 
@@ -313,17 +312,17 @@ namespace RaldeRa.ArmelloEngine
             {
                 // These types rank lower among tiles next to the preferred tile but stay usable. A
                 // corrupted creature also ranks stone circles lower.
-                var allowedTypes = new List<TileType>
+                var avoidTypes = new List<TileType>
                 {
                     TileType.Swamp
                 };
 
                 if (Corrupted.IsActive)
                 {
-                    allowedTypes.Add(TileType.StoneCircle);
+                    avoidTypes.Add(TileType.StoneCircle);
                 }
 
-                return allowedTypes;
+                return avoidTypes;
             }
         }
 
@@ -795,7 +794,7 @@ namespace RaldeRa.ArmelloEngine
         }
         public void AddStatusEffect(StatusEffectConfig effectConfig)
         {
-            StatusEffectList.AddStatus(effectConfig, (StatusEffectOptionalData)null);
+            StatusEffectList.AddStatus(effectConfig, null);
         }
         public void AddStatusEffect(StatusEffectConfig effectConfig, StatusEffectOptionalData effectOptionalData)
         {
@@ -1054,8 +1053,7 @@ namespace RaldeRa.ArmelloEngine
             // Starts from Fight each time. Status effects may then switch the stat, and the
             // effects that did so are returned.
             CurrentCombatConfig.CombatStat = CreatureStatsType.Fight;
-            var switchers = StatusEffectList.ChangeCombatStat(this, opponent);
-            return switchers;
+            return StatusEffectList.ChangeCombatStat(this, opponent);
         }
 
         public SymbolResolver.Resolution ResolveSymbol(DiceSymbol symbol, CombatConfig combatConfig, PhaseType phase, RollResolveType resolveType)
@@ -1152,9 +1150,7 @@ namespace RaldeRa.ArmelloEngine
 
         public virtual List<DiceSymbol> GetLimitedExplodes(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole = StatusEffectCombatRole.All)
         {
-            var explodes = StatusEffectList.GetLimitedExplodes(phase, context, combatRole);
-
-            return explodes;
+            return StatusEffectList.GetLimitedExplodes(phase, context, combatRole);
         }
 
         public bool ResolveBonusExplode(CardType burnedCardType)
@@ -1165,9 +1161,7 @@ namespace RaldeRa.ArmelloEngine
 
         public virtual List<DiceSymbol> GetLimitedPierces(PhaseType phase, StatusEffectContext context, StatusEffectCombatRole combatRole = StatusEffectCombatRole.All)
         {
-            var pierces = StatusEffectList.GetLimitedPierces(phase, context, combatRole);
-
-            return pierces;
+            return StatusEffectList.GetLimitedPierces(phase, context, combatRole);
         }
 
         protected virtual void OnPhaseChange(PhaseType phase)

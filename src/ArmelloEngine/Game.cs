@@ -99,7 +99,7 @@ public class Game : ISaveGameData
     public bool ProgressionBlocked => GameMode == GameMode.Prologue || GameMode == GameMode.CustomSingleplayer || GameMode == GameMode.CustomMultiplayer;
     public bool CombatCardBurningEnabled = true;
     public bool PerilCardBurningEnabled = true;
-    public bool QuickAITurnsEnabled => _boolGameplayModifierOptions[0];
+    public bool QuickAITurnsEnabled => _boolGameplayModifierOptions[(int)GameplayModifierBooleanType.QuickAITurns];
     
     [JsonProperty]
     public PlayerManager PlayerManager { get; private set; }
@@ -696,10 +696,10 @@ public class Game : ISaveGameData
         // check if King is the turn taker
         if (turnTaker is King && TurnManager.CurrentPhase == PhaseType.Night && TurnManager.CurrentPhase == PhaseType.Night)
         {
-            List<Tile> unchargedStoneCircleTiles = TileManager.TilesByType[TileType.StoneCircle];
+            List<Tile> stoneCircleTiles = TileManager.TilesByType[TileType.StoneCircle];
             List<Tile> eligibleChargedStoneCircleTiles = new List<Tile>();
             
-            foreach (Tile stoneCircleTile in unchargedStoneCircleTiles)
+            foreach (Tile stoneCircleTile in stoneCircleTiles)
             {
                 if (stoneCircleTile.StoneCircleHasSpiritStone())
                 {
@@ -713,11 +713,11 @@ public class Game : ISaveGameData
 
             if (eligibleChargedStoneCircleTiles.Count > 0)
             {
-                Tile unchargedStoneCircleTile = eligibleChargedStoneCircleTiles.Random(GameplayRandom);
+                Tile chargedStoneCircleTile = eligibleChargedStoneCircleTiles.Random(GameplayRandom);
                 
                 if (IsAuthority)
                 {
-                    NetworkGameEvent<NetworkGameEvents.SpawnNightSpiritStone, Pos>.SendAsAuthority(unchargedStoneCircleTile.MapPos);
+                    NetworkGameEvent<NetworkGameEvents.SpawnNightSpiritStone, Pos>.SendAsAuthority(chargedStoneCircleTile.MapPos);
                 }
             }
         }

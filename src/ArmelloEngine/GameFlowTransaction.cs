@@ -59,9 +59,8 @@ namespace RaldeRa.ArmelloEngine
 
         public void Abort()
         {
-            const bool aborting = true;
-            // Accepted is compared with true; aborting an unaccepted transaction only logs.
-            Log.Assert(Accepted == aborting, "Error - GameFlowTransaction Aborted without being Accepted!");
+            // Aborting an unaccepted transaction only logs.
+            Log.Assert(Accepted, "Error - GameFlowTransaction Aborted without being Accepted!");
             Log.Assert(!Aborted, "Error - GameFlowTransaction is being Aborted twice!");
             Log.Assert(!Completed, "Error - GameFlowTransaction is being Aborted after being Completed!");
 
@@ -128,8 +127,7 @@ namespace RaldeRa.ArmelloEngine
 
         public void Abort()
         {
-            const bool aborting = true;
-            Log.Assert(Accepted == aborting, "Error - GameFlowTransaction Aborted without being Accepted!");
+            Log.Assert(Accepted, "Error - GameFlowTransaction Aborted without being Accepted!");
             Log.Assert(!Aborted, "Error - GameFlowTransaction is being Aborted twice!");
             Log.Assert(!Completed, "Error - GameFlowTransaction is being Aborted after being Completed!");
 

@@ -17,8 +17,7 @@ namespace RaldeRa.ArmelloEngine
         {
             // Subtraction can overflow for ids far apart, e.g. int.MinValue minus 1 wraps to a
             // positive value, giving the wrong sign.
-            int val = _id - other._id;
-            return val;
+            return _id - other._id;
         }
 
         public override int GetHashCode()

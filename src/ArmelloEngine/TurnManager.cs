@@ -224,7 +224,7 @@ namespace RaldeRa.ArmelloEngine
             {
                 return null;
             }
-            else if ((int)id < 1 + 4)
+            else if ((int)id < 1 + Game.MaxPlayers)
             {
                 // This is a Player Id, so we are more likely to find the TurnTaker directly in the list
                 return (Player)TurnTakers[(int)id - 1];
